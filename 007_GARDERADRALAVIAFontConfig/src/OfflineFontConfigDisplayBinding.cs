@@ -1,0 +1,46 @@
+using System;
+using GARDERA.DRALAVIA.EasyConfig;
+using GARDERA.ZENRIREX.Framework.Presentation;
+using Uri = GARDERA.DRALAVIA.EasyConfig.Uri;
+
+namespace GARDERA.DRALAVIA.FontConfig
+{
+    public class OfflineFontConfigDisplayBinding : IDisplayBinding
+    {
+        #region Implementation of IDisplayBinding
+
+        /// <summary>
+        /// Determines whether this instance [can create view content] the specified URI.
+        /// </summary>
+        /// <param name="uri">The URI.</param>
+        /// <returns><c>true</c> if this instance [can create view content] the specified URI; otherwise, <c>false</c>.</returns>
+        public bool CanCreateViewContent(Uri uri)
+        {
+            // Unlike the online binding, there is no function type check. A custom-character first
+            // entry is enough.
+            if (uri.HostKind == Uri.UriHostKind.OfflineConfigUri)
+            {
+                ParamConfigGroup configGroup = OfflineConfigService.GetConfigGroupData(uri);
+
+                // An empty group fails at index 0 instead of returning false.
+                if (configGroup != null && configGroup.GroupData[0].GetType() == typeof (CustomizedCharacterConfig))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Create a new AbstractViewContent
+        /// </summary>
+        /// <param name="uri"></param>
+        /// <returns></returns>
+        public IViewContent CreateViewContent(Uri uri)
+        {
+            return new OfflineFontConfigPane(uri);
+        }
+
+        #endregion
+    }
+}

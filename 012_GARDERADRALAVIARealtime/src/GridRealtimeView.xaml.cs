@@ -1,0 +1,21 @@
+using System.Windows.Controls;
+using System.Windows.Media.Animation;
+using GARDERA.DRALAVIA.ControlLibrary;
+
+namespace GARDERA.DRALAVIA.Realtime
+{
+    /// <summary>
+    /// GridRealtimeView.xaml 的交互逻辑
+    /// </summary>
+    internal partial class GridRealtimeView : UserControl
+    {
+        /// <summary>
+        /// The XAML holds only the shared BaseGrid, which the view model binds to its own grid
+        /// model.
+        /// </summary>
+        public GridRealtimeView()
+        {
+            this.InitializeComponent();
+        }
+    }
+}
