@@ -208,11 +208,11 @@ namespace GARDERA.DRALAVIA.EasyConfig
         }
 
         /// <summary>
-        /// Local-host parameters change silently; only non-local ones broadcast Value changes.
+        /// Parameters of a support package change silently; those of files and devices broadcast Value changes.
         /// </summary>
         protected virtual void OnValueChanged()
         {
-            if(Uri.HostKind == UriHostKind.Local)
+            if(Uri.HostKind == Uri.UriHostKind.SupportPackage)
             {
                 return;
             }

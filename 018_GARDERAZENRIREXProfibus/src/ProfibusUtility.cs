@@ -16,7 +16,7 @@ namespace GARDERA.ZENRIREX.Profibus
         /// <param name="networkBytes">Network Bytes to convert.</param>
         /// <returns>An array of <see cref="ushort" /> values.</returns>
         [SuppressMessage("Microsoft.Design", "CA1062:ValidateArgumentsOfPublicMethods", MessageId = "1", Justification = "CodeContracts will handle this")]
-        public static ushort[] NetworkBytesToHostUInt16(byte[] networkBytes)
+        public static ushort[] NetworkBytesToHostUInt16(this byte[] networkBytes)
         {
             if (networkBytes == null)
             {

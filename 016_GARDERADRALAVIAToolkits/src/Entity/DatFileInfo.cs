@@ -3,18 +3,6 @@ using System.Collections.Generic;
 namespace GARDERA.DRALAVIA.Toolkits.Src.Entity
 {
     /// <summary>
-    /// dat数据文件格式
-    /// </summary>
-    public enum DatFormat
-    {
-        /// <summary>
-        /// kAscii is 0 and kBinary is 1.
-        /// </summary>
-        kAscii = 0,
-        kBinary
-    }
-
-    /// <summary>
     /// dat数据文件
     /// </summary>
     public class DatFileInfo
