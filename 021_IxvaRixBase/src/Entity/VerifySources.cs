@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using IxvaRix.Infrastructure.Log;
-using Properties = IxvaRix.Base.Properties.Resources;
 
 namespace IxvaRix.Base.Entity
 {
+    // Declared inside the namespace so that it wins over the IxvaRix.Base.Properties namespace.
+    using Properties = IxvaRix.Base.Properties.Resources;
+
     /// <summary>
     /// 充当配置文件相关验证源的静态类
     /// 提供为所有配置文件生成正式配置文件的能力
