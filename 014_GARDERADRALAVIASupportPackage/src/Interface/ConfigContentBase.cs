@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GARDERA.ZENRIREX.Framework.Public.Log.LogModule;
 
 namespace GARDERA.DRALAVIA.SupportPackage.Interface
 {

@@ -199,7 +199,7 @@ namespace GARDERA.DRALAVIA.SupportPackage.Interface
         /// </summary>
         public OptionSeg(string name,
                          string desc,
-                         List<Option> optCmdLst,
+                         List<Option> optCmdLst = null,
                          bool optional = false,
                          string deselectCmd = null)
         {

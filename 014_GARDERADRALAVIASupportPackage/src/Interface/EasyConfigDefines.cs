@@ -143,7 +143,7 @@ namespace GARDERA.DRALAVIA.SupportPackage.Interface
         /// <summary>
         /// This must run before the other members; msg carries the reason when it returns false.
         /// </summary>
-        bool Initialization(String packageRootPath, out string msg);
+        bool Initialization(String packageRootPath, ref string msg);
 
         /// <summary>
         /// 根据协议文件包路径构建协议插件实体
@@ -151,7 +151,7 @@ namespace GARDERA.DRALAVIA.SupportPackage.Interface
         /// <param name="packagePath"></param>
         /// <param name="msg"></param>
         /// <returns></returns>
-        String BuildDevSupportEntity(String devType, ProtocolType protocolType, String version, out TNode rootNode, out String msg);
+        String BuildDevSupportEntity(String devType, ProtocolType protocolType, String version, ref TNode rootNode, ref String msg);
 
         /// <summary>
         /// 载入插件完成处理
@@ -164,7 +164,7 @@ namespace GARDERA.DRALAVIA.SupportPackage.Interface
         /// <param name="packagePath"></param>
         /// <param name="msg"></param>
         /// <returns></returns>
-        bool ClearDevSupportPackageEntity(String supportId, out string msg);
+        bool ClearDevSupportPackageEntity(String supportId, ref string msg);
 
         DeviceSupportList GetDevSupportLst();
 
@@ -252,14 +252,14 @@ namespace GARDERA.DRALAVIA.SupportPackage.Interface
         /// </summary>
         /// <param name="packagePath"></param>
         /// <returns></returns>
-        bool ImportDevSupportPackage( String packagePath, out String supportId, out string msg );
+        bool ImportDevSupportPackage( String packagePath, ref String supportId, ref string msg );
 
         /// <summary>
         /// 卸载协议数据包
         /// </summary>
         /// <param name="packagePath"></param>
         /// <returns></returns>
-        bool UnloadDevSupportPackage( String packagePath, out string msg );
+        bool UnloadDevSupportPackage( String packagePath, ref string msg );
 
         /// <summary>
         /// 解析记录数据
@@ -326,7 +326,7 @@ namespace GARDERA.DRALAVIA.SupportPackage.Interface
         /// </summary>
         /// <param name="expression"></param>
         /// <returns></returns>
-        bool CalcExpressionValue(String expression, IRegisterAccessor regAccess, out double result,Boolean isReadFromDev = false);
+        bool CalcExpressionValue(String expression, IRegisterAccessor regAccess, ref double result,Boolean isReadFromDev = false);
 
         /// <summary>
         /// 执行脚本
@@ -335,7 +335,7 @@ namespace GARDERA.DRALAVIA.SupportPackage.Interface
         /// <param name="parameters"></param>
         /// <param name="results"></param>
         /// <returns></returns>
-        bool ExecScript( String supportId, String scriptName, String[] parameters, out String result );
+        bool ExecScript( String supportId, String scriptName, String[] parameters, ref String result );
 
         /// <summary>
         /// 获取字模配置信息
@@ -421,6 +421,10 @@ namespace GARDERA.DRALAVIA.SupportPackage.Interface
         /// definitions; existing values must not be renumbered.
         /// </summary>
         NoType = 0,
+        /// <summary>
+        /// Same value as NoType: an unknown or blank type name is what the function parsers reject.
+        /// </summary>
+        INVALID = NoType,
         BOOL = 1,
         UINT8 = 2,
         INT8 = 3,
@@ -485,6 +489,8 @@ namespace GARDERA.DRALAVIA.SupportPackage.Interface
         Allowed = 0, //允许合并
         ForcedStart, //启用强制开始
         ProhibitEnd, //禁止结束
+        KEbonRegNoAllow_DAYUSINGLEPHASE, //Modbus寄存器默认
+        ProfibusRegNoAllow, //Profibus寄存器默认
     }
     #endregion
 

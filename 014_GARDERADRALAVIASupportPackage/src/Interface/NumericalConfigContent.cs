@@ -1,4 +1,3 @@
-using GARDERA.ZENRIREX.Framework.Public.Log.LogModule;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using GARDERA.DRALAVIA.EasyConfig;
-using GARDERA.DRALAVIA.SupportPackage.FileProcess;
 using GARDERA.DRALAVIA.SupportPackage.Interface;
 using GARDERA.DRALAVIA.SupportPackage.Src.Common;
 using GARDERA.DRALAVIA.SupportPackage.Src.XmlParser;
@@ -470,8 +469,9 @@ namespace GARDERA.DRALAVIA.SupportPackage.Src.Util
         /// <param name="inData">待解析的数据</param>
         /// <param name="outResult">解析后的数据</param>
         /// <returns>true-成功|false-失败</returns>
-        public bool ParseRecordData(String supportId, String recordName, UInt16 startAddr, Byte[] inData, ref List<IParsedRawData> outResult)
+        public bool ParseRecordData(String supportId, String recordName, UInt16 startAddr, Byte[] inData, out List<IParsedRawData> outResult)
         {
+            outResult = null;
             if (DevModelDict.ContainsKey(supportId) && DevModelDict[supportId].RecordDataInfo.RecordXmlInfo.ContainsKey(recordName))
             {
                 outResult = DevModelDict[supportId].RecordDataInfo.RecordXmlInfo[recordName].ExecuteParseCommand(startAddr, inData);
@@ -490,8 +490,9 @@ namespace GARDERA.DRALAVIA.SupportPackage.Src.Util
         /// <param name="validLength">随机读取的有效数据长度</param>
         /// <param name="outResult">解析后的数据</param>
         /// <returns>true-成功|false-失败</returns>
-        public bool ParseRecordData(string supportId, String recordName, UInt16 startAddr, Byte[] inData, int validLength, ref List<IParsedRawData> outResult)
+        public bool ParseRecordData(string supportId, String recordName, UInt16 startAddr, Byte[] inData, int validLength, out List<IParsedRawData> outResult)
         {
+            outResult = null;
             if (DevModelDict.ContainsKey(supportId) && DevModelDict[supportId].RecordDataInfo.RecordXmlInfo.ContainsKey(recordName))
             {
                 // Only the first validLength bytes are passed on. validLength must not exceed

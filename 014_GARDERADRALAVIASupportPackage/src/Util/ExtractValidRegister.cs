@@ -25,7 +25,7 @@ namespace GARDERA.DRALAVIA.SupportPackage.Src.Util
                 // Every function's condition is scanned, whatever its type, so a register used
                 // only in a condition is still collected.
                 AddRegName(GetRegNameFormCondition(func.condition), regNameLst);
-                if (func.Type == XMLFunctionType.SetVar || func.Type == XMLFunctionType.SetVarUint || func.Type == XMLFunctionType.SetVarFP ||
+                if (func.Type == XMLFunctionType.SetVarInt || func.Type == XMLFunctionType.SetVarUint || func.Type == XMLFunctionType.SetVarFP ||
                     func.Type == XMLFunctionType.SetVarDefault || func.Type == XMLFunctionType.SetVarMag || func.Type == XMLFunctionType.SetVarMax ||
                     func.Type == XMLFunctionType.SetVarMin || func.Type == XMLFunctionType.SetVarStep || func.Type == XMLFunctionType.SetVarValid ||
                     func.Type == XMLFunctionType.SetVarHide)

@@ -4,7 +4,6 @@ using System.Linq;
 using System.IO;
 
 using System.Xml.Linq;
-using GARDERA.DRALAVIA.SupportPackage.Src.XmlParser.Struct;
 using GARDERA.ZENRIREX.Framework;
 
 namespace GARDERA.DRALAVIA.SupportPackage.Src.XmlParser

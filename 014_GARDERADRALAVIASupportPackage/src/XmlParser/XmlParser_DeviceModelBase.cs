@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using GARDERA.DRALAVIA.SupportPackage.Src.XmlParser.Struct;
 using System.Xml.Linq;
 using GARDERA.DRALAVIA.SupportPackage.Interface;
 using AdvancedConfigManager;
