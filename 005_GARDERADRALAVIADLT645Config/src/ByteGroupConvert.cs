@@ -1,6 +1,5 @@
 using System;
 using GARDERA.DRALAVIA.EasyConfig;
-using GARDERA.ZENRIREX.DLT645;
 using System.Linq;
 
 namespace GARDERA.DRALAVIA.DLT645Config {

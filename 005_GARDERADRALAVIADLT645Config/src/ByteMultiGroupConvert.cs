@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GARDERA.DRALAVIA.EasyConfig;
-using GARDERA.DRALAVIA.ParameterModel;
 
 #endregion
 

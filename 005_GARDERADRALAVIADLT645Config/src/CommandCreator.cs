@@ -1,6 +1,5 @@
 using GARDERA.DRALAVIA.EasyConfig;
 using GARDERA.DRALAVIA.SupportPackage.Interface;
-using GARDERA.ZENRIREX.DLT645;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -122,6 +122,7 @@ namespace GARDERA.DRALAVIA.DLT645Config
     public EnumerableDataParam(int indentifier, int length, AccessAuthority authority, bool needBcd = true)
       : base(indentifier, length, authority, needBcd)
     {
+      this.Candidates = new Dictionary<long, string>();
     }
 
     public override void SetSimpleValue(long val)

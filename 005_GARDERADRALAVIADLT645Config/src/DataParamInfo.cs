@@ -72,7 +72,7 @@ namespace GARDERA.DRALAVIA.DLT645Config
         /// </summary>
         public bool HighBitDirection { get; set; }
 
-        public NumericalDataParam(int indentifier, int length, AccessAuthority authority, int multiplicator, bool needBcd = true)
+        public NumericalDataParam(int indentifier, int length, AccessAuthority authority, int multiplicator = 1, bool needBcd = true)
             : base(indentifier, length, authority, needBcd)
         {
             this.Multiplicator = multiplicator;

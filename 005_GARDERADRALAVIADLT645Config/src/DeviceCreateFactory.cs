@@ -1,10 +1,5 @@
 using GARDERA.DRALAVIA.SupportPackage;
-using GARDERA.DRALAVIA.ParameterModel;
-using GARDERA.DRALAVIA.DLT645.DataStructure;
-using GARDERA.DRALAVIA.DLT645;
 using GARDERA.DRALAVIA.EasyConfig;
-using GARDERA.DRALAVIA.DLT645FrameStructure;
-using GARDERA.DRALAVIA.DLT645.FrameModel;
 
 namespace GARDERA.DRALAVIA.DLT645Config
 {

@@ -146,9 +146,9 @@ namespace GARDERA.DRALAVIA.DLT645Config
                 RegisterInfo _registers_soe = new RegisterInfo();
                 // The Total_SOE register is built here so that the TotalPointer expression set
                 // above resolves when the record file is loaded.
-                RegisterRegion soe_region = new RegisterRegion("StatusData", 6000, RegCommFeature.R);
+                RegisterRegion soe_region = new RegisterRegion("StatusData", 6000, RegCommFeature.NORMAL);
                 soe_region.Add(new Register("StatusData", "Total_SOE",
-                                                VarType.Int, RWType.RW, RegCommFeature.R, 60001, -1));
+                                                VarType.INT32, RWType.RW, RegCommFeature.NORMAL, 60001, -1));
                 _registers_soe.Add(soe_region);
                 XmlParser_RecordDataInfo_DLT645 _recordDataInfo_dlt645 = new XmlParser_RecordDataInfo_DLT645(devType, ProtocolType.DLT645, version,
                     _registers_soe, new Dictionary<string, XmlCommandMap>());

@@ -35,12 +35,12 @@ namespace GARDERA.DRALAVIA.DLT645Config
         /// <param name="length"></param>
         /// <param name="authority"></param>
         /// <param name="needBcd"></param>
-        public EnumerableGroupDataParam(int indentifier, int length, DRALAVIA.EasyConfig.AccessAuthority authority, bool needBcd)
+        public EnumerableGroupDataParam(int indentifier, int length, DRALAVIA.EasyConfig.AccessAuthority authority, bool needBcd = true)
             : base(indentifier, length, authority, needBcd)
         {
-            // SubParams is created empty, but Candidates is not created; it stays null until
-            // assigned, and the converter reads it without a check.
+            // SubParams and Candidates start empty; the creators add candidates after construction.
             SubParams = new Dictionary<int, DataParam>();
+            Candidates = new Dictionary<long, string>();
         }
 
         public EnumerableGroupDataParam(int indentifier, int length, DRALAVIA.EasyConfig.AccessAuthority authority, bool needBcd, bool needAuthority)

@@ -4,7 +4,7 @@ using System.IO.Ports;
 using System.Net.Sockets;
 using System.Threading;
 using GARDERA.DRALAVIA.EasyConfig;
-using GARDERA.ZENRIREX.DLT645;
+using GARDERA.ZENRIREX.Modbus;
 
 namespace GARDERA.DRALAVIA.DLT645Config {
     /// <summary>

@@ -4,9 +4,7 @@ using System.Text;
 using GARDERA.DRALAVIA.DLT645Config.Properties;
 using System.Xml.Linq;
 using GARDERA.DRALAVIA.EasyConfig;
-using GARDERA.DRALAVIA.DLT645Config.Operation;
 using GARDERA.DRALAVIA.SupportPackage.Interface;
-using GARDERA.DRALAVIA.SupportPackage.Toolkit;
 using Uri = GARDERA.DRALAVIA.EasyConfig.Uri;
 
 namespace GARDERA.DRALAVIA.DLT645Config

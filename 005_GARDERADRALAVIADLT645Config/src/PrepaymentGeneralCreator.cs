@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using GARDERA.DRALAVIA.EasyConfig;
 using System.Globalization;
 using GARDERA.DRALAVIA.SupportPackage.Interface;
-using GARDERA.DRALAVIA.DLT645Lib;
-using GARDERA.ZENRIREX.DLT645Config.Interface.IConfigCreator;
 using System.Xml.Linq;
 using GARDERA.DRALAVIA.DLT645Config.Properties;
 using Uri = GARDERA.DRALAVIA.EasyConfig.Uri;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using GARDERA.DRALAVIA.EasyConfig;
 
-using GARDERA.DRALAVIA.DLT645.FrameModel;
 
 namespace GARDERA.DRALAVIA.DLT645Config
 {

@@ -1,14 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using GARDERA.DRALAVIA.AjustmentUtility;
-using GARDERA.DRALAVIA.Conversion;
 using GARDERA.DRALAVIA.EasyConfig;
-using GARDERA.DRALAVIA.EasyConfig.Param;
-using GARDERA.DRALAVIA.EasyConfig.ParamTreeNode;
-using GARDERA.DRALAVIA.EasyConfig.View;
 using GARDERA.DRALAVIA.SupportPackage.Interface;
-using GARDERA.IAP.Protocol.Parser;
 using Uri = GARDERA.DRALAVIA.EasyConfig.Uri;
 
 namespace GARDERA.DRALAVIA.DLT645Config

@@ -74,11 +74,11 @@ namespace GARDERA.DRALAVIA.DLT645Config
             // SOE node is still inserted on every call.
             if (!rootNode.ChildrenNodes.Exists(o => o.Name == Resources.Node_RecordQuery))
             {
-                var recordNode = new TNode(name: Resources.Node_RecordQuery, level: rootNode.Level + 1);
+                var recordNode = new TNode(Resources.Node_RecordQuery, "", "", rootNode.Level + 1);
                 rootNode.InsertNode(recordNode);
             }
             var parentNode = rootNode.ChildrenNodes.Find(o => o.Name == Resources.Node_RecordQuery);
-            var soeNode = new TNode(name: Resources.Node_SOE, level: parentNode.Level + 1);
+            var soeNode = new TNode(Resources.Node_SOE, "", "", parentNode.Level + 1);
             // These column headers define the event table layout: time, record type, description
             // and value.
             soeNode.HeadlineLst = new List<string>
@@ -112,7 +112,7 @@ namespace GARDERA.DRALAVIA.DLT645Config
         {
             // The index key sits immediately before the record block: the records occupy 59899905
             // to 59899905 + 4095 = 59904000.
-            var param = new NumericalDataParam(keyId:59899904,length:4, accessAuthority:AccessAuthority.ReadWrite,magnification:1,isBcd:true)
+            var param = new NumericalDataParam(59899904, 4, AccessAuthority.ReadWrite, 1, true)
             {
                 Min               = 0,
                 Max               = 99999999,
@@ -135,7 +135,7 @@ namespace GARDERA.DRALAVIA.DLT645Config
             int paramLen     = 4096;
             for (int i = 0; i <paramLen;i++)
             {
-                var param = new PlainDataParam(keyId:59899905+i, length:16, accessAuthority:AccessAuthority.Read,magnification:1,isBcd:true)
+                var param = new PlainDataParam(59899905+i, 16, AccessAuthority.Read, 1, true)
                 {
                     Min = 0,
                     Max = 999999,
@@ -766,7 +766,7 @@ namespace GARDERA.DRALAVIA.DLT645Config
                     // merge into one tree node.
                     if (!node.ChildrenNodes.Exists(o => o.Name == name))
                     {
-                        var cnode = new TNode(name: name, level: node.Level + 1);
+                        var cnode = new TNode(name, "", "", node.Level + 1);
                         // DispMode has the form "Style:Type". A value without a colon falls back
                         // to the default. Only the first two colon-separated parts are used.
                         string dispMode = XmlHelper.GetElementAttr(configElement, "DispMode", "Datagrid:Parameter");

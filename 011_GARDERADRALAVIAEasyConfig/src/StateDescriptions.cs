@@ -11,7 +11,17 @@ namespace GARDERA.DRALAVIA.EasyConfig
         /// </summary>
         ReadWrite,
         ReadOnly,
-        WriteOnly
+        WriteOnly,
+        Invisible,
+        // DL/T 645 access levels (part 005); Read and Write are the DL/T 645 names of ReadOnly and WriteOnly.
+        OPERATOR,
+        NONE,
+        Class2,
+        Unidirectional,
+        APP_1,
+        APP_2,
+        Read = ReadOnly,
+        Write = WriteOnly
     }
 
     /// <summary>
@@ -37,7 +47,13 @@ namespace GARDERA.DRALAVIA.EasyConfig
         SocketBridgeModbusTcp,
         SocketBridgeRtu,
         TcpRtuDevice,
-        PqMqttModbusTcp
+        PqMqttModbusTcp,
+        RcMqtt350Modbus,
+        ProfibusTcp,
+        FactoryModbus,
+        Infrared,
+        UserDefined,
+        MqttQualatia
     }
 
     /// <summary>
@@ -50,6 +66,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         /// </summary>
         Enable,
         Disable,
-        Hidden
+        Hidden,
+        ViewOnly
     }
 }
