@@ -1,10 +1,8 @@
 using System;
 using System.Windows;
 using System.Windows.Data;
-using Lanvitro.Psc.HmiLib;
 using System.Linq.Expressions;
 using ExtensionService.Entity;
-using Lanvitro.Psc.Component.HMILib.UiService;
 
 namespace ExtensionMangerUI
 {

@@ -3,10 +3,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;
 using ExtensionService;
-using ExtensionMangerMessageBox;
-using Lanvitro.Psc.Component.HMILib.UiService;
-using Lanvitro.Psc.HmiLib.File.UiService;
-using Lanvitro.Psc.HmiLib.SDLSupport;
 using ExtensionService.Entity;
 
 namespace ExtensionMangerUI

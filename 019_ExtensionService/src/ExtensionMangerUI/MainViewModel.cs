@@ -3,15 +3,12 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
-using ExtensionMangerUI.Popup;
 using ExtensionService.Interface;
 using ExtensionService.ServiceImpl;
-using ViewModelBase=ExtensionMangerUI.Utility.ViewModelBase;
 using System.Diagnostics;
 using System.Windows.Input;
 using System.Collections.ObjectModel;
 using System.Windows.Data;
-using ExtensionMangerUI.ExtensionControls;
 
 namespace ExtensionMangerUI
 {

@@ -1,5 +1,6 @@
 using ExtensionService.ServiceImpl;
 using System;
+using AdvancedConfigManager;
 
 namespace ExtensionService.Entity {
     /// <summary>

@@ -7,6 +7,7 @@ using ExtensionMangerExtensions;
 using ExtensionService.Entity;
 using ExtensionService.Util;
 using ExtensionService.ExtensionsException;
+using AdvancedConfigManager;
 
 namespace ExtensionService.Objects
 {

@@ -18,9 +18,9 @@ namespace ExtensionService.ServiceImpl
     {
         private const string _localConfigName = "LocalConfig.xml";
         private const string _remoteConfigName = "Config.xml";
-        private const string _wanSeverPath = "http://update.example:9009/Extensions/";
-        private const string _wanSeverPathBak = "http://update-backup.example:9009/Extensions/";
-        private const string _lanSeverPath = "http://203.0.113.10:9009/Extensions/";
+        private static readonly string _wanSeverPath = Settings.Default.WanServerPath;
+        private static readonly string _wanSeverPathBak = Settings.Default.WanServerPathBak;
+        private static readonly string _lanSeverPath = Settings.Default.LanServerPath;
 
         // local temp directory
         private string _destPath;
@@ -531,6 +531,11 @@ namespace ExtensionService.ServiceImpl
         public bool? VerifyRemoteExtensionSignature(Extension extension)
         {
             RemoteExtension refExt = SearchExtensionObject(extension, _remoteExtension);
+            // The signature is in the package file, so it is downloaded first.
+            if (refExt.OrignalPath == null)
+            {
+                refExt.GetRemoteExtension();
+            }
             return refExt.VerifySignature();
         }
 
@@ -656,7 +661,7 @@ namespace ExtensionService.ServiceImpl
         private bool CreateTempDirectory()
         {
             string path = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-            path += @"\temp\";
+            path = Path.Combine(path, "temp") + Path.DirectorySeparatorChar;
             path += GenerateTempDirectoryName();
             try
             {

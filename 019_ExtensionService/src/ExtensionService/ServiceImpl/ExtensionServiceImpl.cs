@@ -4,6 +4,7 @@ using System.Windows;
 using ExtensionService.ExtensionsException;
 using ExtensionService.Interface;
 using ExtensionService.Entity;
+using AdvancedConfigManager;
 
 namespace ExtensionService.ServiceImpl
 {

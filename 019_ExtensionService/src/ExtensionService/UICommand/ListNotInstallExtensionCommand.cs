@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Collections.Generic;
 using ExtensionService.Objects;
-using ExtensionService.Adapters;
 using ExtensionService.Entity;
 using ExtensionMangerExtensions;
 using ExtensionService.Command;

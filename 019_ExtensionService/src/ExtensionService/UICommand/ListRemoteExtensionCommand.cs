@@ -14,7 +14,7 @@ namespace ExtensionService.UICommand {
         }
     
         public override void Execute() {
-            TimeoutManager manager = new TimeoutManager(this.CommandTimeout);
+            TimeoutManager manager = new TimeoutManager(CommandTimeout);
             ExtensionManager extMgr = ExtensionManager.GetInstance();
             List<Extension> extList = new List<Extension>();
             try {

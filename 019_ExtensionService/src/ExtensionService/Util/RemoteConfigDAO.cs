@@ -10,6 +10,7 @@ namespace ExtensionService.Util
     using ExtensionService.ExtensionsException;
     using ExtensionService.Objects;
     using System.IO;
+    using AdvancedConfigManager;
 
     public class RemoteConfigDAO
     {
