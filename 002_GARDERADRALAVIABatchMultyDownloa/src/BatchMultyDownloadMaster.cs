@@ -6,8 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using GARDERA.ZENRIREX.Modbus;
 using GARDERA.ZENRIREX.Modbus.Common.Exception;
-using GARDERA.ZENRIREX.Modbus.Msg;
-using Common;
 using Newtonsoft.Json;
 using GARDERA.ZENRIREX.Modbus.Base;
 

@@ -32,7 +32,7 @@ namespace GARDERA.DRALAVIA.BatchMultyDownload
             DevIdentify = devIdentify?? new byte[4] { 0x00, 0x00, 0x01, 0x01 };
             // An unknown model name fails the whole call before any per-device parsing, leaving
             // ParamSettings empty.
-            var model = ZENRIREX.Modbus.DeviceModelFactory.GetInstance().GetModel(modelName);
+            var model = DeviceModelFactory.GetInstance().GetModel(modelName);
             if (model == null)
             {
                 errMsg = "没有匹配的设备类型";

@@ -35,6 +35,13 @@ namespace GARDERA.DRALAVIA.BatchMultyDownload
         /// <summary>
         /// 下载失败，等待重试
         /// </summary>
-        WaitRetry
+        WaitRetry,
+
+        // The download window names the same states otherwise.
+        Ready = Idle,
+        DownloadSuccess = Success,
+        DownloadFailed = Fail,
+        DownloadCanceled = Cancel,
+        Retry = WaitRetry
     }
 }

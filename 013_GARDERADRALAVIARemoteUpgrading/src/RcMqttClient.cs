@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using GARDERA.DRALAVIA.EasyConfig;
 using GARDERA.DRALAVIA.RemoteUpgrading.Properties;
 using uPLibrary.Networking.M2Mqtt.Exceptions;
 
@@ -51,9 +52,9 @@ namespace GARDERA.DRALAVIA.RemoteUpgrading
         public RcMqttClient(ClientSettings settings, List<string> deviceSns)
         {
             _service = new RcMqttService(settings);
-            // The caller's list is kept by reference rather than copied, so Close removes entries
-            // from it.
-            _devicesSn = deviceSns;
+            // A copy, so Close removes devices from this client only and the task's list (whose
+            // order gives the devices' rows) stays whole.
+            _devicesSn = new List<string>(deviceSns);
         }
 
         public void Open()
