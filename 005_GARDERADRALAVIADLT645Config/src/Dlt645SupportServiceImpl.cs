@@ -8,6 +8,7 @@ using GARDERA.DRALAVIA.EasyConfig;
 using GARDERA.DRALAVIA.SupportPackage.Interface;
 using GARDERA.DRALAVIA.SupportPackage.Src.Util;
 using GARDERA.DRALAVIA.SupportPackage.Src.XmlParser;
+using DeviceModel = GARDERA.DRALAVIA.SupportPackage.Src.Util.DeviceModel;
 
 namespace GARDERA.DRALAVIA.DLT645Config
 {

@@ -235,7 +235,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             // carry over. The assignments below then overwrite them with defaults.
             CommSettings = new CommunicationSettings();
             CommSettings.DeviceId = 1;
-            CommSettings.CommunicationType = CommType.Serial;
+            CommSettings.CommunicationType = CommType.ModbusRtu;
             CommSettings.ReadTimeout = DefaultTimeout;
             CommSettings.WriteTimeout = DefaultTimeout;
             CommSettings.ModbusFrameInterval = 5;

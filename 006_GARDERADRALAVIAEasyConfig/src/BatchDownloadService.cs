@@ -1,5 +1,4 @@
 using GARDERA.DRALAVIA.EasyConfig;
-using GARDERA.DRALAVIA.ParameterModel.ChangeableParams;
 using System.Collections.Generic;
 using System.Threading;
 

@@ -11,10 +11,6 @@ using GARDERA.DRALAVIA.Toolkits.Interface;
 using GARDERA.DRALAVIA.EasyConfig.Properties;
 using GARDERA.ZENRIREX.Framework;
 using Microsoft.Win32;
-using OpenedConfigFile = GARDERA.DRALAVIA.ConfigManager.Interface.OpenedConfigFile;
-using OfflineConfigService = GARDERA.DRALAVIA.ConfigManager.Interface.OfflineConfigService;
-using RcMqttCommService = GARDERA.DRALAVIA.Toolkits.Implement.RcMqttCommService;
-using DLT645RcMqttCommService = GARDERA.DRALAVIA.Toolkits.Implement.DLT645RcMqttCommService;
 
 
 namespace GARDERA.DRALAVIA.EasyConfig
@@ -176,7 +172,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             }
             // QualatiaModbus and UserDefined allow only one target. Every other type allows up to
             // DeviceMaxCount.
-            if (CommData.CommEnum == CommType.QualatiaModbus || CommData.CommEnum == CommType.UserDefined)
+            if (CommData.CommEnum == CommType.QualatiaRtu || CommData.CommEnum == CommType.UserDefined)
             {
                 if (_commList.Count >= 1)
                 {
@@ -197,13 +193,13 @@ namespace GARDERA.DRALAVIA.EasyConfig
             // for SocketBridge, and DeviceId otherwise.
             if (CheckCommExist(comm))
             {
-                if (comm.CommunicationType == CommType.Ethernet)
+                if (comm.CommunicationType == CommType.ModbusTcp)
                 {
                     commParam = comm.EthernetConfig.IpAddr;
                     PromptService.ShowMessageBox(Resources.Prompt_Info, string.Format(Resources.Prompt_DevExist_IP, commParam),
                                                         MessageBoxButton.OK, MessageImage.Information);
                 }
-                else if(comm.CommunicationType == CommType.SocketBridgeTcpModbus || comm.CommunicationType == CommType.SocketBridgeSerialModbus)
+                else if(comm.CommunicationType == CommType.SocketBridgeModbusTcp || comm.CommunicationType == CommType.SocketBridgeRtu)
                 {
                     commParam = comm.SocketBridgeConfig.RegistrationCode;
                     PromptService.ShowMessageBox(Resources.Prompt_Info, string.Format(Resources.Prompt_DevExist_RegisterBytes, commParam),
@@ -225,11 +221,11 @@ namespace GARDERA.DRALAVIA.EasyConfig
             var row = new RowBaseViewModel();
             // The first cell shows the 1-based row number. Example: the third target shows "3".
             row.CellCollection.Add(new TextBlockBaseViewModel(_commList.Count.ToString(), null));
-            if (comm.CommunicationType == CommType.Ethernet)
+            if (comm.CommunicationType == CommType.ModbusTcp)
             {
                 row.CellCollection.Add(new TextBlockBaseViewModel(comm.EthernetConfig.IpAddr, null));
             }
-            else if (comm.CommunicationType == CommType.SocketBridgeTcpModbus || comm.CommunicationType == CommType.SocketBridgeSerialModbus)
+            else if (comm.CommunicationType == CommType.SocketBridgeModbusTcp || comm.CommunicationType == CommType.SocketBridgeRtu)
             {
                 var regCode  = comm.SocketBridgeConfig.RegistrationCode;
                 row.CellCollection.Add(new TextBlockBaseViewModel(regCode, null));
@@ -254,15 +250,15 @@ namespace GARDERA.DRALAVIA.EasyConfig
         private bool CanAddSingle(object o)
         {
             var result = false;
-            if (CommData.CommEnum == CommType.Ethernet)
+            if (CommData.CommEnum == CommType.ModbusTcp)
             {
                 result = _downloadView.CheckSingleNetValidate();
             }
-            else if(CommData.CommEnum == CommType.Serial || CommData.CommEnum == CommType.Infrared || CommData.CommEnum == CommType.UserDefined)
+            else if(CommData.CommEnum == CommType.ModbusRtu || CommData.CommEnum == CommType.Infrared || CommData.CommEnum == CommType.UserDefined)
             {
                 result = _downloadView.CheckSingleSerialValidate();
             }
-            else if(CommData.CommEnum == CommType.RemoteTcp)
+            else if(CommData.CommEnum == CommType.TcpRtu)
             {
                 result = _downloadView.CheckSingleTcpRtuValidate();
             }
@@ -270,15 +266,15 @@ namespace GARDERA.DRALAVIA.EasyConfig
             {
                 result = _downloadView.CheckSingleRemoteRtuValidta();
             }
-            else if (CommData.CommEnum == CommType.QualatiaModbus)
+            else if (CommData.CommEnum == CommType.QualatiaRtu)
             {
                 result = _downloadView.CheckSingleQualatiaParam();
             }
-            else if (CommData.CommEnum == CommType.SocketBridgeTcpModbus)
+            else if (CommData.CommEnum == CommType.SocketBridgeModbusTcp)
             {
                 result = _downloadView.CheckSingleSocketBridgeModbusTcpParam();
             }
-            else if (CommData.CommEnum == CommType.SocketBridgeSerialModbus)
+            else if (CommData.CommEnum == CommType.SocketBridgeRtu)
             {
                 result = _downloadView.CheckSingleSocketBridgeRtuParam();
             }
@@ -311,7 +307,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             string commParam;
             if (existComm != null)
             {
-                if (existComm.CommunicationType == CommType.Ethernet)
+                if (existComm.CommunicationType == CommType.ModbusTcp)
                 {
                     commParam = existComm.EthernetConfig.IpAddr;
                     PromptService.ShowMessageBox(Resources.Prompt_Info, string.Format(Resources.Prompt_DevExist_IP, commParam),
@@ -332,7 +328,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 _currentCommType = comm.CommunicationType;
                 var row = new RowBaseViewModel();
                 row.CellCollection.Add(new TextBlockBaseViewModel(_commList.Count.ToString(), null));
-                row.CellCollection.Add(comm.CommunicationType == CommType.Ethernet
+                row.CellCollection.Add(comm.CommunicationType == CommType.ModbusTcp
                                            ? new TextBlockBaseViewModel(comm.EthernetConfig.IpAddr, null)
                                            : new TextBlockBaseViewModel(comm.DeviceId.ToString(), null));
                 row.CellCollection.Add(new ProgressViewModel(null, ""));
@@ -349,15 +345,15 @@ namespace GARDERA.DRALAVIA.EasyConfig
         /// <returns></returns>
         private bool CanAddMulti(object o)
         {
-            if (CommData.CommEnum == CommType.Ethernet)
+            if (CommData.CommEnum == CommType.ModbusTcp)
             {
                 return _downloadView.CheckMultiNetValidate();
             }
-            if (CommData.CommEnum == CommType.Serial || CommData.CommEnum == CommType.Infrared || CommData.CommEnum == CommType.UserDefined)
+            if (CommData.CommEnum == CommType.ModbusRtu || CommData.CommEnum == CommType.Infrared || CommData.CommEnum == CommType.UserDefined)
             {
                 return _downloadView.CheckMultiSerialValidate();
             }
-            return CommData.CommEnum == CommType.RemoteTcp ? _downloadView.CheckMultiTcpRtuValidate() : (CommData.CommEnum == CommType.RemoteRtu) && _downloadView.CheckMultiRemoteRtuValidtate();
+            return CommData.CommEnum == CommType.TcpRtu ? _downloadView.CheckMultiTcpRtuValidate() : (CommData.CommEnum == CommType.RemoteRtu) && _downloadView.CheckMultiRemoteRtuValidtate();
         }
         /// <summary>
         /// 移除
@@ -427,7 +423,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 // The address list service writes its failure text into ucRemark. A null list
                 // means the file could not be used, and that text is shown.
                 var ucRemark = string.Empty;
-                var ippdIdList = BusinessInstanceCreator.Instance<IAddrListService>().GetAddressList(referenceFile, "模板", ref ucRemark);
+                var ippdIdList = BusinessInstanceCreator.Instance<IAddrListService>().GetAddressList(referenceFile, "模板", out ucRemark);
                 if (ippdIdList != null)
                 {
                     foreach (var ippdId in ippdIdList)
@@ -448,7 +444,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                             _currentCommType = comm.CommunicationType;
                             var row = new RowBaseViewModel();
                             row.CellCollection.Add(new TextBlockBaseViewModel(_commList.Count.ToString(), null));
-                            row.CellCollection.Add(comm.CommunicationType == CommType.Ethernet
+                            row.CellCollection.Add(comm.CommunicationType == CommType.ModbusTcp
                                                        ? new TextBlockBaseViewModel(comm.EthernetConfig.IpAddr, null)
                                                        : new TextBlockBaseViewModel(comm.DeviceId.ToString(), null));
                             row.CellCollection.Add(new ProgressViewModel(null, ""));
@@ -488,7 +484,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             if ((bool) result)
             {
                 var ucRemark = string.Empty;
-                var ippdIdList = BusinessInstanceCreator.Instance<IAddrListService>().GetDevRomoteAddressList(referenceFile, "模板", ref ucRemark);
+                var ippdIdList = BusinessInstanceCreator.Instance<IAddrListService>().GetDevRomoteAddressList(referenceFile, "模板", out ucRemark);
                 if (ippdIdList != null)
                 {
                     foreach (var mapItem in ippdIdList)
@@ -534,7 +530,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             if ((bool)result)
             {
                 var ucRemark = string.Empty;
-                var ippdIdList = BusinessInstanceCreator.Instance<IAddrListService>().GetPqMqttSerialNumberList(referenceFile, ref ucRemark);
+                var ippdIdList = BusinessInstanceCreator.Instance<IAddrListService>().GetPqMqttSerialNumberList(referenceFile, out ucRemark);
                 if (ippdIdList != null)
                 {
                     foreach (var sn in ippdIdList)
@@ -664,17 +660,17 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     _resutDictionary = new Dictionary<int, bool>();
                     var service = new BatchDownloadService();
                     BatchDownloader loader = null;
-                    if (_currentCommType == CommType.Ethernet)
+                    if (_currentCommType == CommType.ModbusTcp)
                     {
                         //网口下载
                         loader = service.BuildBatchDownloader(ModelInfo.Protocol, _commList);
                     }
-                    else if (_currentCommType == CommType.SocketBridgeTcpModbus ||
-                             _currentCommType == CommType.SocketBridgeSerialModbus)
+                    else if (_currentCommType == CommType.SocketBridgeModbusTcp ||
+                             _currentCommType == CommType.SocketBridgeRtu)
                     {
                         loader = service.BuildBatchDownloader(ModelInfo.Protocol, _commList);
                     }
-                    else if (_currentCommType == CommType.Mqtt645 || _currentCommType == CommType.MqttQualatia )
+                    else if (_currentCommType == CommType.Dlt645RemoteRtu || _currentCommType == CommType.MqttQualatia )
                     {
                         //IPPD私网MQTT通讯批量下载
                         loader = service.BuildBatchDownloader(ModelInfo.Protocol, _commList);
@@ -741,11 +737,11 @@ namespace GARDERA.DRALAVIA.EasyConfig
 
         protected override bool CanConfirmExcute(object o)
         {
-            if (_currentCommType == CommType.Ethernet && !_downloadView.CheckNetParam())
+            if (_currentCommType == CommType.ModbusTcp && !_downloadView.CheckNetParam())
             {
                 return false;
             }
-            if (_currentCommType == CommType.RemoteTcp && !_downloadView.CheckTcpRtuParam())
+            if (_currentCommType == CommType.TcpRtu && !_downloadView.CheckTcpRtuParam())
             {
                 return false;
             }
@@ -753,15 +749,15 @@ namespace GARDERA.DRALAVIA.EasyConfig
             {
                 return false;
             }
-            if (_currentCommType == CommType.QualatiaModbus && !_downloadView.CheckQualatiaParam())
+            if (_currentCommType == CommType.QualatiaRtu && !_downloadView.CheckQualatiaParam())
             {
                 return false;
             }
-            if (_currentCommType == CommType.SocketBridgeTcpModbus && !_downloadView.CheckSocketBridgeModbusTcpParam())
+            if (_currentCommType == CommType.SocketBridgeModbusTcp && !_downloadView.CheckSocketBridgeModbusTcpParam())
             {
                 return false;
             }
-            if (_currentCommType == CommType.SocketBridgeSerialModbus && !_downloadView.CheckSocketBridgeRtuParam())
+            if (_currentCommType == CommType.SocketBridgeRtu && !_downloadView.CheckSocketBridgeRtuParam())
             {
                 return false;
             }
@@ -785,9 +781,9 @@ namespace GARDERA.DRALAVIA.EasyConfig
 
         private void GetDevice(Uri uri)
         {
-            // Only relative node URIs are loaded. For any other URI ModelInfo stays null, and
+            // Only config file node URIs are loaded. For any other URI ModelInfo stays null, and
             // InitialPrompt and IsDlt645 would throw.
-            if(uri.HostKind == Uri.UriHostKind.Relative)
+            if(uri.HostKind == Uri.UriHostKind.ConfigFile)
             {
                 var configFile = OfflineConfigService.GetConfigFileByUri(uri);
                 _rootUri = configFile.OfflineDevice.Uri;
@@ -919,15 +915,15 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 // The duplicate key depends on the new entry's type: IP, registration code,
                 // gateway client ID or serial number. For any other type the DeviceId is compared
                 // as text.
-                if (currentComm.CommunicationType == CommType.Ethernet)
+                if (currentComm.CommunicationType == CommType.ModbusTcp)
                 {
                     if (currentComm.EthernetConfig.IpAddr == comm.EthernetConfig.IpAddr)
                     {
                         return true;
                     }
                 }
-                else if (currentComm.CommunicationType == CommType.SocketBridgeTcpModbus ||
-                         currentComm.CommunicationType == CommType.SocketBridgeSerialModbus)
+                else if (currentComm.CommunicationType == CommType.SocketBridgeModbusTcp ||
+                         currentComm.CommunicationType == CommType.SocketBridgeRtu)
                 {
                     var regCode = currentComm.SocketBridgeConfig.RegistrationCode;
                     if (regCode == comm.SocketBridgeConfig.RegistrationCode)
@@ -935,7 +931,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                         return true;
                     }
                 }
-                else if (currentComm.CommunicationType == CommType.Mqtt645)
+                else if (currentComm.CommunicationType == CommType.Dlt645RemoteRtu)
                 {
                     //差分客户端ID
                     if (currentComm.RcMqttConfig.SmartGateClientId == comm.RcMqttConfig.SmartGateClientId)
@@ -968,14 +964,14 @@ namespace GARDERA.DRALAVIA.EasyConfig
             {
                 foreach (var comm in _commList)
                 {
-                    if (currentComm.CommunicationType == CommType.Ethernet)
+                    if (currentComm.CommunicationType == CommType.ModbusTcp)
                     {
                         if (currentComm.EthernetConfig.IpAddr == comm.EthernetConfig.IpAddr)
                         {
                             return currentComm;
                         }
                     }
-                    else if (currentComm.CommunicationType == CommType.Mqtt645 || currentComm.CommunicationType == CommType.MqttQualatia)
+                    else if (currentComm.CommunicationType == CommType.Dlt645RemoteRtu || currentComm.CommunicationType == CommType.MqttQualatia)
                     {
                         //差分设备序列号或差分客户端ID
                         if (currentComm.RcMqttConfig.SmartGateClientId == comm.RcMqttConfig.SmartGateClientId)
@@ -1005,8 +1001,8 @@ namespace GARDERA.DRALAVIA.EasyConfig
             var logicUris = new List<Uri>();
             foreach (var row in DownloadContent.RowCollection)
             {
-                // Only relative row URIs map to offline config groups. Other rows are skipped.
-                if (row.IsSelect && row.RowUri.HostKind == Uri.UriHostKind.Relative)
+                // Only config file row URIs map to offline config groups. Other rows are skipped.
+                if (row.IsSelect && row.RowUri.HostKind == Uri.UriHostKind.ConfigFile)
                 {
                     var groupData = OfflineConfigService.GetConfigGroupData(row.RowUri);
                     if (groupData != null)
@@ -1093,7 +1089,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     else
                     {
                         if (pConfig.Authority != AccessAuthority.ReadOnly && 
-                            pConfig.State == ConfigableState.Editable)
+                            pConfig.State == ConfigableState.Enable)
                         {
                             configList.Add(paramConfigGroup.GroupName + Path.DirectorySeparatorChar + pConfig.Name);
                         }
@@ -1122,7 +1118,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 }
                 else
                 {
-                    if (pConfig.Authority != AccessAuthority.ReadOnly && pConfig.State == ConfigableState.Editable)
+                    if (pConfig.Authority != AccessAuthority.ReadOnly && pConfig.State == ConfigableState.Enable)
                     {
                         return true;
                     }
@@ -1177,7 +1173,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 var senderId = args.SubjectId.Split(':');//0 ip或Id 1：ID
                 //Mqtt645的senderId中是过滤后的表号，SGCC的senderId是业务设备序列号
                 if (ModelInfo.Protocol.ToLowerInvariant() != "dlt645" && senderId.Length < 2 
-                    && _commList[0].CommunicationType != CommType.Mqtt645 && _commList[0].CommunicationType != CommType.MqttQualatia)
+                    && _commList[0].CommunicationType != CommType.Dlt645RemoteRtu && _commList[0].CommunicationType != CommType.MqttQualatia)
                 {
                     return;
                 }
@@ -1188,7 +1184,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 for (int i = 0; i < _commList.Count; i++)
                 {
                     //IP是唯一的
-                    if (_commList[i].CommunicationType == CommType.Ethernet)
+                    if (_commList[i].CommunicationType == CommType.ModbusTcp)
                     {
                         if (_commList[i].EthernetConfig.IpAddr == senderId[0])
                         {
@@ -1197,8 +1193,8 @@ namespace GARDERA.DRALAVIA.EasyConfig
                         }
                     }
                     //其他两个代表IP和注册包的通讯参数不是唯一 所以只能用注册包
-                    else if(_commList[i].CommunicationType == CommType.SocketBridgeTcpModbus ||
-                            _commList[i].CommunicationType == CommType.SocketBridgeSerialModbus)
+                    else if(_commList[i].CommunicationType == CommType.SocketBridgeModbusTcp ||
+                            _commList[i].CommunicationType == CommType.SocketBridgeRtu)
                     {
                         var regCode = _commList[i].SocketBridgeConfig.RegistrationCode;
                         if (regCode == senderId[0])
@@ -1208,7 +1204,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                         }
                     }
                     //网关ID是唯一的
-                    else if(_commList[i].CommunicationType == CommType.Mqtt645)
+                    else if(_commList[i].CommunicationType == CommType.Dlt645RemoteRtu)
                     {
                         string smartGateID = _commList[i].RcMqttConfig.SmartGateClientId;
                         if (smartGateID == senderId[0])

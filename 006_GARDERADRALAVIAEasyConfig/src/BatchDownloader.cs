@@ -107,7 +107,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
 			DeviceInfoQuerior querior = DeviceInfoQuerior.BuildQuerior(commService);
 			querior.ObtainModelInfo(modelFromDevice);
 
-			if (!DevTypeMatchManager.DevTypeMatches(deviceModel.Model, modelFromDevice.Model))
+			if (!AdvancedConfigManager.DevTypeMatchConfig.DevTypeMatches(deviceModel.Model, modelFromDevice.Model))
 				throw new DevCommException(
 					string.Format(Resources.Exception_DeviceTypeNotMatch, deviceModel.Model));
 			if (modelFromDevice.Protocol != deviceModel.Protocol)

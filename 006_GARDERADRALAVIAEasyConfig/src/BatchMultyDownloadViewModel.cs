@@ -173,9 +173,9 @@ namespace GARDERA.DRALAVIA.EasyConfig
             if (dialog.ShowDialog() == true)
             {
                 string error = string.Empty;
-                _importedParam = BusinessInstanceCreator.Instance<IAddrListService>().GetBatchMultyDownloadParamList(dialog.FileName, "模板", ref error);
+                _importedParam = BusinessInstanceCreator.Instance<IAddrListService>().GetBatchMultyDownloadParamList(dialog.FileName, "模板", out error);
                 _downloadSettingsetting = new BatchMultyDownloadSetting();
-                if (_importedParam != null && _downloadSettingsetting.FromData(this.ServerAddress,this.ServerPort,DevType, _importedParam,ref error))
+                if (_importedParam != null && _downloadSettingsetting.FromData(this.ServerAddress,this.ServerPort,DevType, _importedParam,out error))
                 {
                     int rowIndex = 1;
                     foreach (var danuo in _downloadSettingsetting.ParamSettings)
@@ -186,10 +186,10 @@ namespace GARDERA.DRALAVIA.EasyConfig
                         if(!_devLogDictionary.ContainsKey(serialNo))
                         {
                              RowBaseViewModel row = new RowBaseViewModel();
-                             row.CellCollection.Add(new TextBlockBaseViewModel(rowIndex.ToString())); // 序号
-                             row.CellCollection.Add(new TextBlockBaseViewModel(serialNo));     // 设备ID
-                             row.CellCollection.Add(new TextBlockBaseViewModel("准备下载..."));     // 下载结果
-                             row.CellCollection.Add(new TextBlockBaseViewModel(""));     // 详情
+                             row.CellCollection.Add(new TextBlockBaseViewModel(rowIndex.ToString(), null)); // 序号
+                             row.CellCollection.Add(new TextBlockBaseViewModel(serialNo, null));     // 设备ID
+                             row.CellCollection.Add(new TextBlockBaseViewModel("准备下载...", null));     // 下载结果
+                             row.CellCollection.Add(new TextBlockBaseViewModel("", null));     // 详情
                              _devLogDictionary.Add(serialNo,new List<string>());
                              ConfigDevice.RowCollection.Add(row);
                              rowIndex+=1;
@@ -234,7 +234,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 List<SheetConfig> configs = new List<SheetConfig>();
                 SheetConfig config = new SheetConfig()
                 {
-                    RowType = RowConfigType.GROUP,
+                    RowType = RowConfigType.kHistoricalData,
                     Name = "结果",
                     Header = null,
                     TableTitles = new List<string>() { "序号", "设备标识", "下载结果" },
@@ -243,7 +243,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 configs.Add(config);
                 try
                 {
-                    reportservice.WriteDataToConfigReport(configs, ref error, true);
+                    reportservice.WriteDataToConfigReport(configs, out error, true);
                     _win.Dispatcher.BeginInvoke(new Action(() =>
                     {
                         PromptService.ShowMessageBox(Properties.Resources.Prompt_Info, "导出成功！");
@@ -304,7 +304,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     var model = BatchMultyDownloadMaster.GetModel(DevType);
                     Dictionary<int, List<string>> templateData = GenerateTemplateDatas(model);
                     List<string> egyList = GenerateExamples(model);
-                    if (!BusinessInstanceCreator.Instance<IBlankIdTemplateService>().Generate350BatchMultyDownloadTemplate(dialog.FileName, templateData,egyList, ref error))   
+                    if (!BusinessInstanceCreator.Instance<IBlankIdTemplateService>().Generate350BatchMultyDownloadTemplate(dialog.FileName, templateData,egyList, out error))   
                     {
                         throw new System.IO.IOException(error);
                     }
@@ -327,7 +327,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         /// Builds the two header rows of the import template: register codes in row 0 and register
         /// names in row 1, each led by an empty cell that stands above the device ID column.
         /// </summary>
-        private Dictionary<int, List<string>> GenerateTemplateDatas(DeviceModel model)
+        private Dictionary<int, List<string>> GenerateTemplateDatas(BatchMultyDownload.DeviceModel model)
         {
             List<string> firstRow = new List<string>() {String.Empty };
             firstRow.AddRange(model.Registers.Select(o=>o.RegisterCode).ToList());
@@ -336,7 +336,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             return new Dictionary<int, List<string>>() {{ 0, firstRow }, { 1, secRow }};
         }
 
-        private List<string> GenerateExamples(DeviceModel model)
+        private List<string> GenerateExamples(BatchMultyDownload.DeviceModel model)
         {
             // The example row starts with "1" in the device ID column, followed by the model's
             // example values when it has any.
@@ -540,7 +540,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             // The settings are rebuilt from the imported data on every start, so the current
             // address, port and device type are used even if they changed after import; the result
             // of FromData is not checked here.
-            _downloadSettingsetting.FromData(this.ServerAddress, this.ServerPort, DevType, _importedParam, ref error);
+            _downloadSettingsetting.FromData(this.ServerAddress, this.ServerPort, DevType, _importedParam, out error);
             _totalDevs = new List<ulong>();
             // _totalDevs holds one serial number per parameter setting in order, so
             // _totalDevs[rowNo] in the progress handler matches row rowNo only while each setting

@@ -9,7 +9,6 @@ using System.Windows.Input;
 using GARDERA.DRALAVIA.EasyConfig.Properties;
 using GARDERA.DRALAVIA.RemoteUpgrading;
 using GARDERA.DRALAVIA.Toolkits.Interface;
-using GARDERA.DRALAVIA.Toolkits.Interface.Args;
 using GARDERA.DRALAVIA.Toolkits.Src.Entity;
 using Microsoft.Win32;
 using GARDERA.ZENRIREX.Framework;
@@ -157,7 +156,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 //load addrs, decoding using specific rules
                 string msg = string.Empty;
                 List<string> addrList = BusinessInstanceCreator.Instance<IAddrListService>()
-                    .GetAddressList(dialog.FileName, "模板", ref msg);
+                    .GetAddressList(dialog.FileName, "模板", out msg);
 
                 if (addrList!=null && addrList.Count>0)
                 {
@@ -247,14 +246,14 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 List<SheetConfig> tableLst = new List<SheetConfig>();
                 SheetConfig shtConfig = new SheetConfig()
                 {
-                    RowType = RowConfigType.DataBlock,
+                    RowType = RowConfigType.kHistoricalData,
                     Name = "模板",
                     Header = null,
                     TableTitles = new List<string>() { "序号", "设备标识", "升级结果" },
                     Rows = ConvertRowGroupConfig()
                 };
                 tableLst.Add(shtConfig);
-                reportService.WriteDataToConfigReport(tableLst, ref msg, true);
+                reportService.WriteDataToConfigReport(tableLst, out msg, true);
             }
         }
 

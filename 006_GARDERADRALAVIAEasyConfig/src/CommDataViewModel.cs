@@ -1011,7 +1011,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     }
 
                     // 从机地址
-                    if (CommEnum == CommType.SerialFixedHeaderModbus)
+                    if (CommEnum == CommType.DevModelInHeaderWithFixedAddrModbusRtu)
                     {
                         // 固定头modbus默认为255
                         DeviceId = "255";
@@ -1037,8 +1037,8 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     DeviceId = _protocol.ProtocolType.ToLowerInvariant().Equals("profibus") ? "1" : "255";
                 }
             }
-            else if (currentSetting.CommunicationType == CommType.NetModbus ||
-                (systemComs.Length == 0 && currentSetting.CommunicationType == CommType.SerialModbus))
+            else if (currentSetting.CommunicationType == CommType.ModbusTcp ||
+                (systemComs.Length == 0 && currentSetting.CommunicationType == CommType.ModbusRtu))
             {
                 // ModbusTCP
                 CommTypeStr = Resources.Connect_Net;
@@ -1061,8 +1061,8 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     NetDeviceId = currentSetting.DeviceId.ToString();
                 }
             }
-            else if (currentSetting.CommunicationType == CommType.Serial1380Modbus ||
-                currentSetting.CommunicationType == CommType.Serial1380Dlt)
+            else if (currentSetting.CommunicationType == CommType.TcpRtu ||
+                currentSetting.CommunicationType == CommType.Dlt645TcpRtu)
             {
                 // 国网1380Net
                 if (null != currentSetting.EthernetConfig)
@@ -1099,8 +1099,8 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     }
                 }
             }
-            else if (currentSetting.CommunicationType == CommType.SerialModbus ||
-                currentSetting.CommunicationType == CommType.SerialDlt)
+            else if (currentSetting.CommunicationType == CommType.ModbusRtu ||
+                currentSetting.CommunicationType == CommType.Dlt645Rtu)
             {
                 // 串口modbus
                 if (null != currentSetting.SerialConfig)
@@ -1172,8 +1172,8 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     }
                 }
             }
-            else if (currentSetting.CommunicationType == CommType.RcMqttDLt ||
-                currentSetting.CommunicationType == CommType.RcMqttModbus)
+            else if (currentSetting.CommunicationType == CommType.Dlt645RemoteRtu ||
+                currentSetting.CommunicationType == CommType.RemoteRtu)
             {
                 // 控制中心Mqtt
                 if (null != currentSetting.RcMqttConfig)
@@ -1222,7 +1222,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     
                 }
             }
-            else if (currentSetting.CommunicationType == CommType.QualatiaModbusRtu)
+            else if (currentSetting.CommunicationType == CommType.QualatiaRtu)
             {
                 // 国网配变终端备案
                 if (null != currentSetting.QualatiaConfig)
@@ -1296,7 +1296,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     DeviceIdRcMqtt = currentSetting.DeviceId.ToString();
                 }
             }
-            else if(currentSetting.CommunicationType == CommType.RcMqttInstantModbus)
+            else if(currentSetting.CommunicationType == CommType.Cloud)
             {
                 // PQ装置（设备监控终端）
                 if (null != currentSetting.RcMqttConfig)
@@ -1433,15 +1433,15 @@ namespace GARDERA.DRALAVIA.EasyConfig
             // mapping on the unfiltered list.
             if (_protocol.ProtocolType.ToLowerInvariant().Equals("profibus"))
             {
-                return CommType.SerialProfibus;
+                return CommType.Profibus;
             }
             if (_protocol.ProtocolType.ToLowerInvariant().Equals("fixedheadermodbus"))
             {
-                return CommType.SerialFixedHeaderModbus;
+                return CommType.DevModelInHeaderWithFixedAddrModbusRtu;
             }
             if (_protocol.ProtocolType.ToLowerInvariant().Equals("sgccmodbusrtu"))
             {
-                return CommType.QualatiaModbusRtu;
+                return CommType.QualatiaRtu;
             }
             if (_protocol.ProtocolType.ToLowerInvariant().Equals("dlt645"))
             {
@@ -1449,13 +1449,13 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 // else is a serial port.
                 if (_commType == OrigionCommTypeCollection[0])
                 {
-                    return CommType.Serial1380Dlt;
+                    return CommType.Dlt645TcpRtu;
                 }
                 if (_commType == OrigionCommTypeCollection[1])
                 {
-                    return CommType.RcMqttDLt;
+                    return CommType.Dlt645RemoteRtu;
                 }
-                return CommType.SerialDlt;
+                return CommType.Dlt645Rtu;
             }
 
             // Guards the index access. If the type matches neither of the first two entries, it is
@@ -1464,15 +1464,15 @@ namespace GARDERA.DRALAVIA.EasyConfig
             {
                 if (_commType == OrigionCommTypeCollection[0])
                 {
-                    return CommType.NetModbus;
+                    return CommType.ModbusTcp;
                 }
                 if (_commType == OrigionCommTypeCollection[1])
                 {
-                    return CommType.Serial1380Modbus;
+                    return CommType.TcpRtu;
                 }
             }
 
-            return CommType.SerialModbus;
+            return CommType.ModbusRtu;
         }
 
         /// <summary>
@@ -1496,7 +1496,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 // 通讯参数
                 CommunicationType = QueryCommEnum()
             };
-            if (result.CommunicationType == CommType.NetModbus)
+            if (result.CommunicationType == CommType.ModbusTcp)
             {
                 // ModbusTCP通讯参数
                 result.EthernetConfig = new EthernetSettings
@@ -1508,9 +1508,9 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 };
                 result.DeviceId = _netDeviceId;
             }
-            else if (result.CommunicationType == CommType.SerialModbus
-                || result.CommunicationType == CommType.SerialProfibus
-                || result.CommunicationType == CommType.SerialFixedHeaderModbus)
+            else if (result.CommunicationType == CommType.ModbusRtu
+                || result.CommunicationType == CommType.Profibus
+                || result.CommunicationType == CommType.DevModelInHeaderWithFixedAddrModbusRtu)
             {
                 // 串口modbus通讯参数
                 result.SerialConfig = new SerialSettings
@@ -1525,12 +1525,12 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 // Only the low 8 bits of the address are kept. For example 300 becomes 44.
                 Byte deviceId = (Byte) _currentDeviceId;
                 result.DeviceId = deviceId;
-                if(result.CommunicationType == CommType.SerialFixedHeaderModbus)
+                if(result.CommunicationType == CommType.DevModelInHeaderWithFixedAddrModbusRtu)
                 {
                     result.AdditionalInfo = _device;
                 }
             }
-            else if(result.CommunicationType == CommType.SerialDlt)
+            else if(result.CommunicationType == CommType.Dlt645Rtu)
             {
                 // 标准645规约
                 result.SerialConfig = new SerialSettings
@@ -1545,7 +1545,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 // DL/T 645 keeps the full UInt64 address.
                 result.DeviceId = _currentDeviceId;
             }
-            else if (result.CommunicationType == CommType.Serial1380Modbus)
+            else if (result.CommunicationType == CommType.TcpRtu)
             {
                 // 国网1380终端通讯规范(Modbus)
                 result.EthernetConfig = new EthernetSettings
@@ -1559,7 +1559,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 // Unparsable or out-of-range text falls back to 1.
                 result.DeviceId = Byte.TryParse(DeviceId1380, out deviceId) ? deviceId : (Byte)1;
             }
-            else if (result.CommunicationType == CommType.Serial1380Dlt)
+            else if (result.CommunicationType == CommType.Dlt645TcpRtu)
             {
                 // 国网1380终端通讯规范(645)
                 result.EthernetConfig = new EthernetSettings
@@ -1571,7 +1571,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 };
                 result.DeviceId = _currentDeviceId;
             }
-            else if (result.CommunicationType == CommType.RcMqttModbus)
+            else if (result.CommunicationType == CommType.RemoteRtu)
             {
                 // 控制中心Rc.MP3.50Mqtt通讯参数
                 result.RcMqttConfig = new RcMqttSettings
@@ -1600,7 +1600,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 Byte deviceId;
                 result.DeviceId = Byte.TryParse(DeviceIdRcMqtt, out deviceId) ? deviceId : (Byte)1;
             }
-            else if (result.CommunicationType == CommType.RcMqttDLt)
+            else if (result.CommunicationType == CommType.Dlt645RemoteRtu)
             {
                 // 控制中心Rc.MP6.06Mqtt通讯参数
                 result.RcMqttConfig = new RcMqttSettings
@@ -1628,7 +1628,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 };
                 result.DeviceId = _currentDeviceId;
             }
-            else if (result.CommunicationType == CommType.QualatiaModbusRtu)
+            else if (result.CommunicationType == CommType.QualatiaRtu)
             {
                 // 国网配变终端备案
                 result.QualatiaConfig = new QualatiaSettings
@@ -1702,7 +1702,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 Byte deviceId;
                 result.DeviceId = Byte.TryParse(DeviceIdRcMqtt, out deviceId) ? deviceId : (Byte)1;
             }
-            else if (result.CommunicationType == CommType.RcMqttInstantModbus)
+            else if (result.CommunicationType == CommType.Cloud)
             {
                 // PQ装置Mqtt+modbus通讯参数
                 result.RcMqttConfig = new RcMqttSettings
@@ -1799,22 +1799,22 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 if (null != commSetting)
                 {
                     String typeStr = "";
-                    if (commSetting.CommunicationType == CommType.SerialModbus
-                        || commSetting.CommunicationType == CommType.NetModbus
-                        || commSetting.CommunicationType == CommType.Serial1380Modbus
-                        || commSetting.CommunicationType == CommType.RcMqttModbus
+                    if (commSetting.CommunicationType == CommType.ModbusRtu
+                        || commSetting.CommunicationType == CommType.ModbusTcp
+                        || commSetting.CommunicationType == CommType.TcpRtu
+                        || commSetting.CommunicationType == CommType.RemoteRtu
                         || commSetting.CommunicationType == CommType.SocketBridgeModbusTcp
                         || commSetting.CommunicationType == CommType.SocketBridgeRtu
                         || commSetting.CommunicationType == CommType.RcMqtt350Modbus
-                        || commSetting.CommunicationType == CommType.RcMqttInstantModbus)
+                        || commSetting.CommunicationType == CommType.Cloud)
                     {
                         typeStr = "modbus";
                         UInt64 deviceIdValue;
                         // Modbus-type settings whose saved address is above 255 can only be DL/T
                         // 645 addresses, so they are mapped to that protocol.
-                        if ((commSetting.CommunicationType == CommType.Serial1380Modbus
-                             || commSetting.CommunicationType == CommType.RcMqttModbus
-                             || commSetting.CommunicationType == CommType.SerialModbus)
+                        if ((commSetting.CommunicationType == CommType.TcpRtu
+                             || commSetting.CommunicationType == CommType.RemoteRtu
+                             || commSetting.CommunicationType == CommType.ModbusRtu)
                             && UInt64.TryParse(commSetting.DeviceId.ToString(), out deviceIdValue)
                             && deviceIdValue > 255)
                         {
@@ -1822,21 +1822,21 @@ namespace GARDERA.DRALAVIA.EasyConfig
                             typeStr = "dlt645";
                         }
                     }
-                    else if (commSetting.CommunicationType == CommType.SerialFixedHeaderModbus)
+                    else if (commSetting.CommunicationType == CommType.DevModelInHeaderWithFixedAddrModbusRtu)
                     {
                         typeStr = "fixedheadermodbus";
                     }
-                    else if (commSetting.CommunicationType == CommType.SerialProfibus)
+                    else if (commSetting.CommunicationType == CommType.Profibus)
                     {
                         typeStr = "profibus";
                     }
-                    else if (commSetting.CommunicationType == CommType.QualatiaModbusRtu)
+                    else if (commSetting.CommunicationType == CommType.QualatiaRtu)
                     {
                         typeStr = "sgccmodbusrtu";
                     }
-                    else if (commSetting.CommunicationType == CommType.SerialDlt
-                        || commSetting.CommunicationType == CommType.Serial1380Dlt
-                        || commSetting.CommunicationType == CommType.RcMqttDLt)
+                    else if (commSetting.CommunicationType == CommType.Dlt645Rtu
+                        || commSetting.CommunicationType == CommType.Dlt645TcpRtu
+                        || commSetting.CommunicationType == CommType.Dlt645RemoteRtu)
                     {
                         typeStr = "dlt645";
                     }
@@ -1857,9 +1857,9 @@ namespace GARDERA.DRALAVIA.EasyConfig
                             findProtocol = protocols.Find(
                                 protocol => protocol.ProtocolType.ToLowerInvariant().Equals("dlt645"));
                             // 对于串口modbus其配置文件中不会支持DLT645协议的，如设备配置文件未作修改时选中modbus时不能默认到645保持原状
-                            if (commSetting.CommunicationType == CommType.SerialModbus
-                                || commSetting.CommunicationType == CommType.Serial1380Modbus
-                                || commSetting.CommunicationType == CommType.RcMqttModbus)
+                            if (commSetting.CommunicationType == CommType.ModbusRtu
+                                || commSetting.CommunicationType == CommType.TcpRtu
+                                || commSetting.CommunicationType == CommType.RemoteRtu)
                             {
                                 hasInitialComm = true;
                             }

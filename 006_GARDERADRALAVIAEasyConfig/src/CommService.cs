@@ -8,7 +8,6 @@ using System.Net.Sockets;
 using System.Threading;
 using GARDERA.ZENRIREX.Profibus;
 using GARDERA.ZENRIREX.FixedHeaderModbus;
-using GARDERA.ZENRIREX.DLT645;
 using GARDERA.ZENRIREX.Framework;
 using AdvancedConfigManager;
 
@@ -59,12 +58,12 @@ namespace GARDERA.DRALAVIA.EasyConfig
             {
                 switch (settings.CommunicationType)
                 {
-                    case CommType.Dlt645Tcp:
+                    case CommType.Dlt645TcpRtu:
                         return new DLT645TcpCommService(settings);
 
-                    case CommType.Dlt645Serial:
+                    case CommType.Dlt645Rtu:
                         return new DLT645SerialCommService(settings);
-                    case CommType.Dlt645RcMqtt:
+                    case CommType.Dlt645RemoteRtu:
                         return new DLT645RcMqttCommService(settings);
 
                     default:
@@ -75,14 +74,14 @@ namespace GARDERA.DRALAVIA.EasyConfig
             {
                 switch (settings.CommunicationType)
                 {
-                    case CommType.Serial:
+                    case CommType.ModbusRtu:
                         return new SerialCommService(settings);
 
-                    case CommType.RcMqtt350:
+                    case CommType.RemoteRtu:
                         return new RcMqttCommService(settings);
 
-                    case CommType.Tcp:
-                    case CommType.Rtu:
+                    case CommType.ModbusTcp:
+                    case CommType.TcpRtu:
                         return new TcpCommService(settings);
                    
                     case CommType.Profibus:
@@ -93,21 +92,21 @@ namespace GARDERA.DRALAVIA.EasyConfig
 
                     case CommType.FactoryModbus:
                         return new SerialCommService(settings);
-                    case CommType.QualatiaCloud:
+                    case CommType.QualatiaRtu:
                         return new QualatiaCommService(settings);
-                    case CommType.AliCloud:
+                    case CommType.Cloud:
                         // These cloud links overwrite the caller's DeviceId with 255 in the passed
                         // settings object, before the constructor decides whether to build a
                         // register service.
                         settings.DeviceId = 255;
                         return new CloudCommService(settings);
-                    case CommType.WebSocket:
+                    case CommType.SocketBridgeModbusTcp:
                         return new SocketBridgeCommService(settings);
-                    case CommType.UDP:
+                    case CommType.SocketBridgeRtu:
                         return new SocketBridgeCommService(settings);
-                    case CommType.RcMqtt350_Client:
+                    case CommType.RcMqtt350Modbus:
                         return new Rc350MqttCommService(settings);
-                    case CommType.RcMqtt350_Pq:
+                    case CommType.PqMqttModbusTcp:
                         settings.DeviceId = (byte)0xFF;
                         return new PqMqttCommService(settings);
                     default:

@@ -226,7 +226,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 {
                     // Takes the largest absolute value of the channel. Math.Abs throws for
                     // long.MinValue.
-                    ulong maxValue = (ulong)(parsedRawFault.ValValueLst[i].ConvertAll<ulong>(e => Convert.ToUInt64(Math.Abs(Convert.ToInt64(e.Value)))).Max());
+                    ulong maxValue = (ulong)(parsedRawFault.ValValueLst[i].Select(e => Convert.ToUInt64(Math.Abs(Convert.ToInt64(e.Value)))).Max());
                     // Halves until the value fits in short. For example, a maximum of 100000
                     // becomes 50000, then 25000, giving factor 4.
                     while (maxValue > maxLimit)
@@ -578,7 +578,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 lstSamData.Add(new SamDataBinary((uint)(startIndex + i + 1), (uint)time, lstAChanSamData, lstDChanSamData));
             }
 
-            DatFileInfo dat = new DatFileInfo(DatFormat.Binary16, lstSamData);
+            DatFileInfo dat = new DatFileInfo(DatFormat.kBinary, lstSamData);
             return dat;
         }
 
@@ -679,7 +679,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 #endregion 构建开关量采样值
             }
 
-            DatFileInfo dat = new DatFileInfo(DatFormat.Binary16, lstSamData);
+            DatFileInfo dat = new DatFileInfo(DatFormat.kBinary, lstSamData);
             return dat;
         }
         #endregion 各种数据的转换

@@ -4,7 +4,6 @@ namespace GARDERA.DRALAVIA.EasyConfig
     using System.Windows.Threading;
     using System.Windows.Controls;
     using System.Windows;
-    using GARDERA.DRALAVIA.Common;
 
     /// <summary>
     /// ConnectView.xaml 的交互逻辑

@@ -412,7 +412,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             // Only the device root node reflects the link state in its icon.
             if(DeviceNode is DeviceItemViewModel)
             {
-                if (state == CommState.Exception||state==CommState.Stop)
+                if (state == CommState.Exception||state==CommState.Idle)
                 {
                     DeviceNode.Icon = "pack://application:,,,/GARDERA.DRALAVIA.EasyConfig;component/Src/UI/Icon/Tree/devunconnect.png";
                     return;

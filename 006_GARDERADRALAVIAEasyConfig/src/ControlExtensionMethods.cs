@@ -92,7 +92,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         /// Walks visual parents until an element of type T is found; returns obj itself when it is
         /// already a T, and null at the root.
         /// </summary>
-        public static T VisualUpwardSearch<T>(DependencyObject obj) where T : FrameworkElement
+        public static T VisualUpwardSearch<T>(this DependencyObject obj) where T : FrameworkElement
         {
             if (obj == null)
             {

@@ -22,9 +22,9 @@ namespace GARDERA.DRALAVIA.EasyConfig
             
             if (item != null)
             {
-                // An absolute node Uri selects offline configuration groups; a relative one
+                // A config file node Uri selects offline configuration groups; an online device one
                 // selects online device function groups.
-                if (item.NodeId.HostKind == Uri.UriHostKind.Absolute)
+                if (item.NodeId.HostKind == Uri.UriHostKind.ConfigFile)
                 {
                     List<ParamConfigGroup> configGroups = OfflineConfigService.GetConfigGroupsWithSameTag(item.NodeId);
 
@@ -55,7 +55,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                         return menuItems;
                     }
                 }
-                else if(item.NodeId.HostKind == Uri.UriHostKind.Relative)
+                else if(item.NodeId.HostKind == Uri.UriHostKind.OnlineDevice)
                 { 
                     // Online counterpart of the offline branch, using function groups of the
                     // connected device.

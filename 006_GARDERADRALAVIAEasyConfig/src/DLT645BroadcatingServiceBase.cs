@@ -50,7 +50,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         public CommunicationSettings BuildCommunicationSettings(string portName, int baudrate, string validation)
         {
             CommunicationSettings commsetting = new CommunicationSettings();
-            commsetting.CommunicationType = CommType.SerialPort;
+            commsetting.CommunicationType = CommType.Dlt645Rtu;
             commsetting.SerialConfig = new SerialSettings();
             commsetting.SerialConfig.PortName = portName;
             commsetting.SerialConfig.Baudrate = baudrate;
@@ -73,7 +73,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         public CommunicationSettings BuildCommunicationSettings(string ip, int port)
         {
             CommunicationSettings commsetting = new CommunicationSettings();
-            commsetting.CommunicationType = CommType.TCPIP;
+            commsetting.CommunicationType = CommType.Dlt645TcpRtu;
             commsetting.EthernetConfig = new EthernetSettings();
             commsetting.EthernetConfig.IpAddr = ip;
             commsetting.EthernetConfig.Port = port;
@@ -120,7 +120,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             ConnectedDevice connectedDevice = OnlineConfigService.GetConnectedDeviceByCommPara(settings);
             if (connectedDevice != null)
             {
-                if (connectedDevice.OnlineDevice.Device.DevCommService.CommunicationType == CommType.SerialPort)
+                if (connectedDevice.OnlineDevice.Device.DevCommService.CommunicationType == CommType.Dlt645Rtu)
                 {
                     SerialSettings serialSettings = ((SerialCommService)connectedDevice.OnlineDevice.Device.DevCommService).Settings;
                     // The port name is compared as exact text, so the same port written in

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Threading;
 using GARDERA.DRALAVIA.DLT645Config;
 
@@ -111,6 +112,38 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 recordDatas.Add(recordData);
             }
             return true;
+        }
+
+        // DL/T 645 devices have no DO, command-read records or interval records, so these reads
+        // are not supported, as with the transports a register service does not support.
+        public override void ReadFromDevice(IList<DigitalOutput> groupDo, CancellationToken token)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override RecordData ReadFromDevice(HistoricDataGroup historicDataGroup, ReadRecordCommandExecutor executor, int dataIndex)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override void ReadRecordBasicInfoFromDevice(HistoricDataGroup historicDataGroup, IList<IntervalRecordGroupInfo> groupInfos, IRegisterAccessor regAccessor, AsyncCompletedEventHandler readGroupCompletedHandler)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override void ReadRecordBasicInfoFromDevice(HistoricDataGroup historicDataGroup, IList<IntervalRecordGroupInfo> groupInfos, IRegisterAccessor regAccessor, AsyncCompletedEventHandler readGroupCompletedHandler, List<int> index)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override IList<RecordData> ReadFromDevice(HistoricDataGroup historicDataGroup, IntervalRecordGroupInfo groupBasicInfo, int groupIndex, int dataIndex, int dataLen)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override bool ReadFromDevice(HistoricDataGroup historicDataGroup, IntervalRecordGroupInfo groupBasicInfo, int groupIndex, int recordStartIndex, int recordEndIndex, int segmentIndex, IList<RecordData> recordDatas)
+        {
+            throw new NotSupportedException();
         }
 
         #endregion

@@ -1,7 +1,7 @@
 namespace GARDERA.DRALAVIA.EasyConfig
 {
     using GARDERA.DRALAVIA.DLT645Config;
-    using GARDERA.ZENRIREX.DLT645;
+    using GARDERA.ZENRIREX.Modbus;
     using System;
 
     public class DLT645RcMqttCommService : CommService
@@ -28,12 +28,12 @@ namespace GARDERA.DRALAVIA.EasyConfig
             this.DLT645CommService = new DLT645CommServiceImpl(settings);
             this.DLT645CommService.PacketsSent += delegate(object sender, EventArgs args)
             {
-                this.CommStateService.SendData();  // 显示红色发送指示图标
+                CommStateService.SendData();  // 显示红色发送指示图标
                 this.OnPacketsSent(sender, args);
             };
             this.DLT645CommService.PacketsReceived += delegate(object sender, EventArgs args)
             {
-                this.CommStateService.ReceiveData();  // 显示绿色接收指示图标
+                CommStateService.ReceiveData();  // 显示绿色接收指示图标
                 this.OnPacketsReceived(sender, args);
             };
             // Any link event marks the state as Exception first; the override below may then
@@ -64,7 +64,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         /// </summary>
         protected override void OnLinkEventOccurred(object sender, CommLinkEventArgs args)
         {
-            if (State == CommState.Starting && args.Error != null) // 启动时即出错，立即中止
+            if (State == CommState.Idle && args.Error != null) // 启动时即出错，立即中止
             {
                 throw new DevCommException(args.Error.Message, args.Error);
             }

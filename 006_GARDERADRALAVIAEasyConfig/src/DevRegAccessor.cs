@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 
-using GARDERA.DRALAVIA.ParameterModel.BROADCASTING;
-using GARDERA.DRALAVIA.ParameterModel.DLT645;
-using GARDERA.DRALAVIA.ParameterModel.Modbus;
-using GARDERA.DRALAVIA.ParameterModel.PROFIBUS;
 
 namespace GARDERA.DRALAVIA.EasyConfig
 {
@@ -248,13 +244,13 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     // For "Valid", 0 means forbidden and any other number means shown. For "Hide",
                     // 0 means shown and any other number means hidden.
                     ConfigableState configState = Convert.ToInt32(value) == 0
-                        ? ConfigableState.Forbidden : ConfigableState.Showen;
+                        ? ConfigableState.Disable : ConfigableState.Enable;
                     SetObjectProperty(res, "State", configState);
                 }
                 else if (propertyName == "Hide")
                 {
                     ConfigableState configState = Convert.ToInt32(value) == 0
-                        ? ConfigableState.Showen : ConfigableState.Hidden;
+                        ? ConfigableState.Enable : ConfigableState.Hidden;
                     SetObjectProperty(res, "State", configState);
                 }
                 else if (propertyName == "IsNormallyOpen")
@@ -501,10 +497,10 @@ namespace GARDERA.DRALAVIA.EasyConfig
         {
             if (!validBits.Contains(digitalOutput.BitIndex))
             {
-                return ConfigableState.Forbidden;
+                return ConfigableState.Disable;
             }
 
-            return ConfigableState.Showen;
+            return ConfigableState.Enable;
         }
 
         private void SetDigitalOutputValidState(DigitalOutput digitalOutput,
@@ -513,7 +509,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             if (bits.Contains(digitalOutput.BitIndex))
             {
                 SetObjectProperty(digitalOutput, "State", isValid
-                    ? ConfigableState.Showen : ConfigableState.Forbidden);
+                    ? ConfigableState.Enable : ConfigableState.Disable);
             }
         }
 

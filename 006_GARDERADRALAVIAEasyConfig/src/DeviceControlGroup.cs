@@ -1,8 +1,5 @@
 namespace GARDERA.DRALAVIA.EasyConfig
 {
-    using GARDERA.DRALAVIA.Core;
-    using GARDERA.DRALAVIA.GUIResources;
-    using GARDERA.ZENRIREX.Core;
     using System;
     using System.Collections.Generic;
     using System.Threading;

@@ -1,14 +1,7 @@
 using System.Collections.Generic;
-using GARDERA.ZENRIREX.Toolkits.ModbusBusiness;
 using System.Threading;
-using GARDERA.DRALAVIA.EasyConfig.Priority;
 using System.ComponentModel;
-using GARDERA.DRALAVIA.Toolkits.Entity;
-using GARDERA.ZENRIREX.Toolkits.CommService;
-using GARDERA.ZENRIREX.Framework.Package;
 using GARDERA.ZENRIREX.Framework;
-using GARDERA.DRALAVIA.DLT645Business;
-using GARDERA.ZENRIREX.Toolkits.CommService.DLT645;
 
 namespace GARDERA.DRALAVIA.EasyConfig
 {

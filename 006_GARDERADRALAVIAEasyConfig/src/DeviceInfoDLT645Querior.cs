@@ -1,8 +1,3 @@
-using GARDERA.DRALAVIA.AdvancedConfig;
-using GARDERA.DRALAVIA.AdvancedConfig.Dao.DAO;
-using GARDERA.DRALAVIA.AdvancedConfig.Model.PO;
-using GARDERA.ZENRIREX.DLT645;
-using GarderaComm.Core.Communication.Model;
 using System;
 using System.Threading;
 

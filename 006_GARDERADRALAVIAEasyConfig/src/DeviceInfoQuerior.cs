@@ -1,5 +1,4 @@
 using System.Threading;
-using GARDERA.DRALAVIA.AdvancedConfig;
 
 namespace GARDERA.DRALAVIA.EasyConfig
 {
@@ -48,7 +47,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             {
                 return new DeviceInfoDLT645Querior(service);
             }
-            else if (service.CommunicationType == GarderaComm.Core.Communication.Model.CommType.PROFIBUSMODBUS)
+            else if (service.CommunicationType == CommType.Profibus)
             {
                 return new DeviceInfoProfibusQuerior(service);
             }

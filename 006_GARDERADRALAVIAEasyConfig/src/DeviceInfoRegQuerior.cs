@@ -198,24 +198,25 @@ namespace GARDERA.DRALAVIA.EasyConfig
         {
             switch (commType)
             {
-                case CommType.SerialPort:
-                case CommType.Lan:
-                case CommType.Tele:
-                case CommType.GsmCdma:
-                case CommType.ReverseBindingSerialPort:
-                case CommType.ReverseBindingTele:
-                case CommType.ReverseBindingLan:
+                case CommType.ModbusRtu:
+                case CommType.ModbusTcp:
+                case CommType.TcpRtu:
+                case CommType.RemoteRtu:
+                case CommType.SocketBridgeModbusTcp:
+                case CommType.SocketBridgeRtu:
+                case CommType.TcpRtuDevice:
                     return "Modbus";
-                case CommType.FixedHeaderModbusTcp:
-                case CommType.FixedHeaderModbusRtu:
+                case CommType.DevModelInHeaderWithFixedAddrModbusTcp:
+                case CommType.DevModelInHeaderWithFixedAddrModbusRtu:
                     return "FixedHeaderModbus";
                 case CommType.Profibus:
+                case CommType.ProfibusTcp:
                     return "Profibus";
-                case CommType.QualatiaModbusRtu:
+                case CommType.QualatiaRtu:
                     return "QualatiaModbusRtu";
-                case CommType.Dlt645Net:
-                case CommType.Dlt645SerialPort:
-                case CommType.Dlt645Tele:
+                case CommType.Dlt645TcpRtu:
+                case CommType.Dlt645Rtu:
+                case CommType.Dlt645RemoteRtu:
                     return "Dlt645";
                 default:
                     return "Modbus";

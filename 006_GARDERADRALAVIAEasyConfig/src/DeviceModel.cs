@@ -69,13 +69,13 @@ namespace GARDERA.DRALAVIA.EasyConfig
 
     public class DeviceQueryInfo 
     {
-        public object Model { get; set; }
+        public ModbusReg Model { get; set; }
 
-        public object ProtocolVersion { get; set; }
+        public ModbusReg ProtocolVersion { get; set; }
 
-        public object SoftwareVersion { get; set; }
+        public ModbusReg SoftwareVersion { get; set; }
 
-        public object SoftwareDate { get; set; }
-        public object SerialNumber { get; set; }
+        public ModbusReg SoftwareDate { get; set; }
+        public ModbusReg SerialNumber { get; set; }
     }
 }

@@ -169,7 +169,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         {
             List<IParsedRawData> rawDatas = null;
             // A call that succeeds but leaves rawDatas null is still treated as a failure.
-            if (!_devSupportService.ParseRecordData(supportPackageId, recordType, modbusReg.StartAddress, modbusReg.DataBytes, ref rawDatas) || rawDatas == null)
+            if (!_devSupportService.ParseRecordData(supportPackageId, recordType, modbusReg.StartAddress, modbusReg.DataBytes, out rawDatas) || rawDatas == null)
             {
                 throw new SupportPackageException(string.Format(Resources.Exception_FailedToParseRecordRegData, recordType));
             }
@@ -225,7 +225,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 formatName.Mag = 1;
                 formatName.Unit = "";
                 formatName.Invalid = 0;
-                formatName.DataType = VarType.VT_BOOL;
+                formatName.DataType = VarType.BOOL;
                 var recordVarConfig1 = PackageDataConverter.ConvertDataRecorderVarToParameterConfig(formatName, out format1);
                 result.Add(new Tuple<NumericalConfig, DataFormat>(recordVarConfig1, format1));
                 return result;

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Input;
-using GARDERA.DRALAVIA.DLT645.Core.StorageModel;
 
 namespace GARDERA.DRALAVIA.EasyConfig
 {

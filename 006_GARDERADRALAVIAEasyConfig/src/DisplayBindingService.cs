@@ -1,5 +1,4 @@
 using GARDERA.ZENRIREX.Framework;
-using GARDERA.ZENRIREX.Framework.Addin;
 using GARDERA.ZENRIREX.Framework.Presentation;
 using System;
 using System.Collections.Generic;

@@ -526,15 +526,15 @@ namespace GARDERA.DRALAVIA.EasyConfig
         /// </summary>
         public static void ActivedTab(Uri tabUri)
         {
-            // tabUri must not be null. Host kinds other than Online and Offline are ignored.
-            if (tabUri.HostKind == Uri.UriHostKind.Online)
+            // tabUri must not be null. Host kinds other than OnlineDevice and ConfigFile are ignored.
+            if (tabUri.HostKind == Uri.UriHostKind.OnlineDevice)
             {
                 // The pane is activated asynchronously on the UI thread, while the node is
                 // activated right away, so the node can change before the pane becomes selected.
                 ActiveDeviceView();
                 OnlineConfigService.ActivedNode(tabUri);
             }
-            else if (tabUri.HostKind == Uri.UriHostKind.Offline)
+            else if (tabUri.HostKind == Uri.UriHostKind.ConfigFile)
             {
                 ActiveConfigView();
                 OfflineConfigService.ActivedNode(tabUri);

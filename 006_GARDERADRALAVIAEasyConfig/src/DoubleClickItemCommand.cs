@@ -23,14 +23,14 @@ namespace GARDERA.DRALAVIA.EasyConfig
             // Only leaf nodes open a view; a node with children just toggles expansion.
             if (item.Children.Count <= 0)
             {
-                // Nodes with a relative URI are not openable items.
-                if (item.NodeId.HostKind == Uri.UriHostKind.Relative)
+                // Project and folder nodes are not openable items.
+                if (item.NodeId.HostKind == Uri.UriHostKind.Project)
                 {
                     return;
                 }
 
-                // DNS-host nodes are offline files; a node whose file is not open is ignored.
-                if (item.NodeId.HostKind == Uri.UriHostKind.Dns)
+                // Config file nodes are offline files; a node whose file is not open is ignored.
+                if (item.NodeId.HostKind == Uri.UriHostKind.ConfigFile)
                 {
                     if (OfflineConfigService.GetConfigFileByUri(item.NodeId) == null)
                     {
@@ -50,7 +50,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 // Navigating first is what creates the view, which is then looked up by its URI
                 // below.
                 TreeNavigationService.NavigateTo(item.NodeId);
-                if (item.NodeId.HostKind == Uri.UriHostKind.Dns)
+                if (item.NodeId.HostKind == Uri.UriHostKind.ConfigFile)
                 {
                     OpenedConfigFile file = OfflineConfigService.GetConfigFileByUri(item.NodeId);
                     var window = WorkbenchSingleton.Workbench as EasyConfigWorkbench;

@@ -1,6 +1,7 @@
 using GARDERA.ZENRIREX.Framework;
 using System;
 using System.Windows;
+using Condition = GARDERA.ZENRIREX.Framework.Condition;
 
 namespace GARDERA.DRALAVIA.EasyConfig
 {
@@ -33,7 +34,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         {
             Uri uri = DockerMangerService.GetOfflineCurrentSelectedNode();
             // Needs an offline node that has a configuration file open, not just any selection.
-            return uri != null && uri.HostKind == Uri.UriHostKind.Offline && OfflineConfigService.GetConfigFileByUri(uri) != null;
+            return uri != null && uri.HostKind == Uri.UriHostKind.ConfigFile && OfflineConfigService.GetConfigFileByUri(uri) != null;
         }
     }
 
@@ -65,11 +66,11 @@ namespace GARDERA.DRALAVIA.EasyConfig
         {
             // Uses the general selection, so the node may be offline, online or a config.
             Uri uri = DockerMangerService.GetCurrentSelectedNode();
-            if (uri != null && GenerateGraphView.GetExportGroups<GARDERA.DRALAVIA.ParameterModel.ChangeableParams.ParamConfigGroup>(uri).Count > 0)
+            if (uri != null && GenerateGraphView.GetExportGroups<ParamConfigGroup>(uri).Count > 0)
             {
-                // Nodes that are not of the Config kind need no device authority; only Config
-                // nodes require an online device with read access.
-                if (uri.HostKind != Uri.UriHostKind.Config)
+                // Offline nodes need no device authority; only online device nodes require an
+                // online device with read access.
+                if (uri.HostKind != Uri.UriHostKind.OnlineDevice)
                 {
                     return true;
                 }
@@ -99,7 +100,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 return false;
             }
             Uri uri = DockerMangerService.GetOfflineCurrentSelectedNode();
-            return uri != null && uri.HostKind == Uri.UriHostKind.Offline;
+            return uri != null && uri.HostKind == Uri.UriHostKind.ConfigFile;
         }
     }
 

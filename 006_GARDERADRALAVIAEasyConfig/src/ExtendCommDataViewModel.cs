@@ -226,7 +226,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         private void InitailStartEndParams()
         {
             CommunicationSettings basicComm = AppConfig.CommSettings;
-            if (basicComm.CommunicationType == CommType.Ethernet)
+            if (basicComm.CommunicationType == CommType.ModbusTcp)
             {
                 string[] ipDigits = _startIpNet.Trim().Split('.');
                 if (ipDigits.Length == 4)
@@ -391,13 +391,11 @@ namespace GARDERA.DRALAVIA.EasyConfig
             List<CommunicationSettings> container = new List<CommunicationSettings>();
 
             CommunicationSettings basicComm = GetCommParam();
-            if (basicComm.CommunicationType == CommType.Ethernet)
+            if (basicComm.CommunicationType == CommType.ModbusTcp)
             {
                 OrgannizeNetParams(basicComm, container);
             }
-            else if (basicComm.CommunicationType == CommType.RS485 
-                || basicComm.CommunicationType == CommType.RS232
-                || basicComm.CommunicationType == CommType.HART)
+            else if (basicComm.CommunicationType == CommType.ModbusRtu)
             {
                 OrgannizeSerialParams(basicComm, container);
             }

@@ -5,6 +5,7 @@ using System.Threading;
 using GARDERA.ZENRIREX.FixedHeaderModbus;
 using GARDERA.ZENRIREX.FixedHeaderModbus.Src.IO;
 using GARDERA.ZENRIREX.Modbus;
+using SlaveException = GARDERA.ZENRIREX.FixedHeaderModbus.SlaveException;
 
 namespace GARDERA.DRALAVIA.EasyConfig
 {
@@ -34,7 +35,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
 
         public override void ConfigTransport(TcpClient tcpClient)
         {
-            if (ModbusCommType == CommType.FixHeaderTcpForCentralControl)
+            if (ModbusCommType == CommType.DevModelInHeaderWithFixedAddrModbusTcp)
             {
                 _fixedHeaderModbusMaster = FixedHeaderModbusTcpMaster.CreateTcp(tcpClient);
             }

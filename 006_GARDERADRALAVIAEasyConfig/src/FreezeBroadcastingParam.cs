@@ -1,4 +1,3 @@
-using GARDERA.DRALAVIA.ParameterModel.BROADCASTING;
 
 namespace GARDERA.DRALAVIA.EasyConfig
 {

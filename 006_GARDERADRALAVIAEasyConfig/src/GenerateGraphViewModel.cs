@@ -138,8 +138,8 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     {
                         ClickCmd = DownloadContent.SelectedSingleCmd
                     };
-                firstColumnData.CellCollection.Add(new TextBlockBaseViewModel(GetConfigGroupName(goupGroup.Uri)));
-                firstColumnData.CellCollection.Add(new TextBlockBaseViewModel(goupGroup.Description));
+                firstColumnData.CellCollection.Add(new TextBlockBaseViewModel(GetConfigGroupName(goupGroup.Uri), goupGroup.Uri));
+                firstColumnData.CellCollection.Add(new TextBlockBaseViewModel(goupGroup.Description, goupGroup.Uri));
                 DownloadContent.RowCollection.Add(firstColumnData);
             }
         }

@@ -1,4 +1,3 @@
-using SupportPackageModbusInfo = GARDERA.DRALAVIA.SupportPackage.Interface.ModbusInfo;
 using GARDERA.DRALAVIA.SupportPackage.Interface;
 
 namespace GARDERA.DRALAVIA.EasyConfig

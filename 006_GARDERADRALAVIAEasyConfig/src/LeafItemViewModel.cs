@@ -59,13 +59,13 @@ namespace GARDERA.DRALAVIA.EasyConfig
             }
 
             //HTTP类型不允许操作
-            if (group.Uri.HostKind == Uri.UriHostKind.Dns)
+            if (group.Uri.HostKind == Uri.UriHostKind.OnlineDevice)
             {
                 this.ShortCutMenu = new ContextMenu();
                 this.ShortCutMenu.Items.Add(menuItems[0]);
             }
             //离线组
-            else if (group.Uri.HostKind == Uri.UriHostKind.Basic)
+            else if (group.Uri.HostKind == Uri.UriHostKind.ConfigFile)
             {
                 // Offline groups of other types keep whatever menu they had before, because no new
                 // menu is created for them.

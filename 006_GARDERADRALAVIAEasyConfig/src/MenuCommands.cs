@@ -104,7 +104,7 @@ public class GenerateCommand : AbstractMenuCommand
     {
         LoggingService.Info("Executing GenerateCommand...");
 
-        // The node's host kind picks the service: DnsSafe goes to the online service, Unknown to
+        // The node's host kind picks the service: OnlineDevice goes to the online service, ConfigFile to
         // the offline one, and any other kind produces no report even after the dialog is
         // confirmed.
         Uri nodeUri = DockerMangerService.GetCurrentSelectedNode();
@@ -122,12 +122,12 @@ public class GenerateCommand : AbstractMenuCommand
             string exportPath = viewModel.ExportPath;
             List<Uri> generateDataGroups = viewModel.GenerateDataGroups;
 
-            if (nodeUri.HostKind == Uri.UriHostKind.DnsSafe)
+            if (nodeUri.HostKind == Uri.UriHostKind.OnlineDevice)
             {
                 System.Threading.CancellationTokenSource cts = new System.Threading.CancellationTokenSource();
                 OnlineConfigService.GenerateConfigReport(exportPath, generateDataGroups, cts.Token);
             }
-            else if (nodeUri.HostKind == Uri.UriHostKind.Unknown)
+            else if (nodeUri.HostKind == Uri.UriHostKind.ConfigFile)
             {
                 System.Threading.CancellationTokenSource cts = new System.Threading.CancellationTokenSource();
                 OfflineConfigService.GenerateConfigReport(exportPath, generateDataGroups, cts.Token);

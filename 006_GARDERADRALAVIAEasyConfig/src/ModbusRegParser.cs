@@ -31,7 +31,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             List<Uri> uris = new List<Uri>();
             // Only URIs with Read or ReadWrite access are collected, so write-only parameters are
             // never parsed.
-            ParameterConfig.FindAllConfigUri(groupConfigs, new List<AccessAuthority>() { AccessAuthority.Read, 
+            ParameterConfig.FindAllConfigUri(groupConfigs, new List<AccessAuthority>() { AccessAuthority.ReadOnly, 
                 AccessAuthority.ReadWrite }, uris, true);
 
             Dictionary<Uri, ModbusReg> regDict = this.QueryRegDictByUri(uris);
@@ -155,9 +155,9 @@ namespace GARDERA.DRALAVIA.EasyConfig
         {
             for (int i = 0; i < regDataFormats.Count; i++)
             {
-                // The three lists are aligned by index. Unused configs are skipped and add no
+                // The three lists are aligned by index. Disabled configs are skipped and add no
                 // property to the record.
-                if (configs[i].State != ConfigableState.Unused)
+                if (configs[i].State != ConfigableState.Disable)
                 {
                     // The register format is set from the record definition before parsing,
                     // because the same register object is reused for each variable.

@@ -34,7 +34,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         /// </summary>
         public override void ConfigTransport(TcpClient tcpClient)
         {
-            if (ModbusCommType == CommType.GPRS || ModbusCommType == CommType.Ethernet)
+            if (ModbusCommType == CommType.SocketBridgeModbusTcp || ModbusCommType == CommType.ModbusTcp)
             {
                 _modbusMaster = ModbusTcpMaster.CreateTcp(tcpClient);
             }

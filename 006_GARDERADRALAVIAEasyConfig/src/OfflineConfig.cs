@@ -732,7 +732,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             {
                 // A file that could not be opened gets a node with a DNS-kind host of its own;
                 // double-clicking it then finds no open file and does nothing.
-                var configFileNode = _openedProject.BuildInvalidConfigFileNode(new Uri(new UriHost(Uri.UriHostKind.Dns)),
+                var configFileNode = _openedProject.BuildInvalidConfigFileNode(new Uri(new UriHost(Uri.UriHostKind.ConfigFile)),
                                                               Path.GetFileNameWithoutExtension(filePath),
                                                               directoryNode.Level + 1);
                 directoryNode.AddSubNodeInOrder(configFileNode);

@@ -1,8 +1,5 @@
 using GARDERA.DRALAVIA.EasyConfig.Properties;
-using GARDERA.DRALAVIA.EasyConfig.ToolWindow;
-using GARDERA.DRALAVIA.ParameterModel;
 using GARDERA.ZENRIREX.Framework;
-using GARDERA.ZENRIREX.Framework.Internal.Resources;
 using GARDERA.ZENRIREX.Framework.Presentation;
 using System;
 using System.Collections.Generic;
@@ -1433,7 +1430,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         public static void ExportProjectItem()
         {
             Uri uri = GetCurrentNodeUri();
-            if (uri.HostKind == Uri.UriHostKind.ProjectFolder)
+            if (uri.HostKind == Uri.UriHostKind.Project)
             {
                 OfflineConfigService.ExportFolder();
             }
@@ -1471,7 +1468,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         public static void CopyProjectItem()
         {
             Uri uri = GetCurrentNodeUri();
-            if (uri.HostKind == Uri.UriHostKind.ProjectFolder)
+            if (uri.HostKind == Uri.UriHostKind.Project)
             {
                 OfflineConfigService.CopyFolder();
             }
@@ -1506,7 +1503,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         public static void CutProjectItem()
         {
             Uri uri = GetCurrentNodeUri();
-            if ( uri.HostKind == Uri.UriHostKind.ProjectFolder)
+            if ( uri.HostKind == Uri.UriHostKind.Project)
             {
                 OfflineConfigService.CutFolder();
             }
@@ -1597,7 +1594,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             treeNode.NodeTextChanged -= OnNodeTextChanged;
 
             args.AdjustPosition = true;
-            if (treeNode.NodeId.HostKind == Uri.UriHostKind.ProjectFolder)
+            if (treeNode.NodeId.HostKind == Uri.UriHostKind.Project)
             {
                 if (treeNode.NodeId == _offlineConfig.OpenedProject.Project.Uri)
                 {
@@ -1641,7 +1638,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         public static void DeleteProjectItem()
         {
             Uri uri = GetCurrentNodeUri();
-            if (uri.HostKind == Uri.UriHostKind.ProjectFolder)
+            if (uri.HostKind == Uri.UriHostKind.Project)
             {
                 OfflineConfigService.DeleteFolder();
             }

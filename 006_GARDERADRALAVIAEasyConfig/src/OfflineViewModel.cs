@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using GARDERA.DRALAVIA.DLT645Config;
-using GARDERA.DRALAVIA.Modbus;
-using GARDERA.DRALAVIA.MQTT;
-using GARDERA.DRALAVIA.RemoteUpgrading;
-using GARDERA.ZENRIREX.Framework.IO;
 using GARDERA.ZENRIREX.Framework.Presentation;
 
 namespace GARDERA.DRALAVIA.EasyConfig

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using GARDERA.DRALAVIA.EasyConfig.Properties;
-using GARDERA.DRALAVIA.ParameterModel;
 
 namespace GARDERA.DRALAVIA.EasyConfig
 {
@@ -112,7 +111,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             devInfoQuerior.ObtainDeviceInfo(devModel, devInfo, token);
 
             //检查设备型号与配置软件中指定型号是否一致
-            if (!DevTypeMatchManager.DevTypeMatches(deviceModel, devModel.Model))
+            if (!AdvancedConfigManager.DevTypeMatchConfig.DevTypeMatches(deviceModel, devModel.Model))
             {
                 //抛出：设备型号不匹配
                 throw new DevCommException(String.Format(Resources.Exception_DeviceTypeNotMatch, deviceModel));

@@ -1,16 +1,19 @@
-using GARDERA.DRALAVIA.ParameterModel.ChangeableParams;
 using GARDERA.ZENRIREX.Framework;
-using GARDERA.ZENRIREX.Framework.Addin;
 using GARDERA.ZENRIREX.Framework.Presentation;
-using ExtensionService;
 using System.Windows;
 
 namespace GARDERA.DRALAVIA.EasyConfig
 {
     /// <summary>
-    /// Carries no members of its own; all behaviour comes from AbstractPadContent.
+    /// Navigation pad for online devices; its control is the online device tree view, built once.
     /// </summary>
     public class OnlineConfigNavigationPad : AbstractPadContent
     {
+        private OnlineView _view;
+
+        public override object Control
+        {
+            get { return _view ?? (_view = new OnlineView()); }
+        }
     }
 }

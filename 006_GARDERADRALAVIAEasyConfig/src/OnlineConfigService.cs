@@ -7,8 +7,6 @@ using GARDERA.ZENRIREX.Framework.Presentation;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
-using GARDERA.DRALAVIA.DLT645;
-using GARDERA.DRALAVIA.RemoteUpgrading;
 using GARDERA.DRALAVIA.EasyConfig.Properties;
 
 namespace GARDERA.DRALAVIA.EasyConfig
@@ -332,7 +330,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         private static void OnCommStateChanged(object sender, CommStateChangedEventArgs args)
         {
             _onlineConfig.Device.CommStateChanged(args.State);
-            CommStateChanged.NotifyEvent(args);
+            EventNotifier.NotifyEvent(CommStateChanged, args);
         }
 
         #endregion
@@ -660,7 +658,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             }
             finally
             {
-                completedHandler.NotifyEvent(args);
+                EventNotifier.NotifyEvent(completedHandler, args);
             }
         }
 
@@ -739,7 +737,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     device = connectedDevice.OnlineDevice.ModelInfo.Model;
                 }
             }
-            SelectedConfigChangd.NotifyEvent(new AsyncCompletedEventArgs(null, false, device));
+            EventNotifier.NotifyEvent(SelectedConfigChangd, new AsyncCompletedEventArgs(null, false, device));
         }
 
 

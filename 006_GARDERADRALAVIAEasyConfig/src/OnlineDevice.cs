@@ -1,16 +1,9 @@
 using System;
 using System.Collections.Generic;
-using GARDERA.ZENRIREX.Toolkits.PackageService;
 using GARDERA.DRALAVIA.Toolkits.Interface;
 using System.Windows;
-using GARDERA.DRALAVIA.ParameterModel;
-using GARDERA.DRALAVIA.Toolkits.Entity;
-using GARDERA.DRALAVIA.EasyConfig.Priority;
 using System.Threading;
 using GARDERA.DRALAVIA.EasyConfig.Src;
-using GARDERA.DRALAVIA.EasyConfig.Notification;
-using GARDERA.ZENRIREX.Toolkits.CommService;
-using GARDERA.ZENRIREX.Framework.Package;
 using GARDERA.DRALAVIA.EasyConfig.Src.Converter;
 
 namespace GARDERA.DRALAVIA.EasyConfig
@@ -74,7 +67,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         {
             // The root Uri is built before the groups load, because LoadDefaultFunction receives
             // Uri.Host and the group Uris are placed under it.
-            Uri = new Uri(new UriHost(Uri.UriHostKind.OnlineDev)); 
+            Uri = new Uri(new UriHost(Uri.UriHostKind.OnlineDevice)); 
             DeviceDataBuffer = new Dictionary<string, object>();
             FunctionGroupDict = new Dictionary<Uri, IDeviceFunctionGroup>();
             ParamConfig = new List<ParamConfigGroup>();
@@ -439,7 +432,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                         var configData = ConfigReportConverter.ParamGroupConvertToReportData(new List<IExportableFunctionGroup>() { paramGroup }, ModelInfo);
 
                         // 写入数据
-                        if (!reportService.WriteDataToConfigReport(configData, ref result, false))
+                        if (!reportService.WriteDataToConfigReport(configData, out result, false))
                         {
                             // A failed write throws; the finally block still runs the closing
                             // write.
@@ -451,7 +444,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             finally
             {
                 // 最终必须释放文档
-               if (!reportService.WriteDataToConfigReport(new List<GARDERA.DRALAVIA.Toolkits.Src.Entity.SheetConfig>(), ref result, true))
+               if (!reportService.WriteDataToConfigReport(new List<GARDERA.DRALAVIA.Toolkits.Src.Entity.SheetConfig>(), out result, true))
                 {
                     // An exception here replaces any exception already thrown from the try block.
                     throw new ReportSheetException(Uri, result);

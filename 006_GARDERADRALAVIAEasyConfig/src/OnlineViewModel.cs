@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Linq;
+using GARDERA.ZENRIREX.Framework.Presentation;
 
 namespace GARDERA.DRALAVIA.EasyConfig
 {
@@ -44,7 +45,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         /// 删除Device节点
         /// </summary>
         /// <param name="nodeUri">节点Uri</param>
-        public void RemoveTreeNode(System.Uri nodeUri)
+        public void RemoveTreeNode(Uri nodeUri)
         {
             ThreadTransform.Invoke(WorkbenchSingleton.MainWindow, () =>
             {
@@ -65,7 +66,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         /// 保存节点
         /// </summary>
         /// <param name="nodeUri">节点Uri</param>
-        public void SaveConfig(System.Uri nodeUri)
+        public void SaveConfig(Uri nodeUri)
         {
         }
 
@@ -73,7 +74,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         /// 节点被选中
         /// </summary>
         /// <param name="nodeUri">节点Uri</param>
-        public void SelectedNode(System.Uri nodeUri)
+        public void SelectedNode(Uri nodeUri)
         {
             // Walks the whole tree so the matching node is selected and every other node is
             // cleared.
@@ -96,7 +97,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         /// </summary>
         /// <param name="nodeUri">节点Uri</param>
         /// <param name="collection">节点集合</param>
-        private void SelectedSpecifiedNode(System.Uri nodeUri, Collection<TreeItemViewModel> collection)
+        private void SelectedSpecifiedNode(Uri nodeUri, Collection<TreeItemViewModel> collection)
         {
             foreach (var item in collection)
             {

@@ -351,7 +351,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
 
                     // Strips "ProjectName\"; config data nodes get ".ecfg" appended back.
                     pathInProject = node.NodePath.Substring(Project.Name.Length + 1);
-                    if (uri.HostKind == Uri.UriHostKind.ConfigData)
+                    if (uri.HostKind == Uri.UriHostKind.ConfigFile)
                     {
                         pathInProject = string.Format("{0}{1}", pathInProject, ".ecfg");
                     }
@@ -402,7 +402,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
 
         private FolderItemVeiwModel BuildFolderNode(string folderName, int nodeLevel)
         {
-            Uri id = new Uri(new UriHost(Uri.UriHostKind.Folder));
+            Uri id = new Uri(new UriHost(Uri.UriHostKind.Project));
             FolderItemVeiwModel folderNode = new FolderItemVeiwModel(id, folderName, nodeLevel);
             folderNode.Icon = "pack://application:,,,/GARDERA.DRALAVIA.EasyConfig;component/Src/UI/Icon/Tree/Folder.png";
             BuildTreeNodeContextMenu(folderNode, "/WorkSapce/FolderNode");
@@ -441,7 +441,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 if (fileTarget != null)
                 {
                     // Invalid files get a fresh ConfigData Uri instead of the file's own Uri.
-                    Uri uri = fileTarget.IsFileValid ? fileTarget.Uri : new Uri(new UriHost(Uri.UriHostKind.ConfigData));
+                    Uri uri = fileTarget.IsFileValid ? fileTarget.Uri : new Uri(new UriHost(Uri.UriHostKind.ConfigFile));
                     string name = Path.GetFileNameWithoutExtension(firstName);
                     node = BuildInvalidConfigFileNode(uri, name, root.Level + 1);
                 }

@@ -101,7 +101,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             if (_logCount >= _logMaxCount)
             {
                 --_logCount;
-                _view.Content.Blocks.RemoveAt(_logCount);
+                _view.Content.Blocks.Remove(_view.Content.Blocks.LastBlock);
             }
             var paragraph = new Paragraph() { Margin = new Thickness(0, 2, 0, 2) };
             paragraph.Inlines.Add(new Run(string.Format("{0} {1}", dateString, operate)));
@@ -133,7 +133,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             if (_logCount >= _logMaxCount)
             {
                 --_logCount;
-                _view.Content.Blocks.RemoveAt(_logCount);
+                _view.Content.Blocks.Remove(_view.Content.Blocks.LastBlock);
             }
             var paragraph = new Paragraph() { Margin = new Thickness(0, 2, 0, 2) };
             paragraph.Inlines.Add(new Run(string.Format("{0} {1}", dateString, operate)));

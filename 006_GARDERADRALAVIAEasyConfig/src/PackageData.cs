@@ -22,7 +22,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         public Dictionary<Uri, string> Expressions { get; private set; }
         public PackageData()
         {
-            Uri = new Uri(new UriHost(Uri.UriHostKind.Device));
+            Uri = new Uri(new UriHost(Uri.UriHostKind.SupportPackage));
             FunctionGroups = new List<IDeviceFunctionGroup>();
             GroupProperties = new Dictionary<Uri, FunctionGroupProperty>();
             Registers = new Dictionary<Uri, ModbusReg>();

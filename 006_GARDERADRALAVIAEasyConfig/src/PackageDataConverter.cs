@@ -390,8 +390,8 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     // after it are used.
                     recGroup.PropertiesCanSort = GetListElementsExceptFirst(groupNode.SortLst);
                     recGroup.PropertiesCanFilter = GetListElementsExceptFirst(groupNode.FilterLst);
-                    recGroup.NeedSortByDefault = groupNode.SortOrder != OrderType.Disable;
-                    recGroup.DefaultSortDirection = groupNode.SortOrder == OrderType.Descending ? SortDirection.Descending : SortDirection.Ascending;
+                    recGroup.NeedSortByDefault = groupNode.SortOrder != OrderType.NoSort;
+                    recGroup.DefaultSortDirection = groupNode.SortOrder == OrderType.Descend ? SortDirection.Descending : SortDirection.Ascending;
 
                     recGroup.FunctionType      = "HistoricData." + groupNode.ConfigType;
                     recGroup.Description       = groupNode.Desc;
@@ -404,8 +404,8 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     AddAllConfigs(groupNode, freGroup.Uri, freGroup.DataItemCollection, packageData);
                     freGroup.PropertiesCanSort = GetListElementsExceptFirst(groupNode.SortLst);
                     freGroup.PropertiesCanFilter = GetListElementsExceptFirst(groupNode.FilterLst);
-                    freGroup.NeedSortByDefault = groupNode.SortOrder != OrderType.Disable;
-                    freGroup.DefaultSortDirection = groupNode.SortOrder == OrderType.Descending ? SortDirection.Descending : SortDirection.Ascending;
+                    freGroup.NeedSortByDefault = groupNode.SortOrder != OrderType.NoSort;
+                    freGroup.DefaultSortDirection = groupNode.SortOrder == OrderType.Descend ? SortDirection.Descending : SortDirection.Ascending;
                     freGroup.InitPropertyNames();
 
                     freGroup.FunctionType      = "HistoricData." + groupNode.ConfigType;
@@ -641,21 +641,21 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     //根据结构类型覆盖寄存器数据类型
                     if (groupContent.Format == "DATETIME")
                     {
-                        reg.RegDataType = VarType.WORD_DATETIME;
+                        reg.RegDataType = VarType.DATETIME;
                     }
                     if (groupContent.Format == "DATETIMENOMS")
                     {
-                        reg.RegDataType = VarType.WORD_DATETIMENOMS;
+                        reg.RegDataType = VarType.DATETIMENOMS;
                     }
                     if (groupContent.Format == "DATETIMENOMIN")
                     {
-                        reg.RegDataType = VarType.WORD_DATETIMENOMIN;
+                        reg.RegDataType = VarType.DATETIMENOMIN;
                     }
                     // An IP value stored in numeric children is read as one unsigned 64-bit value.
                     // The byte-split form keeps the data type of the lowest-address register.
                     if (groupContent.Format == "IP" && groupContent.ChildrenLst[0] is NumericalConfigContent)
                     {
-                        reg.RegDataType = VarType.LLONG_UNSIGNED;
+                        reg.RegDataType = VarType.UINT64;
                     }
                     return reg;
                 }
@@ -960,7 +960,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             configInst.Unit            = content.Unit;
             // Only float and double registers keep a fractional default. All other data types
             // convert the default to a long before formatting.
-            if (content.DataType == VarType.FLOAT_FORMAT || content.DataType == VarType.DOUBLE_FORMAT)//寄存器数据类型为浮点数时均为正常值
+            if (content.DataType == VarType.FP32 || content.DataType == VarType.FP64)//寄存器数据类型为浮点数时均为正常值
             {
                 configInst.DefaultValue = NumericalConfig.FormatNumber(Convert.ToDouble(content.DefaultVal), typeof(double), configInst.Format);
             }
@@ -1330,7 +1330,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                         // The component names are set after InitConfigBasicInfo, which would
                         // otherwise overwrite them with the vector's name.
                         numConfig.Name = keys[i];
-                        numConfig.State = ConfigableState.Normal;
+                        numConfig.State = ConfigableState.Enable;
                         vecConfig.SubConfigs.Add(numConfig);
                     }
                     if (vecConfig.SubConfigs.Count > 0)
@@ -1467,32 +1467,32 @@ namespace GARDERA.DRALAVIA.EasyConfig
             config.Remark  = content.Desc;
             // The register is resolved again here so the access rights match the one chosen in
             // GetRelatedRegister. A read/write register, or no register at all, gives Authority
-            // None.
+            // ReadWrite.
             RegisterBase relatedReg = GetRelatedRegister(content);
             if (relatedReg != null)
             {
                 switch ((relatedReg as Register).RwType)
                 {
-                    case RWType.READ_ONLY:
-                        config.Authority = AccessAuthority.Read;
+                    case RWType.RO:
+                        config.Authority = AccessAuthority.ReadOnly;
                         break;
-                    case RWType.WRITE_ONLY:
-                        config.Authority = AccessAuthority.Write;
+                    case RWType.WO:
+                        config.Authority = AccessAuthority.WriteOnly;
                         break;
                     default:
-                        config.Authority = AccessAuthority.None;
+                        config.Authority = AccessAuthority.ReadWrite;
                         break;
                 }
             }
             else
             {
-                config.Authority = AccessAuthority.None;
+                config.Authority = AccessAuthority.ReadWrite;
             }
-            // Only configs still in Normal state take the Hide flag. A state set before this call,
-            // such as Invalid, is kept as it is.
-            if (config.State == ConfigableState.Normal)
+            // Only configs still in Enable state take the Hide flag. A state set before this call,
+            // such as Disable, is kept as it is.
+            if (config.State == ConfigableState.Enable)
             {
-                config.State   = content.Hide != 0 ? ConfigableState.Hidden : ConfigableState.Normal;
+                config.State   = content.Hide != 0 ? ConfigableState.Hidden : ConfigableState.Enable;
             }
             config.Priority = content.Priority;
             config.DisplayPath = content.DisplayPath;
@@ -1609,12 +1609,12 @@ namespace GARDERA.DRALAVIA.EasyConfig
             {
                 case RegCommFeature.NORMAL: mReg.RegType = ModbusRegType.Normal; break;
                 case RegCommFeature.SECRET: mReg.RegType = ModbusRegType.Secret; break;
-                case RegCommFeature.COIL:   mReg.RegType = ModbusRegType.Coil; break;
+                case RegCommFeature.COMMAND:   mReg.RegType = ModbusRegType.Coil; break;
             }
             // The merge type becomes ordering constraints for requests that group several
             // registers together.
-            if (reg.RegMergeType == MergeType.POSITIVE) { mReg.MustBeInFront = true; }
-            if (reg.RegMergeType == MergeType.NEGATIVE) { mReg.MustNotBeInEnd = true; }
+            if (reg.RegMergeType == MergeType.ForcedStart) { mReg.MustBeInFront = true; }
+            if (reg.RegMergeType == MergeType.ProhibitEnd) { mReg.MustNotBeInEnd = true; }
             mReg.Format = ConvertVarTypeToDataFormat(reg.RegDataType);
             // The data buffer gets one zeroed word per register, sized from the register itself.
             mReg.Data.AddRange(new ushort[reg.RegCount()]);
@@ -1629,21 +1629,21 @@ namespace GARDERA.DRALAVIA.EasyConfig
         {
             switch (varType)
             {
-                case VarType.WORD_UNSIGNED: return DataFormat.Uint16;
+                case VarType.UINT16: return DataFormat.Uint16;
 
-                case VarType.WORD_SIGNED: return DataFormat.Int16;
+                case VarType.INT16: return DataFormat.Int16;
 
-                case VarType.LONG_UNSIGNED: return DataFormat.Uint32;
+                case VarType.UINT32: return DataFormat.Uint32;
 
-                case VarType.LONG_SIGNED: return DataFormat.Int32;
+                case VarType.INT32: return DataFormat.Int32;
 
-                case VarType.LLONG_UNSIGNED: return DataFormat.Uint64;
+                case VarType.UINT64: return DataFormat.Uint64;
 
-                case VarType.LLONG_SIGNED: return DataFormat.Int64;
+                case VarType.INT64: return DataFormat.Int64;
 
-                case VarType.FLOAT_FORMAT: return DataFormat.Fp32;
+                case VarType.FP32: return DataFormat.Fp32;
                 
-                case VarType.DOUBLE_FORMAT: return DataFormat.Fp64;
+                case VarType.FP64: return DataFormat.Fp64;
             }
 
             // Any data type not listed here, such as the date-time types, is treated as a Section
@@ -1660,15 +1660,15 @@ namespace GARDERA.DRALAVIA.EasyConfig
         {
             switch (code)
             {
-                case CommCode.MODBUS_READ:
-                case CommCode.MODBUS_WRITE: return ModbusRegType.Normal;
+                case CommCode.kO3H:
+                case CommCode.k10H: return ModbusRegType.Normal;
 
-                case CommCode.MODBUS_OPEN: return ModbusRegType.Coil;
+                case CommCode.k05H: return ModbusRegType.Coil;
 
-                case CommCode.MODBUS_SECRET_FILE: return ModbusRegType.File;
+                case CommCode.k14H: return ModbusRegType.File;
 
-                case CommCode.MODBUS_READ_SECRET:
-                case CommCode.MODBUS_WRITE_SECRET: return ModbusRegType.Secret;
+                case CommCode.k46H:
+                case CommCode.k47H: return ModbusRegType.Secret;
             }
             return ModbusRegType.Normal;
         }
@@ -1682,19 +1682,19 @@ namespace GARDERA.DRALAVIA.EasyConfig
         {
             switch (dataType)
             {
-                case VarType.WORD_UNSIGNED:
-                case VarType.WORD_SIGNED: return 1;
+                case VarType.UINT16:
+                case VarType.INT16: return 1;
 
-                case VarType.LONG_UNSIGNED:
-                case VarType.LONG_SIGNED:
-                case VarType.FLOAT_FORMAT: return 2;
-                case VarType.WORD_DATETIMENOMS:
-                case VarType.WORD_DATETIMENOMIN: return 3;
+                case VarType.UINT32:
+                case VarType.INT32:
+                case VarType.FP32: return 2;
+                case VarType.DATETIMENOMS:
+                case VarType.DATETIMENOMIN: return 3;
 
-                case VarType.LLONG_SIGNED:
-                case VarType.LLONG_UNSIGNED:
-                case VarType.WORD_DATETIME:
-                case VarType.DOUBLE_FORMAT: return 4;
+                case VarType.INT64:
+                case VarType.UINT64:
+                case VarType.DATETIME:
+                case VarType.FP64: return 4;
             }
 
             // A data type not listed here takes no words, so it adds nothing to the record width.
@@ -1742,8 +1742,8 @@ namespace GARDERA.DRALAVIA.EasyConfig
             configInst.DefaultValue = configInst.Value;
             configInst.Name = string.Format(Properties.Resources.CustomizedCharacterName, info.Index + 1);
             configInst.Remark = configInst.Name;
-            configInst.Authority = AccessAuthority.None;
-            configInst.State = ConfigableState.Normal;
+            configInst.Authority = AccessAuthority.ReadWrite;
+            configInst.State = ConfigableState.Enable;
 
             return configInst;
         }
@@ -1792,8 +1792,8 @@ namespace GARDERA.DRALAVIA.EasyConfig
             configInst.DefaultValue = configInst.Value;
             configInst.Name = string.Format("LogicChart{0}", index);
             configInst.Remark = configInst.Name;
-            configInst.Authority = AccessAuthority.None;
-            configInst.State = ConfigableState.Normal;
+            configInst.Authority = AccessAuthority.ReadWrite;
+            configInst.State = ConfigableState.Enable;
 
             return configInst;
         }
@@ -1920,7 +1920,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     recordData.AdditionalProperties.Add(value.Desc, value);
                 }
                 // An empty key holds the ordered list of value descriptions alongside the values.
-                recordData.AdditionalProperties.Add("", soe.ValLst.ConvertAll(e => e.Desc));
+                recordData.AdditionalProperties.Add("", soe.ValLst.Select(e => e.Desc).ToList());
                 return recordData;
             }
             IList<string> newPropertyName = new List<string>(propertyNames);
@@ -2081,7 +2081,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         public static ConfigurableRecordsGroupInfo BuildConfigurableRecordsGroupInfo(DataRecorderConfigInfo configInfo, int groupIndex)
         {
             ConfigurableRecordsGroupInfo groupInfo;
-            if (configInfo.Code == CommCode.MODBUS_SECRET_FILE)
+            if (configInfo.Code == CommCode.k14H)
             {
                 groupInfo = new FileConfigurableRecordsGroupInfo();
             }
@@ -2162,22 +2162,22 @@ namespace GARDERA.DRALAVIA.EasyConfig
             {
                 ReadRuleInfo ruleInfo = configInfo.ReadRuleLst[i];
                 int wordCount = GetDataTypeWordCount(ruleInfo.DataType);
-                // Every rule widens the record, including NORMAL rules that build no register.
+                // Every rule widens the record, including kNoRule rules that build no register.
                 groupInfo.WordCountPerRecord += wordCount;
-                if (ruleInfo.RuleProperty == ReadRuleProperty.NORMAL)
+                if (ruleInfo.RuleProperty == ReadRuleProperty.kNoRule)
                 {
                     continue;
                 }
-                else if (ruleInfo.RuleProperty == ReadRuleProperty.RECORDINDEX)
+                else if (ruleInfo.RuleProperty == ReadRuleProperty.kIndex)
                 {
-                    // This cast assumes a RECORDINDEX rule only occurs when the info was built as
+                    // This cast assumes a kIndex rule only occurs when the info was built as
                     // a write-index kind.
                     WriteIndexConfigurableRecordsGroupInfo wInfo = (WriteIndexConfigurableRecordsGroupInfo)groupInfo;
                     wInfo.RecordIndex = BuildModbusRegFromReadRuleInfo(ruleInfo, startAddr);
                     wInfo.RecordCountInBuffer = configInfo.BufferCount;
                     wInfo.BufferStartAddr = startAddr;
                 }
-                else if (ruleInfo.RuleProperty != ReadRuleProperty.VALUE)
+                else if (ruleInfo.RuleProperty != ReadRuleProperty.kVar)
                 {
                     //时间寄存器的起始地址只设置一次
                     if (groupInfo.TimeReg == null)
@@ -2229,7 +2229,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             configInst.Format = recorderVar.Format;
             configInst.Multiplicator = recorderVar.Mag;
             configInst.Unit = recorderVar.Unit;
-            configInst.State = recorderVar.Invalid == 0 ? ConfigableState.Normal : ConfigableState.Invalid;
+            configInst.State = recorderVar.Invalid == 0 ? ConfigableState.Enable : ConfigableState.Disable;
             dataFormat = ConvertVarTypeToDataFormat(recorderVar.DataType);
 
             return configInst;

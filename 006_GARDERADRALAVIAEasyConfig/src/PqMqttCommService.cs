@@ -6,10 +6,6 @@ using System.Windows.Controls;
 using GARDERA.DRALAVIA.DLT645Config;
 using GARDERA.DRALAVIA.Toolkits;
 using GARDERA.ZENRIREX.Modbus;
-using GARDERA.ZENRIREX.Modbus.Meter;
-using GARDERA.ZENRIREX.Modbus.Pn;
-using GARDERA.ZENRIREX.Modbus.Server;
-using GARDERA.ZENRIREX.Modbus.Src;
 
 namespace GARDERA.DRALAVIA.EasyConfig
 {

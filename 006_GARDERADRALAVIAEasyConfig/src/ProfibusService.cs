@@ -1,5 +1,6 @@
 namespace GARDERA.DRALAVIA.EasyConfig
 {
+    using GARDERA.ZENRIREX.Modbus;
     using GARDERA.ZENRIREX.Profibus;
     using GARDERA.ZENRIREX.Profibus.Src.IO;
     using System;

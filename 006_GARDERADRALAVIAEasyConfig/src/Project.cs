@@ -186,7 +186,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         {
             // Parameterless constructor used by XmlSerializer; it gives every property a non-null
             // default before deserialization fills them.
-            Uri = new Uri(new UriHost(Uri.UriHostKind.Relative));
+            Uri = new Uri(new UriHost(Uri.UriHostKind.Project));
             RootDirectory = string.Empty;
             ProjectFilePath = string.Empty;
             Version = "1.0";

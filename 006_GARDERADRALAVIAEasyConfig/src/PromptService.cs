@@ -1,5 +1,3 @@
-using GARDERA.DRALAVIA.ParameterModel;
-using GARDERA.DRALAVIA.ParameterModel.ChangeableParams;
 using GARDERA.ZENRIREX.Framework.Presentation;
 using Microsoft.Win32;
 using System;

@@ -3,7 +3,6 @@ using System.Threading;
 using AdvancedConfigManager;
 using GARDERA.DRALAVIA.EasyConfig;
 using GARDERA.ZENRIREX.Modbus;
-using IxvaRix.Infrastructure.MaintainPlatform;
 
 namespace GARDERA.DRALAVIA.EasyConfig
 {

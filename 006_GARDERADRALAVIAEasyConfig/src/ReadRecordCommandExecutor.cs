@@ -1,5 +1,3 @@
-using GARDERA.DRALAVIA.Core;
-using GARDERA.DRALAVIA.Core.Enums;
 
 namespace GARDERA.DRALAVIA.EasyConfig
 {

@@ -40,7 +40,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 _commService.ReadRegisters(mergeRegs[i]);
             }
 
-            mergeRegs.FillInRegData(regs);
+            ModbusRegParser.FillInRegData(mergeRegs, regs);
         }
 
         public string ReadStringFromRegister(ModbusReg reg, Encoding encoding)

@@ -50,23 +50,22 @@ namespace GARDERA.DRALAVIA.EasyConfig
         {
             switch (settings.CommunicationType)
             {
-                case CommType.Rtu:
-                case CommType.Udp:
-                case CommType.Tcp:
+                case CommType.ModbusRtu:
+                case CommType.SocketBridgeRtu:
+                case CommType.ModbusTcp:
                 case CommType.TcpRtu:
-                case CommType.Mqtt501:
-                case CommType.Mqtt502:
-                case CommType.Mqtt503:
-                case CommType.Mqtt504:
-                case CommType.Mqtt505:
-                case CommType.Mqtt506:
-                case CommType.MqttPq:
-                case CommType.QualatiaModbusRtu:
+                case CommType.RemoteRtu:
+                case CommType.RcMqtt350Modbus:
+                case CommType.SocketBridgeModbusTcp:
+                case CommType.TcpRtuDevice:
+                case CommType.FactoryModbus:
+                case CommType.PqMqttModbusTcp:
+                case CommType.QualatiaRtu:
                 case CommType.Cloud:
                     // DeviceId is narrowed to a byte, so values above 255 wrap.
                     return new ModbusService(settings.CommunicationType, (byte)settings.DeviceId);
-                case CommType.RtuFixedHeader:
-                case CommType.TcpRtuFixedHeader:
+                case CommType.DevModelInHeaderWithFixedAddrModbusRtu:
+                case CommType.DevModelInHeaderWithFixedAddrModbusTcp:
                     // Fixed-header links are built with device id 255 instead of the configured
                     // one.
                     var regService = new FixedHeaderModbusService(settings.CommunicationType, 255);
@@ -79,7 +78,8 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     // AdditionalInfo must be a string here; any other type makes the cast throw.
                     regService.FixedHeader = System.Text.Encoding.ASCII.GetBytes((string)settings.AdditionalInfo);
                     return regService;
-                case CommType.ProfibusRtu:
+                case CommType.Profibus:
+                case CommType.ProfibusTcp:
                     return new ProfibusService(settings.CommunicationType, (byte)settings.DeviceId);
                 default:
                     throw new NotSupportedException();

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media.Animation;
+using GARDERA.ZENRIREX.Framework.Presentation;
 
 namespace GARDERA.DRALAVIA.EasyConfig
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using GARDERA.DRALAVIA.EasyConfig.Properties;
 
 namespace GARDERA.DRALAVIA.EasyConfig
 {

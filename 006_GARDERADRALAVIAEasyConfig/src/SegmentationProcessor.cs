@@ -50,7 +50,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             }
         }
 
-        public static void ProcessWithSegmentListOrDefaultCount(IList<int> segments, int totalCount, int defaultCount, Action<int, int> action)
+        public static void ProcessWithSegmentListOrDefaultCount(this IList<int> segments, int totalCount, int defaultCount, Action<int, int> action)
         {
             // A missing segment list, or one covering more than the total, falls back to even
             // segments; a list covering less is still used as given.

@@ -1,12 +1,7 @@
 using System;
 using System.Text;
 using System.IO.Ports;
-using GarderaComm.Core.Communication;
-using GarderaComm.Core.DataLink.Transport;
-using GarderaComm.Core.DataLink.Data;
-using GarderaComm.Core.Communication.Model;
 using System.Threading;
-using GarderaComm.Core.DataLink.Transport.Connection;
 
 namespace GARDERA.DRALAVIA.EasyConfig
 {

@@ -228,5 +228,14 @@ namespace GARDERA.DRALAVIA.EasyConfig
             }
             return result;
         }
+
+        /// <summary>
+        /// Looks the text up as a resource key of the program and returns the text itself when
+        /// no resource holds that key.
+        /// </summary>
+        public static string Localize(this string text)
+        {
+            return Properties.Resources.ResourceManager.GetString(text, Properties.Resources.Culture) ?? text;
+        }
     }
 }

@@ -3,11 +3,8 @@ namespace GARDERA.DRALAVIA.EasyConfig
     using GARDERA.DRALAVIA.DLT645Config;
     using GARDERA.DRALAVIA.SupportPackage.Interface;
     using GARDERA.DRALAVIA.SupportPackage.Src.Util;
-    using GARDERA.DRALAVIA.SupportPackage.SupportPackageManage;
-    using GARDERA.DRALAVIA.SupportPackage.SupportPackageManage.SupportPackageReg;
     using GARDERA.ZENRIREX.Framework;
     using GARDERA.ZENRIREX.Framework.Presentation;
-    using ExtensionService.StarUML.Other;
     using System.Collections.Generic;
     using System.Linq;
 
@@ -257,7 +254,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         public void UninstallPackage(string packagePath)
         {
             //对于645管理器卸载时，需要访问组态管理器，所以应该先处理645，再处理组态管理器
-            _dlt645SupportService.UnloadDevSupportPackage(packagePath, (_devSupportService.GetDevSupportLst() as DevSupportLstImpl));
+            _dlt645SupportService.UnloadDevSupportPackage(packagePath, _devSupportService.GetDevSupportLst());
             
             string result = string.Empty;
             if (!_devSupportService.UnloadDevSupportPackage(packagePath, ref result))

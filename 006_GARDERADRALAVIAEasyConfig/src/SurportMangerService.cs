@@ -8,7 +8,6 @@ using ExtensionService.Interface;
 using ExtensionService.ServiceImpl;
 using System.Threading;
 using System.IO;
-using GARDERA.ZENRIREX.Framework.Application;
 using System.Windows.Forms;
 
 namespace GARDERA.DRALAVIA.EasyConfig
@@ -96,11 +95,11 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 // that needs a newer application is rejected.
                 if (currentAppVersion <= version)
                 {
-                    arg.Result = ValidateResult.Success;
+                    arg.Result = ValidateResult.kOk;
                 }
                 else
                 {
-                    arg.Result = ValidateResult.Fail;
+                    arg.Result = ValidateResult.kFail;
                     arg.FailReason = Properties.Resources.Prompt_VerUnmatch;
                 }
             }
@@ -108,7 +107,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             {
                 // With no extension there is nothing to check, so the result is Fail with no
                 // reason set.
-                arg.Result = ValidateResult.Fail;
+                arg.Result = ValidateResult.kFail;
             }
         }
 
@@ -132,7 +131,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
 
                     // Success is set after the add-ins load but before the menu refresh, so a
                     // refresh failure still turns the result into Fail in the catch.
-                    arg.Result = ValidateResult.Success;
+                    arg.Result = ValidateResult.kOk;
                     var workbench = (EasyConfigWorkbench)WorkbenchSingleton.Workbench;
                     if (workbench != null)
                     {
@@ -145,7 +144,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 catch (Exception)
                 {
                     var failReason = string.Format(Properties.Resources.Log_InstallFuncExtension_Failed, arg.Extension.Title, arg.Extension.Version);
-                    arg.Result = ValidateResult.Fail;
+                    arg.Result = ValidateResult.kFail;
                     arg.FailReason = failReason;
                     //记录安装拓展包日志
                     LogMangerService.WriteOperateLog(failReason);
@@ -159,7 +158,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     try
                     {
                         business.InstallPackage(arg.Extension.Path);
-                        arg.Result = ValidateResult.Success;
+                        arg.Result = ValidateResult.kOk;
 
                         //记录安装拓展包日志
                         LogMangerService.WriteOperateLog(string.Format(Properties.Resources.Log_InstallExtension, arg.Extension.Title, arg.Extension.Type, arg.Extension.Version));
@@ -169,7 +168,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     {
                         var failReason = string.Format(Properties.Resources.Log_InstallExtension_Failed, 
                             arg.Extension.Title, arg.Extension.Type, arg.Extension.Version);
-                        arg.Result = ValidateResult.Fail;
+                        arg.Result = ValidateResult.kFail;
                         arg.FailReason = failReason;
 
                         //记录安装拓展包日志
@@ -186,7 +185,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         {
             // Uninstallation is never blocked here; locked packages are held back by
             // Extension.Lock in the UI instead.
-            arg.Result = ValidateResult.Success;
+            arg.Result = ValidateResult.kOk;
         }
 
         /// <summary>

@@ -104,9 +104,9 @@ namespace GARDERA.DRALAVIA.EasyConfig
         private string GetConfigName(Uri groupUri)
         {
             string condigName = "";
-            // An IPv4 host marks an online device, and a DNS host marks an opened offline file;
+            // An OnlineDevice host marks an online device, and a ConfigFile host marks an opened offline file;
             // any other host type gives an empty name.
-            if(groupUri.HostNameType == UriHostNameType.IPv4)
+            if(groupUri.HostKind == Uri.UriHostKind.OnlineDevice)
             {
                 OnlineDevice onlineDevice = OnlineConfigService.GetConnectedDeviceByUri(groupUri).OnlineDevice;
                 if (onlineDevice != null)
@@ -114,7 +114,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     condigName = onlineDevice.ModelInfo.Model;
                 }
             }
-            else if (groupUri.HostNameType == UriHostNameType.Dns)
+            else if (groupUri.HostKind == Uri.UriHostKind.ConfigFile)
             {
                 OpenedConfigFile config = OfflineConfigService.GetConfigFileByUri(groupUri);
                 if (config != null)
@@ -134,7 +134,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         {
             string path = "";
             // Online devices have no file path, so the tooltip falls back to the device model.
-            if (groupUri.HostNameType == UriHostNameType.IPv4)
+            if (groupUri.HostKind == Uri.UriHostKind.OnlineDevice)
             {
                 OnlineDevice onlineDevice = OnlineConfigService.GetConnectedDeviceByUri(groupUri).OnlineDevice;
                 if (onlineDevice != null)
@@ -142,7 +142,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     path = onlineDevice.ModelInfo.Model;
                 }
             }
-            else if (groupUri.HostNameType == UriHostNameType.Dns)
+            else if (groupUri.HostKind == Uri.UriHostKind.ConfigFile)
             {
                 OfflineDevice device = OfflineConfigService.GetConfigFileByUri(groupUri).OfflineDevice;
                 if (device != null)

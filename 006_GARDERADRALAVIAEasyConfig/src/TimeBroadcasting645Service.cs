@@ -1,5 +1,3 @@
-using GARDERA.DRALAVIA.Communication;
-using CommSettings = GARDERA.DRALAVIA.Communication.CommSettings;
 
 namespace GARDERA.DRALAVIA.EasyConfig
 {

@@ -1,6 +1,5 @@
 using System;
 
-using GARDERA.DRALAVIA.ParameterModel.BROADCASTING;
 
 namespace GARDERA.DRALAVIA.EasyConfig
 {

@@ -5,10 +5,8 @@ using System.Linq;
 using System.Threading;
 using System.ComponentModel;
 
-using GARDERA.DRALAVIA.CommunicationBridge;
 using GARDERA.ZENRIREX.Modbus;
 
-using GARDERA.DRALAVIA.Parameters;
 using GARDERA.DRALAVIA.EasyConfig.Properties;
 
 
@@ -52,7 +50,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         public CommunicationSettings BuildCommunicationSettings(string portName, int baudrate, string validation)
         {
             CommunicationSettings communicationSettings = new CommunicationSettings();
-            communicationSettings.CommunicationType = CommType.SerialPort;
+            communicationSettings.CommunicationType = CommType.ModbusRtu;
             communicationSettings.SerialConfig = new SerialSettings();
             communicationSettings.SerialConfig.PortName = portName;
             communicationSettings.SerialConfig.Baudrate = baudrate;
@@ -75,7 +73,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         public CommunicationSettings BuildCommunicationSettings(string portName, int baudrate, string validation, string devId)
         {
             CommunicationSettings communicationSettings = new CommunicationSettings();
-            communicationSettings.CommunicationType = CommType.SerialPort;
+            communicationSettings.CommunicationType = CommType.ModbusRtu;
             communicationSettings.SerialConfig = new SerialSettings();
             communicationSettings.SerialConfig.PortName = portName;
             communicationSettings.SerialConfig.Baudrate = baudrate;
@@ -132,7 +130,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             ConnectedDevice connectedDevice = OnlineConfigService.GetConnectedDeviceByCommPara(settings);
 
             if (connectedDevice != null
-                && connectedDevice.OnlineDevice.Device.DevCommService.CommunicationType == CommType.SerialPort)
+                && connectedDevice.OnlineDevice.Device.DevCommService.CommunicationType == CommType.ModbusRtu)
             {
                 SerialSettings serialSettings = ((SerialCommService)connectedDevice.OnlineDevice.Device.DevCommService).Settings;
                 if (serialSettings.PortName == settings.SerialConfig.PortName)

@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using GARDERA.ZENRIREX.Framework.Presentation;
-using GARDERA.ZENRIREX.Framework.Presentation.Commands;
 using System.IO;
 
 namespace GARDERA.DRALAVIA.EasyConfig
@@ -213,7 +212,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         }
 
         /// <summary>
-        /// Only RelativeOrAbsolute and Basic host kinds can be edited. A Basic node must also equal
+        /// Only Project and ConfigFile host kinds can be edited. A ConfigFile node must also equal
         /// the Uri built from its own Host and must not be at level 0.
         /// </summary>
         public bool CanEdit
@@ -221,11 +220,11 @@ namespace GARDERA.DRALAVIA.EasyConfig
             get
             {
                 // 装置节点或文件节点才可以修改
-                if (NodeId.HostKind != Uri.UriHostKind.RelativeOrAbsolute && NodeId.HostKind != Uri.UriHostKind.Basic)
+                if (NodeId.HostKind != Uri.UriHostKind.Project && NodeId.HostKind != Uri.UriHostKind.ConfigFile)
                 {
                     return false;
                 }
-                if (NodeId.HostKind == Uri.UriHostKind.Basic)
+                if (NodeId.HostKind == Uri.UriHostKind.ConfigFile)
                 {
                     if (NodeId != new Uri(this.NodeId.Host) || Level == 0)
                     {

@@ -63,7 +63,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             CommType type = device.Device.DevCommService.CommunicationType;
             switch (type)
             {
-                case CommType.QualatiaIec61850103:
+                case CommType.QualatiaRtu:
                     return new QualatiaUserManagementService(device);
                 default:
                     return null;

@@ -108,7 +108,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             {
                 return null;
             }
-            if (onlineDevice.OnlineDevice.Device.DevCommService.CommunicationType != CommType.SERIALPORT)
+            if (onlineDevice.OnlineDevice.Device.DevCommService.CommunicationType != CommType.ModbusRtu)
             {
                 return null;
             }

@@ -1,4 +1,3 @@
-using GarderaComm.Core.Communication.Model;
 
 namespace GARDERA.DRALAVIA.EasyConfig
 {

@@ -1,4 +1,3 @@
-using GarderaComm.Core.Communication.Model;
 using System;
 
 namespace GARDERA.DRALAVIA.EasyConfig

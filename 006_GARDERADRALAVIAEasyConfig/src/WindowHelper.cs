@@ -64,7 +64,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         /// Must run after the window has a native handle; before that the Handle is zero and the
         /// calls have no window to act on.
         /// </summary>
-        public static void SetWindowIconVisibility(Window window, bool showIcon)
+        public static void SetWindowIconVisibility(this Window window, bool showIcon)
         {
             WindowInteropHelper wih = new WindowInteropHelper(window);
 

@@ -520,7 +520,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             }
             else
             {
-                return AccessAuthority.None;
+                return AccessAuthority.ReadWrite;
             }
         }
 

@@ -1,5 +1,3 @@
-using GARDERA.DRALAVIA.SupportPackage.Business;
-using GARDERA.DRALAVIA.SupportPackage.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;

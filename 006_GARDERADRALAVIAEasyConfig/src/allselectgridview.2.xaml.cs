@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
-using GARDERA.DRALAVIA.Protocol;
 
 namespace GARDERA.DRALAVIA.EasyConfig
 {

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using Xceed.Wpf.AvalonDock.Controls;
 using System.Windows.Media.Animation;
 using System.Timers;
-using GARDERA.DRALAVIA.Common;
 
 namespace GARDERA.DRALAVIA.EasyConfig
 {

@@ -4,10 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Threading;
 using GARDERA.DRALAVIA.EasyConfig.Properties;
-using GARDERA.DRALAVIA.ParameterModel.StorageModel;
 using GARDERA.ZENRIREX.Framework.Presentation;
-using GARDERA.ZENRIREX.Framework.Business;
-using GARDERA.DRALAVIA.Communication.Common.Interfaces;
 
 namespace GARDERA.DRALAVIA.EasyConfig
 {
@@ -142,28 +139,31 @@ namespace GARDERA.DRALAVIA.EasyConfig
             // and confirmation is blocked.
             switch (commType)
             {
-                case CommType.TCP:
+                case CommType.ModbusTcp:
                     return !_view.CheckNetParamValidate();
-                case CommType.Uart485:
+                case CommType.TcpRtu:
+                case CommType.Dlt645TcpRtu:
                     {
-                        // The dlt645 protocol on Uart485 has its own parameter check.
+                        // The dlt645 protocol on the 1380 terminal link has its own parameter check.
                         if (CommData.Protocol.ProtocolType.ToLowerInvariant() == "dlt645")
                         {
                             return !_view.Check1380Param645Validate();
                         }
                         return !_view.Check1380ParamValidate();
                     }
-                case CommType.RcMqtt:
+                case CommType.RemoteRtu:
+                case CommType.Dlt645RemoteRtu:
+                case CommType.Cloud:
                     return !_view.CheckRcMqttParamValidate();
-                case CommType.QUALATIA1376:
+                case CommType.QualatiaRtu:
                     return !_view.CheckQualatiaParamValidate();
-                case CommType.NetModbusBridge:
+                case CommType.SocketBridgeModbusTcp:
                     return !_view.CheckSocketBridgeModbusTcpParamValidate();
-                case CommType.Uart485ModbusBridge:
+                case CommType.SocketBridgeRtu:
                     return !_view.CheckSocketBridgeRtuParamValidate();
-                case CommType.Rc350Mqtt:
+                case CommType.RcMqtt350Modbus:
                     return !_view.CheckRc350MqttTransValidate();
-                case CommType.PQMqtt:
+                case CommType.PqMqttModbusTcp:
                     return !_view.CheckPqMqttTransValidate();
                 // Every type not listed above falls back to the serial parameter check.
                 default:

@@ -28,7 +28,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
 
             // Assumes a device is connected when the dialog is built. Models containing "pmc-336"
             // show the user group field, and all other models show the negative energy field.
-            var connectedDevice = OnlineConfigService.GetConnectedDeviceByCommPara();
+            var connectedDevice = OnlineConfigService.GetConnectedDeviceByCommPara(null);
             var onlineDevice = connectedDevice.OnlineDevice;
 
             string model = onlineDevice.ModelInfo.Model;
@@ -136,7 +136,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             {
                 Thread.CurrentThread.CurrentCulture = cultureInfo;
                 Thread.CurrentThread.CurrentUICulture = uiCultureInfo;
-                ConnectedDevice connectedDevice = OnlineConfigService.GetConnectedDeviceByCommPara();
+                ConnectedDevice connectedDevice = OnlineConfigService.GetConnectedDeviceByCommPara(null);
                 OnlineDevice onlineDevice = connectedDevice.OnlineDevice;
                 DeviceDataAccessor dataAccessor = DeviceDataAccessor.BuildConfigAccessor(onlineDevice.ModelInfo.SupportPackageId, onlineDevice.Device.DevCommService);
                 if (dataAccessor is DLT645DeviceDataModbusAccessor)
@@ -152,21 +152,21 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     CommService modbusSvr = null;
                     // Only these three DLT645 types are mapped. For any other type modbusSvr stays
                     // null.
-                    if (commSetting.CommunicationType == CommType.DLT645RtuSocket)
+                    if (commSetting.CommunicationType == CommType.Dlt645Rtu)
                     {
-                        commSetting.CommunicationType = CommType.ModbusRTU;
+                        commSetting.CommunicationType = CommType.ModbusRtu;
                         modbusSvr = CommService.BuildCommService(commSetting, "Modbus");
                         modbusSvr.RegCommService.ConfigTransport(transport as System.IO.Ports.SerialPort, cancellationTokenSource.Token);
                     }
-                    else if (commSetting.CommunicationType == CommType.DLT64553761TCP)
+                    else if (commSetting.CommunicationType == CommType.Dlt645TcpRtu)
                     {
-                        commSetting.CommunicationType = CommType.ModbusTCP;
+                        commSetting.CommunicationType = CommType.ModbusTcp;
                         modbusSvr = CommService.BuildCommService(commSetting, "Modbus");
                         modbusSvr.RegCommService.ConfigTransport(transport as System.Net.Sockets.TcpClient);
                     }
-                    else if (commSetting.CommunicationType == CommType.DLT64537761MQTT)
+                    else if (commSetting.CommunicationType == CommType.Dlt645RemoteRtu)
                     {
-                        commSetting.CommunicationType = CommType.ModbusMQTT;
+                        commSetting.CommunicationType = CommType.RemoteRtu;
                         modbusSvr = CommService.BuildCommService(commSetting, "Modbus");
                         modbusSvr.RegCommService.ConfigTransport(transport as ZENRIREX.Modbus.RcMqttClient);
                     }

@@ -51,7 +51,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         /// </summary>
         public static IList<T> GetExportGroups<T>(Uri uri) where T : IExportableFunctionGroup
         {
-            if (uri.HostKind == Uri.UriHostKind.File)
+            if (uri.HostKind == Uri.UriHostKind.ConfigFile)
             {
                 var configFile = OfflineConfigService.GetConfigFileByUri(uri);
                 if (configFile != null)
@@ -65,7 +65,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                             .ToList();
                 }
             }
-            else if (uri.HostKind == Uri.UriHostKind.Connected)
+            else if (uri.HostKind == Uri.UriHostKind.OnlineDevice)
             {
                 var device = OnlineConfigService.GetConnectedDeviceByUri(uri);
                 if (device != null)

@@ -10,7 +10,6 @@ using System.Windows.Threading;
 using GARDERA.DRALAVIA.EasyConfig.Properties;
 using GARDERA.ZENRIREX.Framework.Presentation;
 using GARDERA.DRALAVIA.Toolkits;
-using GARDERA.DRALAVIA.RemoteUpgrading;
 
 namespace GARDERA.DRALAVIA.EasyConfig
 {

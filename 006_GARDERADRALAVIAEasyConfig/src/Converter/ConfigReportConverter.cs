@@ -33,7 +33,7 @@ namespace GARDERA.DRALAVIA.EasyConfig.Src.Converter
                 {
                     sheetConfig = new SheetConfig()
                     {
-                        RowType = RowConfigType.Parameter,
+                        RowType = RowConfigType.kParameter,
                         Name = GetConfigGroupFullName(paramGroup.Uri),
                         Header = ConvertSheetHeaderInfo(devModelInfo, paramGroup, currentTime),
                         TableTitles = ConvertParameterTableTitles(),
@@ -45,7 +45,7 @@ namespace GARDERA.DRALAVIA.EasyConfig.Src.Converter
                     // Realtime sheets carry no header block, only the three data column titles.
                     sheetConfig = new SheetConfig()
                     {
-                        RowType = RowConfigType.Data,
+                        RowType = RowConfigType.kRealtimeData,
                         Name = GetConfigGroupFullName(paramGroup.Uri),
                         Header = null,
                         TableTitles = ConvertRealtimeDataTableTitles(),
@@ -66,7 +66,7 @@ namespace GARDERA.DRALAVIA.EasyConfig.Src.Converter
             List<SheetConfig> sheetConfigLst = new List<SheetConfig>();
             SheetConfig sheetConfig = new SheetConfig()
             {
-                RowType = RowConfigType.Record,
+                RowType = RowConfigType.kHistoricalData,
                 Name = sheetName,
                 Header = null,
                 TableTitles = tableTitleLst,
@@ -175,7 +175,7 @@ namespace GARDERA.DRALAVIA.EasyConfig.Src.Converter
             // Only Active items produce rows. Every GroupData element is cast to ParameterConfig.
             foreach (ParameterConfig column in group.GroupData)
             {
-                if (column.State == ConfigableState.Active)
+                if (column.State == ConfigableState.Enable)
                 {
                     ConvertRowConfig(rowLst, column, ref number);
                 }
@@ -532,13 +532,13 @@ namespace GARDERA.DRALAVIA.EasyConfig.Src.Converter
             // beneath the parent row.
             int subNumber = -1;
             // An inactive group still emits its own row but none of its children.
-            if (srcConfig.State != ConfigableState.Active)
+            if (srcConfig.State != ConfigableState.Enable)
             {
                 return;
             }
             foreach (var config in srcConfig.SubConfigs) //小配置
             {
-                if (config.State == ConfigableState.Active)
+                if (config.State == ConfigableState.Enable)
                 {
                     ConvertRowConfig(rowLst, config, ref subNumber);
                 }
@@ -566,7 +566,7 @@ namespace GARDERA.DRALAVIA.EasyConfig.Src.Converter
             int subNumber = -1;
             foreach (var config in srcConfig.SubConfigs)
             {
-                if (config.State == ConfigableState.Active)
+                if (config.State == ConfigableState.Enable)
                 {
                     ConvertRowConfig(rowLst, config, ref subNumber);
                 }
@@ -588,7 +588,7 @@ namespace GARDERA.DRALAVIA.EasyConfig.Src.Converter
                 int subNumber = -1;
                 foreach (var config in srcConfig.SubConfigs) //小配置
                 {
-                    if (config.State == ConfigableState.Active)
+                    if (config.State == ConfigableState.Enable)
                     {
                         ConvertRowConfig(rowLst, config, ref subNumber);
                     }

@@ -1517,6 +1517,12 @@ namespace GARDERA.DRALAVIA.EasyConfig.Properties {
             }
         }
         
+        public static string FilePathColumnDesc {
+            get {
+                return ResourceManager.GetString("FilePathColumnDesc", resourceCulture);
+            }
+        }
+        
         public static string FilterComboBoxAll {
             get {
                 return ResourceManager.GetString("FilterComboBoxAll", resourceCulture);

@@ -50,7 +50,7 @@ namespace GARDERA.DRALAVIA.EasyConfig.Src.UI.View.Dialog.DLT645
             string error = string.Empty;
             if (dialog.ShowDialog() == true)
             {
-                var res = BusinessInstanceCreator.Instance<IAddrListService>().GetAddressList(dialog.FileName, "Template", ref error);
+                var res = BusinessInstanceCreator.Instance<IAddrListService>().GetAddressList(dialog.FileName, "Template", out error);
                 if (res == null)
                 {
                     return;
