@@ -268,7 +268,7 @@ namespace Extension.Tests
         }
 
         /// <summary>Starts a list command and waits for its answer; an error answer fails the test.</summary>
-        private static List<Extension> List(Action start)
+        internal static List<Extension> List(Action start)
         {
             ExtensionListArgs success = null;
             ErrorArgs error = null;
@@ -293,7 +293,7 @@ namespace Extension.Tests
         }
 
         /// <summary>Starts an install or uninstall command and waits for its result.</summary>
-        private static ExtensionOperateArgs Operate(Action start)
+        internal static ExtensionOperateArgs Operate(Action start)
         {
             ExtensionOperateArgs result = null;
             var done = new ManualResetEventSlim();

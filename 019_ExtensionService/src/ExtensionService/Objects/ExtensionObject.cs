@@ -201,7 +201,7 @@ namespace ExtensionService.Objects
             string newDirName=CreateNewInstallName();
             string tmpDir = System.IO.Path.Combine(UnzipPath, DirName);
             FileSystemHelper.DirectoryCopy(tmpDir, DestInstallPath, false, newDirName);
-            BaseInfo.Path = DestInstallPath + "//" + newDirName;
+            BaseInfo.Path = System.IO.Path.Combine(DestInstallPath, newDirName);
             DirName = newDirName;
             
             BaseInfo.InstalledDate = DateTime.Now.ToString("yyyy-MM-dd");
