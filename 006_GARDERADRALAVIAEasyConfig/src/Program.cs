@@ -2,8 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using GARDERA.ZENRIREX.Framework;
 using GARDERA.ZENRIREX.Framework.Presentation;
+
+[assembly: InternalsVisibleTo("Startup.Tests")]
 
 namespace GARDERA.DRALAVIA.EasyConfig
 {

@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Xml.Linq;
+using GARDERA.DRALAVIA.EasyConfig;
+using GARDERA.ZENRIREX.Framework;
+using Xunit;
+
+namespace Startup.Tests
+{
+    /// <summary>
+    /// J1: the .addin files of the program's folder load through the add-in tree as Main loads them, and
+    /// the menus, evaluators and display bindings they name are in the program's assemblies. The WPF menu
+    /// doozer cannot run under Mono: a checking doozer stands in its place as "MenuItem".
+    /// </summary>
+    public class AddInTests : IDisposable
+    {
+        private const string MainAddInName = "GARDERA.DRALAVIA.EasyConfig.addin";
+        private readonly CheckingMenuItemDoozer menuItemDoozer = new CheckingMenuItemDoozer();
+        private readonly CultureInfo uiCulture = Thread.CurrentThread.CurrentUICulture;
+
+        public AddInTests()
+        {
+            TestEnvironment.Prepare();
+            AddInTree.Doozers["MenuItem"] = menuItemDoozer;
+        }
+
+        public void Dispose()
+        {
+            Thread.CurrentThread.CurrentUICulture = uiCulture;
+            AddInTree.Doozers.Remove("MenuItem");
+            while (AddInTree.AddIns.Count > 0)
+            {
+                AddInTree.RemoveAddIn(AddInTree.AddIns[0]);
+            }
+        }
+
+        [Fact]
+        public void EveryAddInOfTheProgramFolderLoadsAndEveryClassItNamesExists()
+        {
+            List<string> files = Program.GetAddInFiles(TestEnvironment.ProgramFolder);
+            Assert.Equal(MainAddInName, Path.GetFileName(files[0]));
+
+            AddInTree.Load(files, new List<string>());
+
+            Assert.Equal(files.Count, AddInTree.AddIns.Count);
+            HashSet<string> evaluators = new HashSet<string>();
+            foreach (AddIn addIn in AddInTree.AddIns)
+            {
+                XElement root = XDocument.Load(addIn.FileName).Root;
+                List<Assembly> assemblies = root.Elements("Runtime").Elements("Import")
+                    .Select(import => Assembly.LoadFrom(Path.Combine(TestEnvironment.ProgramFolder, (string)import.Attribute("assembly"))))
+                    .ToList();
+                foreach (XElement element in root.Descendants().Where(element => element.Attribute("class") != null))
+                {
+                    string className = (string)element.Attribute("class");
+                    Type type = assemblies.Select(assembly => assembly.GetType(className)).FirstOrDefault(found => found != null);
+                    Assert.True(type != null, className + " (" + Path.GetFileName(addIn.FileName) + ") is not in the add-in's assemblies");
+                    Assert.True(ExpectedKind(element).IsAssignableFrom(type), className + " is not a " + ExpectedKind(element).Name);
+                }
+                evaluators.UnionWith(root.Elements("Runtime").Elements("ConditionEvaluator").Select(element => (string)element.Attribute("name")));
+            }
+
+            foreach (AddIn addIn in AddInTree.AddIns)
+            {
+                XElement root = XDocument.Load(addIn.FileName).Root;
+                foreach (string condition in root.Descendants("Condition").Select(element => (string)element.Attribute("name")))
+                {
+                    Assert.Contains(condition, evaluators);
+                }
+                // Every codon of a path is built by a doozer the tree knows (the tree drops a codon of an unknown doozer).
+                foreach (XElement path in root.Elements("Path"))
+                {
+                    int codons = path.Elements().SelectMany(element => element.Name == "Condition" ? element.Elements() : new[] { element }).Count();
+                    int items = AddInTree.BuildItems<object>((string)path.Attribute("name"), null, true).Count;
+                    Assert.True(items == codons, (string)path.Attribute("name") + ": " + items + " items for " + codons + " codons");
+                }
+            }
+            Assert.Contains(menuItemDoozer.Built, codon => codon.Properties["class"] == typeof(ExitCommand).FullName);
+        }
+
+        private static Type ExpectedKind(XElement element)
+        {
+            switch (element.Name.LocalName)
+            {
+                case "Doozer":
+                    return typeof(IDoozer);
+                case "ConditionEvaluator":
+                    return typeof(IConditionEvaluator);
+                case "DisplayBinding":
+                    return typeof(IDisplayBinding);
+                case "MenuItem":
+                    return (string)element.Attribute("type") == "Builder" ? typeof(IMenuItemBuilder) : typeof(AbstractCommand);
+                default:
+                    return typeof(object);
+            }
+        }
+
+        [Fact]
+        public void HelpAndUpdateAreLeftOutOfTheHelpMenuUnderEnglishOnly()
+        {
+            menuItemDoozer.HandleConditions = false;
+            AddInTree.Load(new List<string> { Path.Combine(TestEnvironment.ProgramFolder, MainAddInName) }, new List<string>());
+
+            Thread.CurrentThread.CurrentUICulture = new CultureInfo("en");
+            List<Codon> english = AddInTree.BuildItems<Codon>("/Workbench/MainMenu/Help", null, true);
+            Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
+            List<Codon> american = AddInTree.BuildItems<Codon>("/Workbench/MainMenu/Help", null, true);
+
+            Assert.Equal(new[] { "About" }, english.Select(codon => codon.Id));
+            Assert.Equal(new[] { "Helper", "Upgrade", "Feedback", "About" }, american.Select(codon => codon.Id));
+        }
+
+        /// <summary>Builds the codon itself, and the items nested in a menu, so their classes can be checked.</summary>
+        private sealed class CheckingMenuItemDoozer : IDoozer
+        {
+            public readonly List<Codon> Built = new List<Codon>();
+
+            public CheckingMenuItemDoozer()
+            {
+                HandleConditions = true;
+            }
+
+            public bool HandleConditions { get; set; }
+
+            public object BuildItem(BuildItemArgs args)
+            {
+                Built.Add(args.Codon);
+                if (args.Codon.Properties["type"] == "Menu")
+                {
+                    Assert.NotEmpty(args.BuildSubItems<object>());
+                }
+                return args.Codon;
+            }
+        }
+    }
+}
