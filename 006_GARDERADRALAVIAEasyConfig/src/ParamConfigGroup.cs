@@ -69,9 +69,9 @@ namespace GARDERA.DRALAVIA.EasyConfig
 
             for (int index = 0; index < sourceConfigs.Count; index++)
             {
-                // Only view-only, visible entries of the same concrete type are overwritten, so
-                // editable values the user has changed are kept.
-                if (destConfigs[index].State == ConfigableState.ViewOnly
+                // Only enabled, visible entries of the same concrete type are overwritten, so
+                // disabled and hidden values are kept.
+                if (destConfigs[index].State == ConfigableState.Enable
                     && destConfigs[index].Authority != AccessAuthority.Invisible
                     && destConfigs[index].GetType() == sourceConfigs[index].GetType())
                 {

@@ -125,10 +125,17 @@ namespace GARDERA.DRALAVIA.EasyConfig.Src.Converter
             }
             catch (Exception ex)
             {
-                PromptService.ShowExceptionMessageBox(Resources.Prompt_Warn, ex.Message, System.Windows.MessageBoxButton.OK, MessageImage.Warn);
+                PromptForError(ex);
                 LoggingService.Warn(ex.StackTrace);
                 return string.Empty;
             }
+        }
+
+        // The message box stays out of GetConfigGroupFullName, so the name is built without
+        // loading a WPF type unless an error is shown.
+        private static void PromptForError(Exception ex)
+        {
+            PromptService.ShowExceptionMessageBox(Resources.Prompt_Warn, ex.Message, System.Windows.MessageBoxButton.OK, MessageImage.Warn);
         }
         /// <summary>
         /// 参数配置表格标题
