@@ -131,6 +131,41 @@ namespace Offline.Tests
             }
         }
 
+        [Fact]
+        public void A_cancelled_report_stops_and_still_closes_the_workbook()
+        {
+            string folder = PackageRoot.NewFolder();
+            var file = new OpenedConfigFile(PackageRoot.PackageModel(), Path.Combine(folder, "Config.ecfg"));
+            string report = Path.Combine(folder, "Report.xlsx");
+            var cancelled = new CancellationTokenSource();
+            cancelled.Cancel();
+
+            Assert.Throws<OperationCanceledException>(() => file.OfflineDevice.GenerateConfigReport(report, file.OfflineDevice.EditingConfigDict.Keys.ToList(), cancelled.Token));
+
+            using (var document = SpreadsheetDocument.Open(report, false))
+            {
+                Assert.Single(document.WorkbookPart.Workbook.Sheets.Elements<Sheet>());
+            }
+        }
+
+        [Fact]
+        public void Invalid_parameters_are_reported_once_per_group_before_saving()
+        {
+            string path = Path.Combine(PackageRoot.NewFolder(), "Config.ecfg");
+            var file = new OpenedConfigFile(PackageRoot.PackageModel(), path);
+            var errors = new List<string>();
+            file.GetErrorInfo(errors);
+            Assert.Empty(errors);
+
+            file.InvalidParameters.Add(Config(file.OfflineDevice, "Setup.PT1").Uri);
+            file.InvalidParameters.Add(Config(file.OfflineDevice, "Setup.PT2").Uri);
+            file.GetErrorInfo(errors);
+
+            var error = Assert.Single(errors);
+            Assert.StartsWith(path + Path.DirectorySeparatorChar, error);
+            Assert.EndsWith("Basic", error);
+        }
+
         private static string CellText(Cell cell, SharedStringTablePart shared)
         {
             if (cell.DataType != null && cell.DataType.Value == CellValues.SharedString)
