@@ -68,7 +68,6 @@ namespace Offline.Tests
                 }
                 var root = Path.Combine(Path.GetTempPath(), "offline-tests-" + Guid.NewGuid().ToString("N"));
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", root);
-                Environment.SetEnvironmentVariable("HOME", root);
                 string sample = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SamplePackage");
                 foreach (var file in Directory.GetFiles(sample))
                 {
