@@ -1,0 +1,161 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
+using GARDERA.DRALAVIA.EasyConfig;
+using ModbusDevice;
+
+namespace Batch.Tests
+{
+    /// <summary>
+    /// The program's data folder under a fresh temporary root (set before AppConfig is first read),
+    /// with the shipped PMC-53A sample package installed, and an offline config file made from it.
+    /// </summary>
+    internal static class Sample
+    {
+        public static readonly string Root = Path.Combine(Path.GetTempPath(), "batch-tests-" + Guid.NewGuid().ToString("N"));
+
+        private static readonly string SourcePackages = Path.GetFullPath(Path.Combine(
+            AppDomain.CurrentDomain.BaseDirectory, "../../../../../006_GARDERADRALAVIAEasyConfig/SupportPackage"));
+
+        private static readonly object SyncLock = new object();
+        private static DeviceModelInfo _modelInfo;
+
+        static Sample()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Root);
+            // Every frame goes to the debug log, whose manager holds WPF views. Mono compiles the
+            // log call once here, so that threads logging at the same time later don't race to
+            // load the manager's type.
+            try
+            {
+                LogMangerService.WriteDebugLog(DateTime.Now, string.Empty);
+            }
+            catch (TypeLoadException)
+            {
+            }
+            // OnlineView (WPF) initialises OnlineConfigService with its tree; the broadcast services
+            // ask it which device is online. Here it gets its state with no device online.
+            typeof(OnlineConfigService).GetField("_onlineConfig", BindingFlags.NonPublic | BindingFlags.Static)
+                .SetValue(null, new OnlineConfig());
+        }
+
+        /// <summary>
+        /// Points the program's data folder at <see cref="Root"/>; call before AppConfig is read.
+        /// </summary>
+        public static void Prepare()
+        {
+        }
+
+        /// <summary>
+        /// Loads the PMC-53A package as the program does when a config file is created.
+        /// </summary>
+        public static DeviceModelInfo ModelInfo
+        {
+            get
+            {
+                lock (SyncLock)
+                {
+                    if (_modelInfo == null)
+                    {
+                        Install("PMC-53A_Modbus");
+                        var business = BusinessInstanceCreator.Instance<ISupportPackageManagementBusiness>();
+                        string packageId = business.LoadSupportPackage("PMC-53A", "Modbus", "V1.3");
+                        _modelInfo = new DeviceModelInfo(new DeviceModel { Model = "PMC-53A", Protocol = "Modbus", ProtocolVersion = "V1.3" }, packageId);
+                    }
+                    return _modelInfo;
+                }
+            }
+        }
+
+        /// <summary>
+        /// A new offline config file of the sample model, saved and opened again.
+        /// </summary>
+        public static OfflineDevice CreateConfigFile()
+        {
+            var modelInfo = ModelInfo;
+            string file = Path.Combine(Root, Guid.NewGuid().ToString("N") + ".ecfg");
+            new OfflineDevice(modelInfo, file).SaveConfig(file);
+            return new OfflineDevice(file);
+        }
+
+        /// <summary>
+        /// Copies a shipped package into the program's SupportPackage folder. 014 joins paths with
+        /// '\': on a '/' system each file is also written under the names those joins produce.
+        /// </summary>
+        private static void Install(string packageName)
+        {
+            string target = Path.Combine(AppConfig.SupportPackageDirectory, packageName);
+            Directory.CreateDirectory(target);
+            foreach (var file in Directory.GetFiles(Path.Combine(SourcePackages, packageName)))
+            {
+                string name = Path.GetFileName(file);
+                var doc = XDocument.Load(file);
+                AddSession(name, doc);
+                doc.Save(Path.Combine(target, name));
+                if (Path.DirectorySeparatorChar != '\\')
+                {
+                    doc.Save(Path.Combine(target, "\\" + name));
+                    doc.Save(Path.Combine(AppConfig.SupportPackageDirectory, packageName + "\\" + name));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gives the package the log-in role register a batch download needs to be authorised
+        /// (a session without it has no rights), unless the package has it already.
+        /// </summary>
+        private static void AddSession(string fileName, XDocument doc)
+        {
+            if (fileName == "reg.xml" && !doc.Root.Elements("RegisterRegion").Any(r => (string)r.Attribute("Name") == "User"))
+            {
+                doc.Root.Add(new XElement("RegisterRegion", new XAttribute("Name", "User"), new XAttribute("AddrStart", "9710"), new XAttribute("Type", "normal"),
+                    new XElement("Reg", new XAttribute("RW", "RO"), new XAttribute("Type", "uint16"), new XAttribute("Addr", "9710"), "Role")));
+            }
+            if (fileName == "RoleDataInfo.xml" && !doc.Root.Elements("Command").Any(c => (string)c.Attribute("Type") == "LogInUserAuthority"))
+            {
+                doc.Root.Add(new XElement("Command", new XAttribute("Type", "LogInUserAuthority"), new XAttribute("Reg", "Reg(User.Role)")));
+            }
+        }
+
+        /// <summary>
+        /// A Modbus stand-in answering as a PMC-53A (model text at 9800, protocol version 13 at
+        /// 9821), holding the package's setup and control registers.
+        /// </summary>
+        public static ModbusDeviceServer StartPmc53A(byte slaveAddress)
+        {
+            var slave = new ModbusSlave(slaveAddress) { Log = TextWriter.Null };
+            string model = "PMC-53A";
+            for (int i = 0; i < 20; i++)
+            {
+                int high = 2 * i < model.Length ? model[2 * i] : 0;
+                int low = 2 * i + 1 < model.Length ? model[2 * i + 1] : 0;
+                slave.HoldingRegisters[(ushort)(9800 + i)] = (ushort)(high * 256 + low);
+            }
+            slave.HoldingRegisters[9821] = 13;
+            for (ushort address = 6000; address < 6200; address++)
+            {
+                slave.HoldingRegisters[address] = 0;
+            }
+            foreach (ushort coil in new ushort[] { 9600, 9601, 9700, 9701, 9702, 9703 })
+            {
+                slave.Coils[coil] = false;
+            }
+            slave.HoldingRegisters[9710] = 1;   // administrator after log-in
+            var server = new ModbusDeviceServer(slave, 0, 0);
+            server.Start();
+            return server;
+        }
+
+        /// <summary>A free port on 127.0.0.1 that nothing listens on.</summary>
+        public static int AbsentPort()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+    }
+}
