@@ -21,6 +21,9 @@ namespace Batch.Tests
 
         private static readonly object SyncLock = new object();
         private static DeviceModelInfo _modelInfo;
+        private static DeviceModelInfo _dlt645ModelInfo;
+
+        public const string Dlt645Model = "DLT645-M1";
 
         static Sample()
         {
@@ -70,11 +73,35 @@ namespace Batch.Tests
         }
 
         /// <summary>
-        /// A new offline config file of the sample model, saved and opened again.
+        /// Loads the DL/T 645 meter package as the program does when a config file is created.
         /// </summary>
-        public static OfflineDevice CreateConfigFile()
+        public static DeviceModelInfo Dlt645ModelInfo
         {
-            var modelInfo = ModelInfo;
+            get
+            {
+                lock (SyncLock)
+                {
+                    if (_dlt645ModelInfo == null)
+                    {
+                        // A meter gives its model in 10 bytes (0x0400040B): the package is installed
+                        // under a model name that fits, as a meter can answer it.
+                        Install("DLT645-Meter_DLT645", "DLT645-Meter", Dlt645Model);
+                        var business = BusinessInstanceCreator.Instance<ISupportPackageManagementBusiness>();
+                        string packageId = business.LoadSupportPackage(Dlt645Model, "DLT645", "V1.0");
+                        _dlt645ModelInfo = new DeviceModelInfo(new DeviceModel { Model = Dlt645Model, Protocol = "DLT645", ProtocolVersion = "V1.0" }, packageId);
+                    }
+                    return _dlt645ModelInfo;
+                }
+            }
+        }
+
+        /// <summary>
+        /// A new offline config file of the sample model (or of the given one), saved and opened
+        /// again.
+        /// </summary>
+        public static OfflineDevice CreateConfigFile(DeviceModelInfo modelInfo = null)
+        {
+            modelInfo = modelInfo ?? ModelInfo;
             string file = Path.Combine(Root, Guid.NewGuid().ToString("N") + ".ecfg");
             new OfflineDevice(modelInfo, file).SaveConfig(file);
             return new OfflineDevice(file);
@@ -84,14 +111,20 @@ namespace Batch.Tests
         /// Copies a shipped package into the program's SupportPackage folder. 014 joins paths with
         /// '\': on a '/' system each file is also written under the names those joins produce.
         /// </summary>
-        private static void Install(string packageName)
+        private static void Install(string packageName, string model = null, string newModel = null)
         {
+            string source = Path.Combine(SourcePackages, packageName);
+            if (newModel != null)
+            {
+                packageName = packageName.Replace(model, newModel);
+            }
             string target = Path.Combine(AppConfig.SupportPackageDirectory, packageName);
             Directory.CreateDirectory(target);
-            foreach (var file in Directory.GetFiles(Path.Combine(SourcePackages, packageName)))
+            foreach (var file in Directory.GetFiles(source))
             {
                 string name = Path.GetFileName(file);
-                var doc = XDocument.Load(file);
+                string text = File.ReadAllText(file);
+                var doc = XDocument.Parse(newModel == null ? text : text.Replace(model, newModel));
                 AddSession(name, doc);
                 doc.Save(Path.Combine(target, name));
                 if (Path.DirectorySeparatorChar != '\\')
