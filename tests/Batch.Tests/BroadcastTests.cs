@@ -61,6 +61,8 @@ namespace Batch.Tests
                 };
                 var result = WaitCompleted(h => { service.BroadcastCompleted += h; service.BeginBroadcast(broadcast); });
                 Assert.Null(result.Error);
+                // A broadcast gets no reply: wait until the device has taken it.
+                WaitFor(() => device.Slave.HoldingRegisters[100] != 0 ? "taken" : null);
                 // Year-2000 and month, day and hour, minute and second, milliseconds.
                 Assert.Equal(new ushort[] { 24 * 256 + 2, 29 * 256 + 23, 58 * 256 + 7, 123 }, Registers(device, 100));
 

@@ -22,6 +22,7 @@ namespace Batch.Tests
         private static readonly object SyncLock = new object();
         private static DeviceModelInfo _modelInfo;
         private static DeviceModelInfo _dlt645ModelInfo;
+        private static bool _installed;
 
         public const string Dlt645Model = "DLT645-M1";
 
@@ -62,7 +63,7 @@ namespace Batch.Tests
                 {
                     if (_modelInfo == null)
                     {
-                        Install("PMC-53A_Modbus");
+                        InstallPackages();
                         var business = BusinessInstanceCreator.Instance<ISupportPackageManagementBusiness>();
                         string packageId = business.LoadSupportPackage("PMC-53A", "Modbus", "V1.3");
                         _modelInfo = new DeviceModelInfo(new DeviceModel { Model = "PMC-53A", Protocol = "Modbus", ProtocolVersion = "V1.3" }, packageId);
@@ -83,15 +84,28 @@ namespace Batch.Tests
                 {
                     if (_dlt645ModelInfo == null)
                     {
-                        // A meter gives its model in 10 bytes (0x0400040B): the package is installed
-                        // under a model name that fits, as a meter can answer it.
-                        Install("DLT645-Meter_DLT645", "DLT645-Meter", Dlt645Model);
+                        InstallPackages();
                         var business = BusinessInstanceCreator.Instance<ISupportPackageManagementBusiness>();
                         string packageId = business.LoadSupportPackage(Dlt645Model, "DLT645", "V1.0");
                         _dlt645ModelInfo = new DeviceModelInfo(new DeviceModel { Model = Dlt645Model, Protocol = "DLT645", ProtocolVersion = "V1.0" }, packageId);
                     }
                     return _dlt645ModelInfo;
                 }
+            }
+        }
+
+        /// <summary>
+        /// The program scans the package folder once, so both packages go in before the first load.
+        /// </summary>
+        private static void InstallPackages()
+        {
+            if (!_installed)
+            {
+                Install("PMC-53A_Modbus");
+                // A meter gives its model in 10 bytes (0x0400040B): the package is installed
+                // under a model name that fits, as a meter can answer it.
+                Install("DLT645-Meter_DLT645", "DLT645-Meter", Dlt645Model);
+                _installed = true;
             }
         }
 
