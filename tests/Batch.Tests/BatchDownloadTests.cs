@@ -18,9 +18,7 @@ namespace Batch.Tests
             {
                 CommunicationType = CommType.ModbusTcp,
                 EthernetConfig = new EthernetSettings { IpAddr = "127.0.0.1", Port = port },
-                DeviceId = deviceId,
-                ReadTimeout = 1000,
-                WriteTimeout = 1000
+                DeviceId = deviceId
             };
         }
 
@@ -78,9 +76,7 @@ namespace Batch.Tests
                 {
                     CommunicationType = CommType.TcpRtu,
                     EthernetConfig = new EthernetSettings { IpAddr = "127.0.0.1", Port = server.RtuPort },
-                    DeviceId = (byte)2,
-                    ReadTimeout = 500,
-                    WriteTimeout = 500
+                    DeviceId = (byte)2
                 };
                 var downloader = new BatchDownloadService().BuildBatchDownloader(device.ModelInfo.Protocol, line, new List<byte> { 1, 2 });
                 Assert.IsType<SerialBatchDownloader>(downloader);

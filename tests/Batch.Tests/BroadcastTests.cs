@@ -90,7 +90,6 @@ namespace Batch.Tests
                     TimeRegStartAddr = 200,
                     Time = DateTime.Now
                 };
-                timing.CommSettings.ReadTimeout = 300;
 
                 var result = WaitCompleted(h => { service.TimingCompleted += h; service.BeginTiming(timing); });
 

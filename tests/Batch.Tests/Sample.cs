@@ -39,6 +39,9 @@ namespace Batch.Tests
             catch (TypeLoadException)
             {
             }
+            // Silent devices are given up on sooner, as the settings dialog can set it.
+            AppConfig.CommSettings.ReadTimeout = 1000;
+            AppConfig.CommSettings.WriteTimeout = 1000;
             // OnlineView (WPF) initialises OnlineConfigService with its tree; the broadcast services
             // ask it which device is online. Here it gets its state with no device online.
             typeof(OnlineConfigService).GetField("_onlineConfig", BindingFlags.NonPublic | BindingFlags.Static)
