@@ -64,6 +64,33 @@ namespace Batch.Tests
     
 
         [Fact]
+        public void DevicesOfAnotherModelOrOlderProtocolOrWithoutWriteRightGetNothing()
+        {
+            var device = Sample.CreateConfigFile();
+            using (ModbusDeviceServer otherModel = Sample.StartPmc53A(1, model: "PMC-99"),
+                   olderProtocol = Sample.StartPmc53A(1, protocolVersion: 12),
+                   noRight = Sample.StartPmc53A(1, role: 7))
+            {
+                var downloader = new BatchDownloadService().BuildBatchDownloader(device.ModelInfo.Protocol,
+                    new List<CommunicationSettings> { Tcp(otherModel.TcpPort, 1), Tcp(olderProtocol.TcpPort, 1), Tcp(noRight.TcpPort, 1) });
+
+                var reports = Run(downloader, device, CancellationToken.None);
+
+                var errors = reports.Where(r => r.Error != null).Select(r => r.Error).ToList();
+                Assert.Equal(3, errors.Count);
+                var texts = GARDERA.DRALAVIA.EasyConfig.Properties.Resources.ResourceManager;
+                Assert.Contains(errors, e => e is DevCommException && e.Message == string.Format(texts.GetString("Exception_DeviceTypeNotMatch"), "PMC-53A"));
+                Assert.Contains(errors, e => e is DevCommException && e.Message == string.Format(texts.GetString("Exception_ProtocolVersionNotCompatible"), "V1.3"));
+                Assert.Single(errors.OfType<UserManagementException>());
+                Assert.DoesNotContain(reports, r => r.Progress == 100);
+                foreach (var server in new[] { otherModel, olderProtocol, noRight })
+                {
+                    Assert.Equal(0, server.Slave.HoldingRegisters[6001]);
+                }
+            }
+        }
+
+        [Fact]
         public void ConfigFileGoesToEachIdOnOneLineAndTheSilentIdFails()
         {
             var device = Sample.CreateConfigFile();

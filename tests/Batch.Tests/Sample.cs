@@ -171,19 +171,19 @@ namespace Batch.Tests
 
         /// <summary>
         /// A Modbus stand-in answering as a PMC-53A (model text at 9800, protocol version 13 at
-        /// 9821), holding the package's setup and control registers.
+        /// 9821, or the given ones), holding the package's setup and control registers, and
+        /// giving the role after log-in.
         /// </summary>
-        public static ModbusDeviceServer StartPmc53A(byte slaveAddress)
+        public static ModbusDeviceServer StartPmc53A(byte slaveAddress, string model = "PMC-53A", ushort protocolVersion = 13, ushort role = 1)
         {
             var slave = new ModbusSlave(slaveAddress) { Log = TextWriter.Null };
-            string model = "PMC-53A";
             for (int i = 0; i < 20; i++)
             {
                 int high = 2 * i < model.Length ? model[2 * i] : 0;
                 int low = 2 * i + 1 < model.Length ? model[2 * i + 1] : 0;
                 slave.HoldingRegisters[(ushort)(9800 + i)] = (ushort)(high * 256 + low);
             }
-            slave.HoldingRegisters[9821] = 13;
+            slave.HoldingRegisters[9821] = protocolVersion;
             for (ushort address = 6000; address < 6200; address++)
             {
                 slave.HoldingRegisters[address] = 0;
@@ -192,7 +192,7 @@ namespace Batch.Tests
             {
                 slave.Coils[coil] = false;
             }
-            slave.HoldingRegisters[9710] = 1;   // administrator after log-in
+            slave.HoldingRegisters[9710] = role;   // 1: administrator after log-in
             var server = new ModbusDeviceServer(slave, 0, 0);
             server.Start();
             return server;
