@@ -22,11 +22,11 @@ namespace Batch.Tests
             };
         }
 
-        private static List<ProgressEventArgs> Run(BatchDownloader downloader, OfflineDevice device, CancellationToken token)
+        private static List<ProgressEventArgs> Run(BatchDownloader downloader, OfflineDevice device, CancellationToken token, Action<ProgressEventArgs> onReport = null)
         {
             var reports = new ConcurrentQueue<ProgressEventArgs>();
             var completed = new ManualResetEventSlim();
-            downloader.ProgressChanged += (s, a) => reports.Enqueue(a);
+            downloader.ProgressChanged += (s, a) => { reports.Enqueue(a); if (onReport != null) onReport(a); };
             downloader.DownloadCompleted += (s, a) => completed.Set();
 
             new BatchDownloadService().BeginDownload(downloader, device.ModelInfo, device.EditingConfigDict.Values.ToList(), token);
@@ -114,6 +114,31 @@ namespace Batch.Tests
                 Assert.Contains(reports, r => r.SubjectId == "127.0.0.1:1" && r.Progress == 100 && r.Error == null);
                 Assert.DoesNotContain(reports, r => r.SubjectId == "127.0.0.1:1" && r.Error != null);
                 Assert.Contains(reports, r => r.SubjectId == "127.0.0.1:2" && r.Error != null);
+            }
+        }
+
+        [Fact]
+        public void CancelAfterTheFirstIdEndsTheBatchAsCancelled()
+        {
+            var device = Sample.CreateConfigFile();
+            using (ModbusDeviceServer server = Sample.StartPmc53A(1))
+            {
+                var line = new CommunicationSettings
+                {
+                    CommunicationType = CommType.TcpRtu,
+                    EthernetConfig = new EthernetSettings { IpAddr = "127.0.0.1", Port = server.RtuPort },
+                    DeviceId = (byte)2
+                };
+                var downloader = new BatchDownloadService().BuildBatchDownloader(device.ModelInfo.Protocol, line, new List<byte> { 1, 2 });
+                var cancel = new CancellationTokenSource();
+                string finished = GARDERA.DRALAVIA.EasyConfig.Properties.Resources.DownloadFinished;
+
+                var reports = Run(downloader, device, cancel.Token, r => { if (r.Description == finished) cancel.Cancel(); });
+
+                Assert.Contains(reports, r => r.SubjectId == "127.0.0.1:1" && r.Description == finished);
+                var last = reports.Last();
+                Assert.Equal("127.0.0.1:2", last.SubjectId);
+                Assert.IsAssignableFrom<OperationCanceledException>(last.Error);
             }
         }
 
