@@ -205,9 +205,9 @@ namespace GARDERA.DRALAVIA.ControlLibrary
             {
                 switch (config.State)
                 {
-                    // NotConfigable and CantReadOrWrite both hide the row; only Normal brings it
+                    // Hidden and Disable both hide the row; only Enable brings it
                     // back.
-                    case ConfigableState.NotConfigable:
+                    case ConfigableState.Hidden:
 
                         if (row.CanVisible)
                         {
@@ -215,13 +215,13 @@ namespace GARDERA.DRALAVIA.ControlLibrary
                         }
 
                         break;
-                    case ConfigableState.CantReadOrWrite:
+                    case ConfigableState.Disable:
                         if (row.CanVisible)
                         {
                             row.CanVisible = false;
                         }
                         break;
-                    case ConfigableState.Normal:
+                    case ConfigableState.Enable:
                         if (!row.CanVisible)
                         {
                             // IsVisibility is set before CanVisible when a row is shown again.

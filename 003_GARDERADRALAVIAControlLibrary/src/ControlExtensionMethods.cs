@@ -120,7 +120,7 @@ namespace GARDERA.DRALAVIA.ControlLibrary
         /// <typeparam name="T"></typeparam>  
         /// <param name="obj"></param>  
         /// <returns></returns>  
-        public static T VisualDownwardSearch<T>(DependencyObject obj) where T : FrameworkElement
+        public static T VisualDownwardSearch<T>(this DependencyObject obj) where T : FrameworkElement
         {
             if (obj is T)
             {

@@ -149,7 +149,7 @@ namespace GARDERA.DRALAVIA.ControlLibrary
 
         /// <summary>
         /// Writes the value into the config entry that RecordUri points to. Only file-hosted
-        /// records get IsEdited recomputed; server-hosted records leave it unchanged. Any exception
+        /// records get IsEdited recomputed; online records leave it unchanged. Any exception
         /// is shown to the user and logged rather than rethrown, so callers never see a failed
         /// save.
         /// </summary>
@@ -173,7 +173,7 @@ namespace GARDERA.DRALAVIA.ControlLibrary
                         this.IsEdited = offlineDev.IsConfigDirty(RecordUri, value);
                     }
                 }
-                else if (RecordUri.HostKind == Uri.UriHostKind.Server)
+                else if (RecordUri.HostKind == Uri.UriHostKind.OnlineDevice)
                 {
                     ParameterConfig config = OnlineConfigService.GetConfigData(RecordUri);
 
@@ -185,7 +185,7 @@ namespace GARDERA.DRALAVIA.ControlLibrary
             }
             catch (Exception error)
             {
-                PromptService.ShowExceptionMessageBox(Resources.Prompt_Warn, error.Message, MessageBoxButton.OK, MessageImage.Warning);
+                PromptService.ShowExceptionMessageBox(Resources.Prompt_Warn, error.Message, MessageBoxButton.OK, MessageImage.Warn);
                 LoggingService.Warn(error.StackTrace);
             }
         }

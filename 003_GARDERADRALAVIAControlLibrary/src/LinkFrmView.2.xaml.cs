@@ -51,7 +51,7 @@ namespace GARDERA.DRALAVIA.ControlLibrary
             ParameterConfig config = null;
 
             // Any other host kind yields null, so nothing is built.
-            if (_configUri.HostKind == Uri.UriHostKind.ConfigDevice)
+            if (_configUri.HostKind == Uri.UriHostKind.OnlineDevice)
             {
                 config = OnlineConfigService.GetDeviceResource(_configUri) as ParameterConfig;
             }

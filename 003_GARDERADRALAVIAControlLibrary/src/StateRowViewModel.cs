@@ -43,7 +43,7 @@ namespace GARDERA.DRALAVIA.ControlLibrary
         {
             // Offline and online records are saved through their own configuration services. Any
             // other host kind is ignored.
-            if (RecordUri.HostKind == Uri.UriHostKind.Function)
+            if (RecordUri.HostKind == Uri.UriHostKind.ConfigFile)
             {
                 StateConfig data = OfflineConfigService.GetConfigData(RecordUri) as StateConfig;
                 if (data != null)
@@ -51,7 +51,7 @@ namespace GARDERA.DRALAVIA.ControlLibrary
                     SetStateConfigValue(data as StateConfig,value);
                 }
             }
-            else if (RecordUri.HostKind == Uri.UriHostKind.OnlineFunction)
+            else if (RecordUri.HostKind == Uri.UriHostKind.OnlineDevice)
             {
                 StateConfig data = GARDERA.DRALAVIA.EasyConfig.OnlineConfigService.GetConfigData(RecordUri) as StateConfig;
                 if (data != null)

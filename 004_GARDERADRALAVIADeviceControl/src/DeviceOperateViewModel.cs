@@ -5,8 +5,6 @@ using System.Windows.Controls;
 using GARDERA.DRALAVIA.EasyConfig;
 using GARDERA.DRALAVIA.ControlLibrary;
 using System.Reflection;
-using GARDERA.DRALAVIA.DeviceControl.Properties;
-using GARDERA.DRALAVIA.EasyConfig.Primitive;
 
 
 
@@ -139,10 +137,10 @@ namespace GARDERA.DRALAVIA.DeviceControl
                     // change to Disabled shows the button greyed out instead.
                     switch (cmd.State)
                     {
-                        case ConfigableState.NotDefined:
+                        case ConfigableState.Hidden:
                             btn.Visibility = Visibility.Collapsed;
                             break;
-                        case ConfigableState.Disabled:
+                        case ConfigableState.Disable:
                             btn.Visibility = Visibility.Collapsed;
                             break;
                         default:
@@ -190,10 +188,10 @@ namespace GARDERA.DRALAVIA.DeviceControl
 
                     switch (cmd.State)
                     {
-                        case ConfigableState.NotDefined:
+                        case ConfigableState.Hidden:
                             btn.Visibility = Visibility.Collapsed;
                             break;
-                        case ConfigableState.Disabled:
+                        case ConfigableState.Disable:
                             btn.Visibility = Visibility.Collapsed;
                             break;
                         default:
@@ -274,16 +272,16 @@ namespace GARDERA.DRALAVIA.DeviceControl
                     }
                     else if (property == "State")
                     {
-                        if (cmd.State == ConfigableState.NotDefined)
+                        if (cmd.State == ConfigableState.Hidden)
                         {
                             btn.Visibility = Visibility.Collapsed;
                         }
-                        else if (cmd.State == ConfigableState.Disabled)
+                        else if (cmd.State == ConfigableState.Disable)
                         {
                             btn.Visibility = Visibility.Visible;
                             btn.IsEnabled = false;
                         }
-                        else if (cmd.State == ConfigableState.Valid)
+                        else if (cmd.State == ConfigableState.Enable)
                         {
                             btn.Visibility = Visibility.Visible;
                             btn.IsEnabled = true;
@@ -321,16 +319,16 @@ namespace GARDERA.DRALAVIA.DeviceControl
                         }
                         if (property == "State")
                         {
-                            if (cmd.State == ConfigableState.NotDefined)
+                            if (cmd.State == ConfigableState.Hidden)
                             {
                                 btn.Visibility = Visibility.Collapsed;
 
                             }
-                            else if (cmd.State == ConfigableState.Disabled)
+                            else if (cmd.State == ConfigableState.Disable)
                             {
                                 btn.Visibility = Visibility.Collapsed;
                             }
-                            else if (cmd.State == ConfigableState.Valid)
+                            else if (cmd.State == ConfigableState.Enable)
                             {
                                 btn.Visibility = Visibility.Visible;
                                 btn.IsEnabled = true;

@@ -6,6 +6,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using GARDERA.DRALAVIA.ControlLibrary;
 using GARDERA.DRALAVIA.EasyConfig;
+using WindowHelper = GARDERA.DRALAVIA.EasyConfig.WindowHelper;
 using System.Windows.Media.Media3D;
 
 

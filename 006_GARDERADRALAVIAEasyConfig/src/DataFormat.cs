@@ -50,7 +50,17 @@ namespace GARDERA.DRALAVIA.EasyConfig
         /// <summary>
         /// 浮点数64 低高 字
         /// </summary>
-        Fp64 = 8
+        Fp64 = 8,
+
+        /// <summary>
+        /// 小端的32位无符号数：寄存器字节(DataBytes)中第一个字节为最低字节
+        /// </summary>
+        UInt32Le = 9,
+
+        /// <summary>
+        /// 小端的32位有符号数
+        /// </summary>
+        Int32Le = 10
 
 
     }

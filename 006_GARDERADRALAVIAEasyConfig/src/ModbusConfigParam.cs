@@ -268,6 +268,10 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     return BitConverter.ToSingle(ConvertToBytes(), 0);
                 case DataFormat.Fp64:
                     return BitConverter.ToDouble(ConvertToBytes(), 0);
+                case DataFormat.UInt32Le:
+                    return BitConverter.ToUInt32(ConvertLittleEndianBytes(), 0);
+                case DataFormat.Int32Le:
+                    return BitConverter.ToInt32(ConvertLittleEndianBytes(), 0);
             }
             // Non-numeric formats such as Section give null.
             return null;
@@ -283,6 +287,20 @@ namespace GARDERA.DRALAVIA.EasyConfig
             // Trailing and leading zero bytes from padding are removed after decoding.
             string result = encoding.GetString(DataBytes);
             return result.Trim('\0');
+        }
+
+        /// <summary>
+        /// 寄存器字节按小端(第一个字节最低)解释时的4字节数组(本机字节序)
+        /// </summary>
+        private byte[] ConvertLittleEndianBytes()
+        {
+            byte[] bytes = new byte[4];
+            Array.Copy(DataBytes, bytes, Math.Min(4, Data.Count * 2));
+            if (!BitConverter.IsLittleEndian)
+            {
+                Array.Reverse(bytes);
+            }
+            return bytes;
         }
 
         /// <summary>

@@ -333,7 +333,7 @@ namespace GARDERA.DRALAVIA.FontConfig
         {
             // Reads from the offline store for offline URIs. Any other host kind goes to the
             // online store.
-            if (uri.HostKind == Uri.UriHostKind.OfflineConfigUri)
+            if (uri.HostKind == Uri.UriHostKind.ConfigFile)
                 return OfflineConfigService.GetConfigData(uri);
             else
                 return OnlineConfigService.GetConfigData(uri);

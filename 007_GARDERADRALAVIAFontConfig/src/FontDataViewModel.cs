@@ -241,7 +241,7 @@ namespace GARDERA.DRALAVIA.FontConfig
             _externalService = ExternalProcessService.Instance<CharacterExternalProcessService>();
             switch (RecordUri.HostKind)
             {
-                case Uri.UriHostKind.OfflineDevice:
+                case Uri.UriHostKind.ConfigFile:
                     _deviceModelInfo = OfflineConfigService.GetConfigFileByUri(RecordUri).OfflineDevice.ModelInfo;
                     _characterService = new CustomizedCharacterService(_deviceModelInfo);
                     _itemDesc = Resources.Config + OfflineConfigService.GetConfigFileByUri(RecordUri).FileName;
@@ -358,7 +358,7 @@ namespace GARDERA.DRALAVIA.FontConfig
             // On failure the handlers are removed so that a later success event cannot apply stale
             // data.
             _externalService.ClearEventsHandler();
-            PromptService.ShowExceptionMessageBox(Resources.Prompt_Warn, e.UserState as string, MessageBoxButton.OK, MessageImage.Error);
+            PromptService.ShowExceptionMessageBox(Resources.Prompt_Warn, e.UserState as string, MessageBoxButton.OK, MessageImage.Failed);
 
         }
 
@@ -406,7 +406,7 @@ namespace GARDERA.DRALAVIA.FontConfig
         {
             try
             {
-                if (RecordUri.HostKind == Uri.UriHostKind.OfflineDevice)
+                if (RecordUri.HostKind == Uri.UriHostKind.ConfigFile)
                 {
                     var currConfig = OfflineConfigService.GetConfigData(RecordUri) as CustomizedCharacterConfig;
                     if (currConfig != null)
@@ -451,7 +451,7 @@ namespace GARDERA.DRALAVIA.FontConfig
             }
             catch (Exception e)
             {
-                PromptService.ShowExceptionMessageBox(Resources.Prompt_Warn, e.Message, MessageBoxButton.OK, MessageImage.Error);
+                PromptService.ShowExceptionMessageBox(Resources.Prompt_Warn, e.Message, MessageBoxButton.OK, MessageImage.Failed);
                 LoggingService.Warn(e.StackTrace);
             }
         }

@@ -18,7 +18,7 @@ namespace GARDERA.DRALAVIA.FontConfig
         {
             // Unlike the online binding, there is no function type check. A custom-character first
             // entry is enough.
-            if (uri.HostKind == Uri.UriHostKind.OfflineConfigUri)
+            if (uri.HostKind == Uri.UriHostKind.ConfigFile)
             {
                 ParamConfigGroup configGroup = OfflineConfigService.GetConfigGroupData(uri);
 

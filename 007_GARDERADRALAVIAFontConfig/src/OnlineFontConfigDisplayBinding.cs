@@ -21,7 +21,7 @@ namespace GARDERA.DRALAVIA.FontConfig
         {
             // Only online config URIs are accepted here. The group type and the function type are
             // then both checked before a font pane is offered.
-            if (uri.HostKind == Uri.UriHostKind.OnlineConfigUri)
+            if (uri.HostKind == Uri.UriHostKind.OnlineDevice)
             {
                 ParamConfigGroup configGroup = OnlineConfigService.GetFunctionGroupData(uri) as ParamConfigGroup;
 

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using GARDERA.DRALAVIA.EasyConfig;
-using GARDERA.DRALAVIA.Historical.Parameters;
 using GARDERA.DRALAVIA.ControlLibrary;
+using BaseViewModel = GARDERA.DRALAVIA.ControlLibrary.BaseViewModel;
 using GARDERA.DRALAVIA.Historical.Properties;
 
 namespace GARDERA.DRALAVIA.Historical

@@ -7,6 +7,7 @@ using GARDERA.DRALAVIA.EasyConfig;
 using GARDERA.DRALAVIA.EasyConfig.Properties;
 using GARDERA.ZENRIREX.Framework;
 using GARDERA.ZENRIREX.Framework.Presentation;
+using ThreadTransform = GARDERA.DRALAVIA.EasyConfig.ThreadTransform;
 using Uri = GARDERA.DRALAVIA.EasyConfig.Uri;
 
 namespace GARDERA.DRALAVIA.Historical
@@ -207,7 +208,7 @@ namespace GARDERA.DRALAVIA.Historical
                     catch (Exception ex)
                     {
                         PromptService.ShowExceptionMessageBox(
-                            Properties.Resources.Prompt_Warn, ex.Message, MessageBoxButton.OK, MessageImage.Error);
+                            Properties.Resources.Prompt_Warn, ex.Message, MessageBoxButton.OK, MessageImage.Failed);
                         LoggingService.Warn(ex.StackTrace);
                     }
                 }

@@ -8,6 +8,7 @@ using GARDERA.DRALAVIA.ControlLibrary;
 using System.Windows;
 using System.Windows.Threading;
 using GARDERA.ZENRIREX.Framework.Presentation;
+using ThreadTransform = GARDERA.DRALAVIA.EasyConfig.ThreadTransform;
 using System.Threading;
 using GARDERA.DRALAVIA.Historical.Properties;
 using GARDERA.ZENRIREX.Framework;
@@ -217,7 +218,7 @@ namespace GARDERA.DRALAVIA.Historical
                 }
                 catch (Exception ex)
                 {
-                    PromptService.ShowExceptionMessageBox(Resources.Prompt_Warn, ex.Message, MessageBoxButton.OK, MessageImage.Warning);
+                    PromptService.ShowExceptionMessageBox(Resources.Prompt_Warn, ex.Message, MessageBoxButton.OK, MessageImage.Warn);
                     LoggingService.Warn(ex.StackTrace);
                 }
             }
@@ -235,7 +236,7 @@ namespace GARDERA.DRALAVIA.Historical
             {
                 // The row can be shown only when no sub config is Disabled or Hidden. A group with
                 // no sub configs passes this test, because All on an empty list is true.
-                var result = config.SubConfigs.All(subConfig => subConfig.State != ConfigableState.Disabled && subConfig.State != ConfigableState.Hidden);
+                var result = config.SubConfigs.All(subConfig => subConfig.State != ConfigableState.Disable && subConfig.State != ConfigableState.Hidden);
                 if (result)
                 {
                     row.IsVisibility = true;

@@ -1,8 +1,4 @@
-using GARDERA.DRALAVIA.Client;
-using GARDERA.DRALAVIA.Common.ServiceInterface;
 using GARDERA.DRALAVIA.EasyConfig;
-using GARDERA.DRALAVIA.Historical.Views;
-using GARDERA.DRALAVIA.Historical.WithOrder;
 using System;
 using System.Collections.Generic;
 using System.Windows.Controls;

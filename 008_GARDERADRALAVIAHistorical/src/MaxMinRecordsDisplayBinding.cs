@@ -18,7 +18,7 @@ namespace GARDERA.DRALAVIA.Historical
         {
             // Only function group Uris are handled; anything else, or a group with no data, is
             // rejected.
-            if (uri.HostKind == Uri.UriHostKind.FunctionGroup)
+            if (uri.HostKind == Uri.UriHostKind.OnlineDevice)
             {
                 var functionGroup = OnlineConfigService.GetFunctionGroupData(uri);
                 if (functionGroup != null)

@@ -97,7 +97,7 @@ namespace GARDERA.DRALAVIA.Historical
             }
             catch (Exception ex)
             {
-                PromptService.ShowExceptionMessageBox(Resources.Prompt_Warn, ex.Message, System.Windows.MessageBoxButton.OK, MessageImage.Warning);
+                PromptService.ShowExceptionMessageBox(Resources.Prompt_Warn, ex.Message, System.Windows.MessageBoxButton.OK, MessageImage.Warn);
                 LoggingService.Warn(ex.StackTrace);
 
                 return string.Empty;

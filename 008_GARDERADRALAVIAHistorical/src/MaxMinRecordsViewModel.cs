@@ -163,7 +163,7 @@ namespace GARDERA.DRALAVIA.Historical
                     DateTime.Now,
                     string.Format(Resources.Log_ReadFromDevice_Failed, modelStr, ((HistoricDataGroup)this._dataReader.DataGroup).GroupName, LogMangerService.GetFirstRowStr(arg.Error.Message)));
                 PromptService.ShowExceptionMessageBox(
-                    Resources.Prompt_Warn, arg.Error.Message, MessageBoxButton.OK, MessageImage.Error);
+                    Resources.Prompt_Warn, arg.Error.Message, MessageBoxButton.OK, MessageImage.Failed);
             }
             else if (arg.Cancelled)
             {
@@ -222,7 +222,7 @@ namespace GARDERA.DRALAVIA.Historical
                     DateTime.Now,
                     string.Format(Resources.Log_ExportHistory_Failed, modelStr, ((HistoricDataGroup)this._dataReader.DataGroup).GroupName, LogMangerService.GetFirstRowStr(arg.Error.Message)));
                 PromptService.ShowExceptionMessageBox(
-                    Resources.Prompt_Warn, arg.Error.Message, MessageBoxButton.OK, MessageImage.Error);
+                    Resources.Prompt_Warn, arg.Error.Message, MessageBoxButton.OK, MessageImage.Failed);
             }
             else if (arg.Cancelled)
             {

@@ -1,6 +1,7 @@
 using System;
 using GARDERA.DRALAVIA.Historical.Properties;
 using GARDERA.DRALAVIA.ControlLibrary;
+using BaseViewModel = GARDERA.DRALAVIA.ControlLibrary.BaseViewModel;
 using GARDERA.DRALAVIA.EasyConfig;
 
 namespace GARDERA.DRALAVIA.Historical

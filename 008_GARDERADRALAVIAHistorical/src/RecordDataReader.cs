@@ -249,7 +249,7 @@ namespace GARDERA.DRALAVIA.Historical
     ConfigReportConverter.RecordHistoricalDataConvertToReportData(DataGroup.GroupName, DataGroup.DataPropertyName,
     records);
 
-                    if (!reportService.WriteDataToConfigReport(reportSheetConfigs, ref firstErr, false))
+                    if (!reportService.WriteDataToConfigReport(reportSheetConfigs, out firstErr, false))
                     {
                         throw new ReportSheetException(DataGroup.Uri, firstErr);
                     }
@@ -261,7 +261,7 @@ namespace GARDERA.DRALAVIA.Historical
             {
                 // Always runs, even on cancellation or error, to finalize the report file. An
                 // exception thrown here replaces any exception already in flight.
-                if (!reportService.WriteDataToConfigReport(new List<SheetConfig>(), ref firstErr, true))
+                if (!reportService.WriteDataToConfigReport(new List<SheetConfig>(), out firstErr, true))
                 {
                     throw new ReportSheetException(DataGroup.Uri, firstErr);
                 }

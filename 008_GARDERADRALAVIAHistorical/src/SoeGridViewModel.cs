@@ -6,6 +6,7 @@ using GARDERA.DRALAVIA.ControlLibrary;
 using GARDERA.DRALAVIA.EasyConfig;
 using GARDERA.DRALAVIA.EasyConfig.Properties;
 using GARDERA.ZENRIREX.Framework.Presentation;
+using ThreadTransform = GARDERA.DRALAVIA.EasyConfig.ThreadTransform;
 using Uri = GARDERA.DRALAVIA.EasyConfig.Uri;
 
 namespace GARDERA.DRALAVIA.Historical

@@ -1,15 +1,8 @@
-using GARDERA.DRALAVIA.Historical.Views;
-using GARDERA.DRALAVIA.Historical.WithOrder;
 using System;
 using System.Collections.Generic;
-using GARDERA.DRALAVIA.Client;
-using GARDERA.DRALAVIA.Common;
-using GARDERA.DRALAVIA.Common.ServiceInterface;
 using GARDERA.DRALAVIA.EasyConfig;
 using System.Windows.Controls;
 using System.Web;
-using GARDERA.DRALAVIA.Historical.ViewModel;
-using GARDERA.DRALAVIA.ParameterModel;
 using Uri = GARDERA.DRALAVIA.EasyConfig.Uri;
 
 namespace GARDERA.DRALAVIA.Historical

@@ -9,6 +9,7 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using GARDERA.DRALAVIA.EasyConfig;
 using GARDERA.DRALAVIA.ControlLibrary;
+using BaseViewModel = GARDERA.DRALAVIA.ControlLibrary.BaseViewModel;
 using GARDERA.ZENRIREX.Framework;
 using Microsoft.Win32;
 using SortDirection = System.Web.UI.WebControls.SortDirection;

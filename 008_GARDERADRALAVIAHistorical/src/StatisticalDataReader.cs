@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using GARDERA.DRALAVIA.EasyConfig;
-using GARDERA.DRALAVIA.EasyConfig.Src.Accessor;
 using GARDERA.DRALAVIA.Historical.Properties;
-using GARDERA.DRALAVIA.Toolkits.Excel;
 using GARDERA.DRALAVIA.Toolkits.Interface;
 
 namespace GARDERA.DRALAVIA.Historical
@@ -63,7 +61,7 @@ namespace GARDERA.DRALAVIA.Historical
             // Each row becomes one record whose column names come from DataPropertyName.
             List<RecordData> listRecords = new List<RecordData>();
             ConvertDataItemToRecord(DataGroup.DataItemCollection, listRecords);
-            var reportDataList = Toolkits.Src.Converter.RecordExcelConverter.RecordHistoricalDataConvertToReportData(DataGroup.GroupName,DataGroup.DataPropertyName,listRecords);
+            var reportDataList = EasyConfig.Src.Converter.ConfigReportConverter.RecordHistoricalDataConvertToReportData(DataGroup.GroupName,DataGroup.DataPropertyName,listRecords);
             
             if (!service.WriteDataToConfigReport(reportDataList, out strError, true))
             {

@@ -1,10 +1,8 @@
 using System.Windows.Controls;
 using GARDERA.DRALAVIA.Historical.Properties;
-using GARDERA.ZENRIREX.Framework.UI;
 using GARDERA.DRALAVIA.Toolkits.Interface;
 using GARDERA.DRALAVIA.EasyConfig;
 using GARDERA.DRALAVIA.EasyConfig.Src.Converter;
-using GARDERA.DRALAVIA.ParameterModel;
 
 
 namespace GARDERA.DRALAVIA.Historical

@@ -18,7 +18,7 @@ namespace GARDERA.DRALAVIA.Historical
         /// <returns>true if it can create view content of this configuration, false otherwise.</returns>
         public bool CanCreateViewContent(GARDERA.DRALAVIA.EasyConfig.Uri uri)
         {
-            if (uri.HostKind == EasyConfig.Uri.UriHostKind.DeviceUri)
+            if (uri.HostKind == EasyConfig.Uri.UriHostKind.OnlineDevice)
             {
                 // A null result means no function group exists for this uri, so no view is
                 // created.

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using GARDERA.DRALAVIA.ControlLibrary;
+using BaseViewModel = GARDERA.DRALAVIA.ControlLibrary.BaseViewModel;
 using GARDERA.DRALAVIA.EasyConfig;
 using Uri = GARDERA.DRALAVIA.EasyConfig.Uri;
 
@@ -255,7 +256,7 @@ namespace GARDERA.DRALAVIA.Historical
             {
                 //写日志提示执行失败。
                 LogMangerService.WriteOperateLog(System.DateTime.Now,String.Format(Properties.Resources.Log_ReadFromDevice_Failed,deviceModel,((HistoricDataGroup)_dataReader.DataGroup).GroupName,LogMangerService.GetFirstRowStr(arg.Error.Message)));
-                PromptService.ShowExceptionMessageBox(Properties.Resources.Prompt_Warn, arg.Error.Message,MessageBoxButton.OK,MessageImage.Warning);
+                PromptService.ShowExceptionMessageBox(Properties.Resources.Prompt_Warn, arg.Error.Message,MessageBoxButton.OK,MessageImage.Warn);
             }
             else if (arg.Cancelled)
             {
@@ -307,7 +308,7 @@ namespace GARDERA.DRALAVIA.Historical
             {
                 //写日志提示执行失败。
                 LogMangerService.WriteOperateLog(System.DateTime.Now,String.Format(Properties.Resources.Log_ExportHistory_Failed, deviceModel, ((HistoricDataGroup)_dataReader.DataGroup).GroupName,LogMangerService.GetFirstRowStr(arg.Error.Message)));
-                PromptService.ShowExceptionMessageBox(Properties.Resources.Prompt_Warn, arg.Error.Message, MessageBoxButton.OK, MessageImage.Warning);
+                PromptService.ShowExceptionMessageBox(Properties.Resources.Prompt_Warn, arg.Error.Message, MessageBoxButton.OK, MessageImage.Warn);
             }
             else if (arg.Cancelled)
             {

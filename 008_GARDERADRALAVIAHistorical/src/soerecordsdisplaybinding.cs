@@ -19,7 +19,7 @@ namespace GARDERA.DRALAVIA.Historical
         /// <returns>true if it can create view content of this configuration, false otherwise.</returns>
         public bool CanCreateViewContent(Uri uri)
         {
-            if (uri.HostKind == Uri.UriHostKind.DeviceUri)
+            if (uri.HostKind == Uri.UriHostKind.OnlineDevice)
             {
                 IDeviceFunctionGroup configData = OnlineConfigService.GetFunctionGroupData(uri);
                 if (configData != null)

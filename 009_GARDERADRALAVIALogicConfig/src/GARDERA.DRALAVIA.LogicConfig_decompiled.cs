@@ -1,6 +1,6 @@
 using GARDERA.DRALAVIA.ControlLibrary;
 using GARDERA.DRALAVIA.EasyConfig;
-using GARDERA.DRALAVIA.ParameterModel;
+using BaseViewModel = GARDERA.DRALAVIA.ControlLibrary.BaseViewModel;
 using GARDERA.DRALAVIA.LogicConfig.Properties;
 using GARDERA.ZENRIREX.Framework;
 using GARDERA.ZENRIREX.Framework.Presentation;
@@ -29,7 +29,7 @@ namespace GARDERA.DRALAVIA.LogicConfig
 	{
 		public bool CanCreateViewContent(Uri uri)
 		{
-			if (uri.HostKind == Uri.UriHostKind.Offline)
+			if (uri.HostKind == Uri.UriHostKind.ConfigFile)
 			{
 				if (OfflineConfigService.GetConfigGroupData(uri) is ParamConfigGroup paramConfigGroup && paramConfigGroup.GroupData[0].GetType() == typeof(LogicChartConfig))
 				{
@@ -270,7 +270,7 @@ namespace GARDERA.DRALAVIA.LogicConfig
 				{
 					if (string.IsNullOrEmpty(value) || !value.All((char t) => t >= 'A' && t <= 'Z' || t >= 'a' && t <= 'z' || t >= '0' && t <= '9' || t == '_' || t == '-' || t == ' ' || (t >= '\ud840' && t <= '\ud87a') || (t >= '\udc00' && t <= '\udfff') || (t >= '\u3300' && t <= '\u9fd5')) || _logicService.GetNameLength(value) > 30)
 					{
-						PromptService.ShowMessageBox(Properties.Resources.Prompt_Warn, Properties.Resources.ValidatorLogicName, MessageBoxButton.OK, MessageImage.Warning);
+						PromptService.ShowMessageBox(Properties.Resources.Prompt_Warn, Properties.Resources.ValidatorLogicName, MessageBoxButton.OK, MessageImage.Warn);
 						Notify("Name");
 					}
 					else
@@ -394,12 +394,12 @@ namespace GARDERA.DRALAVIA.LogicConfig
 			IsEditEnabled = true;
 			switch (RecordUri.HostKind)
 			{
-			case Uri.UriHostKind.Offline:
+			case Uri.UriHostKind.ConfigFile:
 				_deviceModelInfo = OfflineConfigService.GetConfigFileByUri(RecordUri).OfflineDevice.ModelInfo;
 				_logicService = new LogicChartService(_deviceModelInfo);
 				_itemDesc = Properties.Resources.Config + OfflineConfigService.GetConfigFileByUri(RecordUri).FileName;
 				break;
-			case Uri.UriHostKind.Online:
+			case Uri.UriHostKind.OnlineDevice:
 				_deviceModelInfo = OnlineConfigService.GetConnectedDeviceByUri(RecordUri).OnlineDevice.ModelInfo;
 				_logicService = new LogicChartService(_deviceModelInfo);
 				_itemDesc = Properties.Resources.Deivce + _deviceModelInfo.Model;
@@ -433,7 +433,7 @@ namespace GARDERA.DRALAVIA.LogicConfig
 			string text = (string.IsNullOrEmpty(_logicConfig.ChartName) ? $"PMCLogic{_logicConfig.Index + 1}" : _logicConfig.ChartName);
 			if (_invalidCharactoRegex.Match(text).Value != string.Empty)
 			{
-				PromptService.ShowMessageBox(Properties.Resources.Prompt_Warn, Properties.Resources.InvalidLogicName, MessageBoxButton.OK, MessageImage.Warning);
+				PromptService.ShowMessageBox(Properties.Resources.Prompt_Warn, Properties.Resources.InvalidLogicName, MessageBoxButton.OK, MessageImage.Warn);
 				return;
 			}
 			string path = CreateTempFolder();
@@ -449,7 +449,7 @@ namespace GARDERA.DRALAVIA.LogicConfig
 			}
 			catch (Exception ex)
 			{
-				PromptService.ShowMessageBox(Properties.Resources.Prompt_Warn, ex.Message, MessageBoxButton.OK, MessageImage.Warning);
+				PromptService.ShowMessageBox(Properties.Resources.Prompt_Warn, ex.Message, MessageBoxButton.OK, MessageImage.Warn);
 				return;
 			}
 			finally
@@ -531,14 +531,14 @@ namespace GARDERA.DRALAVIA.LogicConfig
 		private void OperateFailed(object sender, AsyncCompletedEventArgs e)
 		{
 			_externalService.ClearEventsHandler();
-			PromptService.ShowExceptionMessageBox(Properties.Resources.Prompt_Warn, e.UserState as string, MessageBoxButton.OK, MessageImage.Warning);
+			PromptService.ShowExceptionMessageBox(Properties.Resources.Prompt_Warn, e.UserState as string, MessageBoxButton.OK, MessageImage.Warn);
 		}
 
 		private void Save(string property, object value)
 		{
 			try
 			{
-				if (RecordUri.HostKind == Uri.UriHostKind.Offline)
+				if (RecordUri.HostKind == Uri.UriHostKind.ConfigFile)
 				{
 					if (OfflineConfigService.GetConfigData(RecordUri) is LogicChartConfig logicChartConfig)
 					{
@@ -556,7 +556,7 @@ namespace GARDERA.DRALAVIA.LogicConfig
 						IsEdited = !object.Equals(value2, value);
 					}
 				}
-				else if (RecordUri.HostKind == Uri.UriHostKind.Online && OnlineConfigService.GetConfigData(RecordUri) is LogicChartConfig logicChartConfig3)
+				else if (RecordUri.HostKind == Uri.UriHostKind.OnlineDevice && OnlineConfigService.GetConfigData(RecordUri) is LogicChartConfig logicChartConfig3)
 				{
 					PropertyInfo property3 = logicChartConfig3.GetType().GetProperty(property);
 					if (property3 != null)
@@ -567,7 +567,7 @@ namespace GARDERA.DRALAVIA.LogicConfig
 			}
 			catch (Exception ex)
 			{
-				PromptService.ShowExceptionMessageBox(Properties.Resources.Prompt_Warn, ex.Message, MessageBoxButton.OK, MessageImage.Warning);
+				PromptService.ShowExceptionMessageBox(Properties.Resources.Prompt_Warn, ex.Message, MessageBoxButton.OK, MessageImage.Warn);
 				LoggingService.Warn(ex.StackTrace);
 			}
 		}

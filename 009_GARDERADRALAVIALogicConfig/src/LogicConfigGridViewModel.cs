@@ -10,6 +10,7 @@ using GARDERA.DRALAVIA.LogicConfig.Properties;
 using GARDERA.ZENRIREX.Framework.Presentation;
 using System.Windows;
 using Uri = GARDERA.DRALAVIA.EasyConfig.Uri;
+using ThreadTransform = GARDERA.DRALAVIA.EasyConfig.ThreadTransform;
 
 namespace GARDERA.DRALAVIA.LogicConfig
 {
@@ -324,7 +325,7 @@ namespace GARDERA.DRALAVIA.LogicConfig
 
         private ParameterConfig ChangedConfig(Uri uri)
         {
-            if (uri.HostKind == Uri.UriHostKind.OfflineContent)
+            if (uri.HostKind == Uri.UriHostKind.ConfigFile)
             {
                 return OfflineConfigService.GetConfigData(uri);
             }

@@ -14,7 +14,7 @@ namespace GARDERA.DRALAVIA.LogicConfig
     {
         public bool CanCreateViewContent(Uri uri)
         {
-            if (uri.HostKind == Uri.UriHostKind.OnlineParamtene)
+            if (uri.HostKind == Uri.UriHostKind.OnlineDevice)
             {
                 // 逻辑配置只有一个
                 var paramGroupConfig = OnlineConfigService.GetFunctionGroupData(uri) as ParamConfigGroup;

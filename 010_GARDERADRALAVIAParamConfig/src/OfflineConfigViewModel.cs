@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using GARDERA.DRALAVIA.ControlLibrary;
 using GARDERA.DRALAVIA.EasyConfig;
 using Uri = GARDERA.DRALAVIA.EasyConfig.Uri;
+using DataGridBaseViewModel = GARDERA.DRALAVIA.ControlLibrary.DataGridBaseViewModel;
 
 namespace GARDERA.DRALAVIA.ParamConfig
 {

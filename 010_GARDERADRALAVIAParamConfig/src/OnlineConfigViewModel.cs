@@ -4,6 +4,7 @@ using System.Windows.Input;
 using GARDERA.DRALAVIA.ControlLibrary;
 using GARDERA.DRALAVIA.EasyConfig;
 using Uri = GARDERA.DRALAVIA.EasyConfig.Uri;
+using DataGridBaseViewModel = GARDERA.DRALAVIA.ControlLibrary.DataGridBaseViewModel;
 
 namespace GARDERA.DRALAVIA.ParamConfig
 {

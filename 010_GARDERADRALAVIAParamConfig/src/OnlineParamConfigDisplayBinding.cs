@@ -15,7 +15,7 @@ namespace GARDERA.DRALAVIA.ParamConfig
         /// </summary>
         public bool CanCreateViewContent(Uri uri)
         {
-            if (uri.HostKind == Uri.UriHostKind.DRALAVIA_Config_Online_Device)
+            if (uri.HostKind == Uri.UriHostKind.OnlineDevice)
             {
                 // A group that cannot be found gives no view instead of an error.
                 var func = OnlineConfigService.GetFunctionGroupData(uri);

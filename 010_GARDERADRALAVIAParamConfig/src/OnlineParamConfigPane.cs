@@ -115,7 +115,7 @@ namespace GARDERA.DRALAVIA.ParamConfig
                             Resources.Prompt_Warn,
                             ex.Message,
                             MessageBoxButton.OK,
-                            MessageImage.Error);
+                            MessageImage.Failed);
                 LoggingService.Warn(ex.StackTrace);
                 return string.Empty;
             }

@@ -15,6 +15,8 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Reflection;
 using Uri = GARDERA.DRALAVIA.EasyConfig.Uri;
+using ThreadTransform = GARDERA.DRALAVIA.EasyConfig.ThreadTransform;
+using DataGridBaseViewModel = GARDERA.DRALAVIA.ControlLibrary.DataGridBaseViewModel;
 
 
 
@@ -149,7 +151,7 @@ namespace GARDERA.DRALAVIA.ParamConfig
 
         /// <summary>
         /// Walks one level of the tree. The index counter moves on only after a config whose State
-        /// is Normal. For example, states Normal, non-Normal, Normal get indexes 1, 2, 2.
+        /// is Enable. For example, states Enable, non-Enable, Enable get indexes 1, 2, 2.
         /// ResetIndex renumbers everything after analysis completes.
         /// </summary>
         private void AnalysisConfigs(IList<DRALAVIA.EasyConfig.ParameterConfig> contentList, RowDataViewModel parentRow, int level = 0)
@@ -159,7 +161,7 @@ namespace GARDERA.DRALAVIA.ParamConfig
             for (int i = 0; i < contentList.Count; i++)
             {
                 AnalysisConfig(contentList[i], parentRow, index, level);
-                if (contentList[i].State == ConfigableState.Normal)
+                if (contentList[i].State == ConfigableState.Enable)
                     index++;
             }
 
@@ -376,7 +378,7 @@ namespace GARDERA.DRALAVIA.ParamConfig
                 }
                 catch (Exception ex)
                 {
-                    PromptService.ShowExceptionMessageBox(DRALAVIA.ParamConfig.Properties.Resources.Prompt_Warn, ex.Message, System.Windows.MessageBoxButton.OK, DRALAVIA.EasyConfig.MessageImage.Warning);
+                    PromptService.ShowExceptionMessageBox(DRALAVIA.ParamConfig.Properties.Resources.Prompt_Warn, ex.Message, System.Windows.MessageBoxButton.OK, DRALAVIA.EasyConfig.MessageImage.Warn);
                     LoggingService.Warn(ex.StackTrace);
                 }
             }
@@ -433,7 +435,7 @@ namespace GARDERA.DRALAVIA.ParamConfig
                 }
                 catch (Exception ex)
                 {
-                    PromptService.ShowExceptionMessageBox(Properties.Resources.Prompt_Warn, ex.Message, System.Windows.MessageBoxButton.OK, DRALAVIA.EasyConfig.MessageImage.Warning);
+                    PromptService.ShowExceptionMessageBox(Properties.Resources.Prompt_Warn, ex.Message, System.Windows.MessageBoxButton.OK, DRALAVIA.EasyConfig.MessageImage.Warn);
                     LoggingService.Warn(ex.StackTrace);
                 }
 
@@ -491,7 +493,7 @@ namespace GARDERA.DRALAVIA.ParamConfig
                 }
                 catch (Exception ex)
                 {
-                    PromptService.ShowExceptionMessageBox(Properties.Resources.Prompt_Warn, ex.Message, System.Windows.MessageBoxButton.OK, DRALAVIA.EasyConfig.MessageImage.Warning);
+                    PromptService.ShowExceptionMessageBox(Properties.Resources.Prompt_Warn, ex.Message, System.Windows.MessageBoxButton.OK, DRALAVIA.EasyConfig.MessageImage.Warn);
                     LoggingService.Warn(ex.StackTrace);
                 }
 
@@ -583,7 +585,7 @@ namespace GARDERA.DRALAVIA.ParamConfig
                 }
                 catch (Exception ex)
                 {
-                    PromptService.ShowExceptionMessageBox(Properties.Resources.Prompt_Warn, ex.Message, System.Windows.MessageBoxButton.OK, DRALAVIA.EasyConfig.MessageImage.Warning);
+                    PromptService.ShowExceptionMessageBox(Properties.Resources.Prompt_Warn, ex.Message, System.Windows.MessageBoxButton.OK, DRALAVIA.EasyConfig.MessageImage.Warn);
                     LoggingService.Warn(ex.StackTrace);
                 }
 
@@ -648,7 +650,7 @@ namespace GARDERA.DRALAVIA.ParamConfig
                 }
                 catch (Exception ex)
                 {
-                    PromptService.ShowExceptionMessageBox(DRALAVIA.ParamConfig.Properties.Resources.Prompt_Warn, ex.Message, System.Windows.MessageBoxButton.OK, DRALAVIA.EasyConfig.MessageImage.Warning);
+                    PromptService.ShowExceptionMessageBox(DRALAVIA.ParamConfig.Properties.Resources.Prompt_Warn, ex.Message, System.Windows.MessageBoxButton.OK, DRALAVIA.EasyConfig.MessageImage.Warn);
                     LoggingService.Warn(ex.StackTrace);
                 }
             }
@@ -731,7 +733,7 @@ namespace GARDERA.DRALAVIA.ParamConfig
                 }
                 catch (Exception ex)
                 {
-                    PromptService.ShowExceptionMessageBox(DRALAVIA.ParamConfig.Properties.Resources.Prompt_Warn, ex.Message, System.Windows.MessageBoxButton.OK, DRALAVIA.EasyConfig.MessageImage.Warning);
+                    PromptService.ShowExceptionMessageBox(DRALAVIA.ParamConfig.Properties.Resources.Prompt_Warn, ex.Message, System.Windows.MessageBoxButton.OK, DRALAVIA.EasyConfig.MessageImage.Warn);
                     LoggingService.Warn(ex.StackTrace);
                 }
             }
@@ -789,7 +791,7 @@ namespace GARDERA.DRALAVIA.ParamConfig
                 }
                 catch (Exception ex)
                 {
-                    PromptService.ShowExceptionMessageBox(DRALAVIA.ParamConfig.Properties.Resources.Prompt_Warn, ex.Message, System.Windows.MessageBoxButton.OK, DRALAVIA.EasyConfig.MessageImage.Warning);
+                    PromptService.ShowExceptionMessageBox(DRALAVIA.ParamConfig.Properties.Resources.Prompt_Warn, ex.Message, System.Windows.MessageBoxButton.OK, DRALAVIA.EasyConfig.MessageImage.Warn);
                     LoggingService.Warn(ex.StackTrace);
                 }
 
@@ -844,7 +846,7 @@ namespace GARDERA.DRALAVIA.ParamConfig
                 }
                 catch (Exception ex)
                 {
-                    PromptService.ShowExceptionMessageBox(Properties.Resources.Prompt_Warn, ex.Message, System.Windows.MessageBoxButton.OK, DRALAVIA.EasyConfig.MessageImage.Warning);
+                    PromptService.ShowExceptionMessageBox(Properties.Resources.Prompt_Warn, ex.Message, System.Windows.MessageBoxButton.OK, DRALAVIA.EasyConfig.MessageImage.Warn);
                     LoggingService.Warn(ex.StackTrace);
                 }
 
@@ -900,7 +902,7 @@ namespace GARDERA.DRALAVIA.ParamConfig
                 }
                 catch (Exception ex)
                 {
-                    PromptService.ShowExceptionMessageBox(DRALAVIA.ParamConfig.Properties.Resources.Prompt_Warn, ex.Message, System.Windows.MessageBoxButton.OK, DRALAVIA.EasyConfig.MessageImage.Warning);
+                    PromptService.ShowExceptionMessageBox(DRALAVIA.ParamConfig.Properties.Resources.Prompt_Warn, ex.Message, System.Windows.MessageBoxButton.OK, DRALAVIA.EasyConfig.MessageImage.Warn);
                     LoggingService.Warn(ex.StackTrace);
                 }
             }
@@ -1030,7 +1032,7 @@ namespace GARDERA.DRALAVIA.ParamConfig
                 }
                 catch (Exception ex)
                 {
-                    PromptService.ShowExceptionMessageBox(DRALAVIA.ParamConfig.Properties.Resources.Prompt_Warn, ex.Message, System.Windows.MessageBoxButton.OK, DRALAVIA.EasyConfig.MessageImage.Warning);
+                    PromptService.ShowExceptionMessageBox(DRALAVIA.ParamConfig.Properties.Resources.Prompt_Warn, ex.Message, System.Windows.MessageBoxButton.OK, DRALAVIA.EasyConfig.MessageImage.Warn);
                     LoggingService.Warn(ex.StackTrace);
                 }
             }
@@ -1093,7 +1095,7 @@ namespace GARDERA.DRALAVIA.ParamConfig
                 }
                 catch (Exception ex)
                 {
-                    PromptService.ShowExceptionMessageBox(DRALAVIA.ParamConfig.Properties.Resources.Prompt_Warn, ex.Message, System.Windows.MessageBoxButton.OK, DRALAVIA.EasyConfig.MessageImage.Warning);
+                    PromptService.ShowExceptionMessageBox(DRALAVIA.ParamConfig.Properties.Resources.Prompt_Warn, ex.Message, System.Windows.MessageBoxButton.OK, DRALAVIA.EasyConfig.MessageImage.Warn);
                     LoggingService.Warn(ex.StackTrace);
                 }
 
@@ -1138,7 +1140,7 @@ namespace GARDERA.DRALAVIA.ParamConfig
             }
             catch (Exception ex)
             {
-                PromptService.ShowExceptionMessageBox(DRALAVIA.ParamConfig.Properties.Resources.Prompt_Warn, ex.Message, System.Windows.MessageBoxButton.OK, DRALAVIA.EasyConfig.MessageImage.Warning);
+                PromptService.ShowExceptionMessageBox(DRALAVIA.ParamConfig.Properties.Resources.Prompt_Warn, ex.Message, System.Windows.MessageBoxButton.OK, DRALAVIA.EasyConfig.MessageImage.Warn);
                 LoggingService.Warn(ex.StackTrace);
             }
 
@@ -1191,7 +1193,7 @@ namespace GARDERA.DRALAVIA.ParamConfig
                 }
                 catch (Exception ex)
                 {
-                    PromptService.ShowExceptionMessageBox(DRALAVIA.ParamConfig.Properties.Resources.Prompt_Warn, ex.Message, System.Windows.MessageBoxButton.OK, DRALAVIA.EasyConfig.MessageImage.Warning);
+                    PromptService.ShowExceptionMessageBox(DRALAVIA.ParamConfig.Properties.Resources.Prompt_Warn, ex.Message, System.Windows.MessageBoxButton.OK, DRALAVIA.EasyConfig.MessageImage.Warn);
                     LoggingService.Warn(ex.StackTrace);
                 }
             }
@@ -1250,7 +1252,7 @@ namespace GARDERA.DRALAVIA.ParamConfig
         /// </summary>
         private ParameterConfig ChangedConfig(Uri uri)
         {
-            if (uri.HostKind == Uri.UriHostKind.Offline)
+            if (uri.HostKind == Uri.UriHostKind.ConfigFile)
             {
                 return OfflineConfigService.GetConfigData(uri);
             }
@@ -1568,7 +1570,7 @@ namespace GARDERA.DRALAVIA.ParamConfig
                     }
 
                     // Online time rows always take the device value.
-                    if (structConfig.Uri.HostKind == Uri.UriHostKind.Online)
+                    if (structConfig.Uri.HostKind == Uri.UriHostKind.OnlineDevice)
                     {
                         if (item is TimeRowViewModel)
                         {
@@ -2086,7 +2088,7 @@ namespace GARDERA.DRALAVIA.ParamConfig
         private void RecordInValid(Uri uri, bool isError)
         {
             // Validity is stored only for offline configs; online Uris are ignored.
-            if (uri.HostKind == Uri.UriHostKind.Offline)
+            if (uri.HostKind == Uri.UriHostKind.ConfigFile)
             {
                 OfflineConfigService.UpdateParameterValidState(uri, isError);
             }

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Windows.Input;
 using GARDERA.DRALAVIA.ControlLibrary;
 using GARDERA.DRALAVIA.EasyConfig;
+using BaseViewModel = GARDERA.DRALAVIA.ControlLibrary.BaseViewModel;
+using DataGridBaseViewModel = GARDERA.DRALAVIA.ControlLibrary.DataGridBaseViewModel;
 
 namespace GARDERA.DRALAVIA.ParamConfig
 {

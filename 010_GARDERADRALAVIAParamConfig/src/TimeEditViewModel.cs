@@ -2,6 +2,7 @@ using System;
 using GARDERA.DRALAVIA.ControlLibrary;
 using GARDERA.DRALAVIA.EasyConfig;
 using Uri = GARDERA.DRALAVIA.EasyConfig.Uri;
+using DataGridBaseViewModel = GARDERA.DRALAVIA.ControlLibrary.DataGridBaseViewModel;
 
 namespace GARDERA.DRALAVIA.ParamConfig
 {

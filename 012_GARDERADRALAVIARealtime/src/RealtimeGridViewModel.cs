@@ -12,7 +12,7 @@ using GARDERA.DRALAVIA.EasyConfig;
 using GARDERA.DRALAVIA.Realtime.Properties;
 using GARDERA.ZENRIREX.Framework;
 using GARDERA.ZENRIREX.Framework.Presentation;
-using GARDERA.ZENRIREX.Framework.Toolkit;
+using ThreadTransform = GARDERA.DRALAVIA.EasyConfig.ThreadTransform;
 using System.Linq;
 
 
@@ -153,7 +153,7 @@ namespace GARDERA.DRALAVIA.Realtime
                     AnalysisConfig(contentList[i], parentRow, index, level);
                     // Only EnableConfig entries advance the running number, so other entries do
                     // not leave gaps in the displayed index.
-                    if (contentList[i].State == ConfigableState.EnableConfig)
+                    if (contentList[i].State == ConfigableState.Enable)
                     {
                         index++;
                     }
@@ -167,7 +167,7 @@ namespace GARDERA.DRALAVIA.Realtime
                     () =>
                     {
                         AnalysisConfig(contentList[i], parentRow, index, level);
-                        if (contentList[i].State == ConfigableState.EnableConfig)
+                        if (contentList[i].State == ConfigableState.Enable)
                         {
                             index++;
                         }
@@ -279,7 +279,7 @@ namespace GARDERA.DRALAVIA.Realtime
 
                     PromptService.ShowExceptionMessageBox(
                         Resources.Prompt_Warn, ex.Message,
-                        MessageBoxButton.OK, MessageImage.Warning);
+                        MessageBoxButton.OK, MessageImage.Warn);
                     LoggingService.Warn(ex.StackTrace);
                 }
 
@@ -330,7 +330,7 @@ namespace GARDERA.DRALAVIA.Realtime
 
                     PromptService.ShowExceptionMessageBox(
                         Resources.Prompt_Warn, ex.Message,
-                        MessageBoxButton.OK, MessageImage.Warning);
+                        MessageBoxButton.OK, MessageImage.Warn);
                     LoggingService.Warn(ex.StackTrace);
                 }
 
@@ -373,7 +373,7 @@ namespace GARDERA.DRALAVIA.Realtime
                     {
                         PromptService.ShowExceptionMessageBox(
                             Resources.Prompt_Warn, Resources.Prompt_ValueUnCorrespond,
-                            MessageBoxButton.OK, MessageImage.Warning);
+                            MessageBoxButton.OK, MessageImage.Warn);
                         return null;
                     }
 
@@ -406,7 +406,7 @@ namespace GARDERA.DRALAVIA.Realtime
                 {
                     PromptService.ShowExceptionMessageBox(
                         Resources.Prompt_Warn, ex.Message,
-                        MessageBoxButton.OK, MessageImage.Warning);
+                        MessageBoxButton.OK, MessageImage.Warn);
                     LoggingService.Warn(ex.StackTrace);
                 }
             }
@@ -452,7 +452,7 @@ namespace GARDERA.DRALAVIA.Realtime
                 {
                     PromptService.ShowExceptionMessageBox(
                         Resources.Prompt_Warn, ex.Message,
-                        MessageBoxButton.OK, MessageImage.Warning);
+                        MessageBoxButton.OK, MessageImage.Warn);
                     LoggingService.Warn(ex.StackTrace);
                 }
             }
@@ -498,7 +498,7 @@ namespace GARDERA.DRALAVIA.Realtime
                 {
                     PromptService.ShowExceptionMessageBox(
                         Resources.Prompt_Warn, ex.Message,
-                        MessageBoxButton.OK, MessageImage.Warning);
+                        MessageBoxButton.OK, MessageImage.Warn);
                     LoggingService.Warn(ex.StackTrace);
                 }
             }
@@ -552,7 +552,7 @@ namespace GARDERA.DRALAVIA.Realtime
                 {
                     PromptService.ShowExceptionMessageBox(
                         Resources.Prompt_Warn, ex.Message,
-                        MessageBoxButton.OK, MessageImage.Warning);
+                        MessageBoxButton.OK, MessageImage.Warn);
                     LoggingService.Warn(ex.StackTrace);
                 }
             }
@@ -602,7 +602,7 @@ namespace GARDERA.DRALAVIA.Realtime
             {
                 PromptService.ShowExceptionMessageBox(
                      Resources.Prompt_Warn, ex.Message,
-                     MessageBoxButton.OK, MessageImage.Warning);
+                     MessageBoxButton.OK, MessageImage.Warn);
                 LoggingService.Warn(ex.StackTrace);
             }
             return row;
@@ -713,8 +713,8 @@ namespace GARDERA.DRALAVIA.Realtime
                     {
                         // Disabled and ValidConfig rows are hidden. Every other state shows the
                         // row.
-                        if ((record.State == ConfigableState.DisableConfig) ||
-                        (record.State == ConfigableState.ValidConfig))
+                        if ((record.State == ConfigableState.Disable) ||
+                        (record.State == ConfigableState.Hidden))
                         {
                             item.IsVisibility = false;
                         }

@@ -83,7 +83,7 @@ namespace GARDERA.DRALAVIA.Realtime
         public bool CanCreateViewContent(GARDERA.DRALAVIA.EasyConfig.Uri uri)
         {
             var uriHostKind = uri.HostKind;
-            if (uriHostKind == Uri.UriHostKind.Device)
+            if (uriHostKind == Uri.UriHostKind.OnlineDevice)
             {
                 var functionGroup = OnlineConfigService.GetFunctionGroupData(uri);
                 if (functionGroup != null)
@@ -200,9 +200,9 @@ namespace GARDERA.DRALAVIA.Realtime
             // CheckCommState catches up on activation.
             if (TabMangerService.CurrentActiveTab == _realtimeUri)
             {
-                if (arg.State == CommState.Disconnect)
+                if (arg.State == CommState.Exception)
                     _baseViewModel.ResetDefault();
-                else if (arg.State == CommState.Connected)
+                else if (arg.State == CommState.Normal)
                     _baseViewModel.ResetCurrentValue();
             }
         }
@@ -214,7 +214,7 @@ namespace GARDERA.DRALAVIA.Realtime
             var device = OnlineConfigService.GetConnectedDeviceByUri(_realtimeUri).OnlineDevice;
             if (device != null)
             {
-                if (device.Device.DevCommState == CommState.Unknown || device.Device.DevCommState == CommState.Disconnect)
+                if (device.Device.DevCommState == CommState.Idle || device.Device.DevCommState == CommState.Exception)
                     _baseViewModel.ResetDefault();
                 else
                     _baseViewModel.ResetCurrentValue();
@@ -241,7 +241,7 @@ namespace GARDERA.DRALAVIA.Realtime
         public bool CanCreateViewContent(Uri uri)
         {
             var uriHostKind = uri.HostKind;
-            if (uriHostKind == Uri.UriHostKind.Device)
+            if (uriHostKind == Uri.UriHostKind.OnlineDevice)
             {
                 var functionGroup = OnlineConfigService.GetFunctionGroupData(uri);
                 if (functionGroup != null)

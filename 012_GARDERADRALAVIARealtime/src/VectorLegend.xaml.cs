@@ -144,7 +144,7 @@ namespace GARDERA.DRALAVIA.Realtime
             }
             catch (Exception ex)
             {
-                PromptService.ShowExceptionMessageBox(Resources.Prompt_Warn, ex.Message, MessageBoxButton.OK, MessageImage.Warning);
+                PromptService.ShowExceptionMessageBox(Properties.Resources.Prompt_Warn, ex.Message, MessageBoxButton.OK, MessageImage.Warn);
                 LoggingService.Warn(ex.StackTrace);
             }
             // A mark rebuilt while greyed out gets a black outline to match the other inactive

@@ -99,7 +99,7 @@ namespace GARDERA.DRALAVIA.Realtime
             foreach (var child in config.SubConfigs)
             {
                 GroupConfig vectorGroup = child as GroupConfig;
-                if ((vectorGroup != null) && (vectorGroup.SubConfigs.Count == 3) && vectorGroup.State == ConfigableState.Valid)
+                if ((vectorGroup != null) && (vectorGroup.SubConfigs.Count == 3) && vectorGroup.State == ConfigableState.Enable)
                 {
                     bool isValid = true;
                     ExtendChannelInfo info = new ExtendChannelInfo(vectorGroup.Uri);
@@ -201,7 +201,7 @@ namespace GARDERA.DRALAVIA.Realtime
         private void OnCommStateChanged(object sender, CommStateChangedEventArgs arg)
         {
             // 当前通讯异常
-            if (arg.State == CommState.Fail)
+            if (arg.State == CommState.Exception)
             {
                 // 重置默认值
                 _baseViewModel.ResetDefault();
@@ -215,7 +215,7 @@ namespace GARDERA.DRALAVIA.Realtime
                 }
                 _vectorGraph.RefreshData(_vectorInfo);
             }
-            else if (arg.State == CommState.Success)  // 当前通讯成功
+            else if (arg.State == CommState.Normal)  // 当前通讯成功
             {
                 // 新一次通讯之后首先清空当前实时值
                 _baseViewModel.ResetCurrentValue();
@@ -242,7 +242,7 @@ namespace GARDERA.DRALAVIA.Realtime
             {
                 // A device still in its initial state is treated like a failed one and shows the
                 // defaults.
-                if ((onlineDevice.Device.DevCommState == CommState.Initial) || (onlineDevice.Device.DevCommState == CommState.Fail))
+                if ((onlineDevice.Device.DevCommState == CommState.Idle) || (onlineDevice.Device.DevCommState == CommState.Exception))
                 {
                     // 重置默认值
                     _baseViewModel.ResetDefault();

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading;
 using GARDERA.DRALAVIA.EasyConfig;
-using GARDERA.DRALAVIA.EasyConfig.Src.Common;
+using Uri = GARDERA.DRALAVIA.EasyConfig.Uri;
 using GARDERA.DRALAVIA.EasyConfig.Src.Converter;
 using GARDERA.DRALAVIA.TimerRecord.Properties;
 using GARDERA.DRALAVIA.Toolkits.Interface;
@@ -91,7 +91,7 @@ namespace GARDERA.DRALAVIA.TimerRecord
             DataGroup.DataPropertyName.Add(Resources.Time);
             for (int index = 0; index < RecordGroupInfos[groupIndex].Variables.Count; index++)
             {
-                if (RecordGroupInfos[groupIndex].Variables[index].State != ConfigableState.Unused)
+                if (RecordGroupInfos[groupIndex].Variables[index].State != ConfigableState.Disable)
                 {
                     //当前变量被设置为要查询，则会出现在可用列表中
                     DataGroup.DataPropertyName.Add(RecordGroupInfos[groupIndex].Variables[index].Name);

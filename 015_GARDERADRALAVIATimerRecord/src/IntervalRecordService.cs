@@ -530,6 +530,8 @@ namespace GARDERA.DRALAVIA.TimerRecord
             // passed as they stand.
             var waveData = _dataReader.ReadWaveFileData(
                 groupSegment.GroupNum - 1, groupSegment.StartIndex, groupSegment.EndIndex, token);
+            // The files are named after the group and its number, e.g. "Rec2.cfg" and "Rec2.dat".
+            waveData.WaveName = string.Format("{0}{1}", _dataReader.DataGroup.GroupName, groupSegment.GroupNum);
 
             _notifier.Notify(
                 ExportRecordProgressChanged,

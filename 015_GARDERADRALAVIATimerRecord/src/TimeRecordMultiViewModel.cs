@@ -2,6 +2,7 @@ using GARDERA.DRALAVIA.EasyConfig;
 using GARDERA.DRALAVIA.TimerRecord.Properties;
 using GARDERA.ZENRIREX.Framework;
 using GARDERA.ZENRIREX.Framework.Presentation;
+using ThreadTransform = GARDERA.DRALAVIA.EasyConfig.ThreadTransform;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -503,12 +504,12 @@ namespace GARDERA.DRALAVIA.TimerRecord
                         }
                         else
                         {
-                            PromptService.ShowExceptionMessageBox(Resources.Prompt_Warn, Resources.Prompt_DataCountError, MessageBoxButton.OK, MessageImage.Warning);
+                            PromptService.ShowExceptionMessageBox(Resources.Prompt_Warn, Resources.Prompt_DataCountError, MessageBoxButton.OK, MessageImage.Warn);
                         }
                     }
                     else
                     {
-                        PromptService.ShowExceptionMessageBox(Resources.Prompt_Warn, arg.Error.Message, MessageBoxButton.OK, MessageImage.Warning);
+                        PromptService.ShowExceptionMessageBox(Resources.Prompt_Warn, arg.Error.Message, MessageBoxButton.OK, MessageImage.Warn);
                         LoggingService.Warn(arg.Error.StackTrace);
                     }
                 }
@@ -534,7 +535,7 @@ namespace GARDERA.DRALAVIA.TimerRecord
                 // default and is logged as cancelled below.
                 if (!arg.Cancelled && arg.Error != null)
                 {
-                    PromptService.ShowExceptionMessageBox(Resources.Prompt_Warn, arg.Error.Message, MessageBoxButton.OK, MessageImage.Warning);
+                    PromptService.ShowExceptionMessageBox(Resources.Prompt_Warn, arg.Error.Message, MessageBoxButton.OK, MessageImage.Warn);
                     LoggingService.Warn(arg.Error.StackTrace);
                 }
                 else

@@ -2,8 +2,8 @@ using System;
 using System.Windows;
 using System.Reflection;
 using GARDERA.DRALAVIA.EasyConfig;
+using Uri = GARDERA.DRALAVIA.EasyConfig.Uri;
 using GARDERA.DRALAVIA.TimerRecord.Properties;
-using GARDERA.DRALAVIA.Ife100.Foundation;
 using GARDERA.ZENRIREX.Framework.Presentation;
 
 namespace GARDERA.DRALAVIA.TimerRecord

@@ -25,7 +25,7 @@ namespace GARDERA.DRALAVIA.TimerRecord
             // selected.
             return (OnlineConfigService.RecordTypeExists(devUri, "EnergyBill")
                     || OnlineConfigService.RecordTypeExists(devUri, "EnergyBillRecorder"))
-                   && OnlineConfigService.HasAuthorityOnDevice(devUri, AuthorityOnDevice.ReadOnly);
+                   && OnlineConfigService.HasAuthorityOnDevice(devUri, AuthorityOnDevice.ReadConfig);
         }
         #endregion
     }

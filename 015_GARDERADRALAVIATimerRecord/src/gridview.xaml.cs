@@ -4,9 +4,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 
-using GARDERA.DRALAVIA.TimerRecord.ViewModel;
 using GARDERA.ZENRIREX.Framework;
-using GARDERA.DRALAVIA.TimerRecord.Commands;
 
 #endregion
 

@@ -25,7 +25,7 @@ namespace GARDERA.DRALAVIA.TimerRecord
             // the command can open a view.
             return (OnlineConfigService.RecordTypeExists(devUri, "DataRecorder")
                     || OnlineConfigService.RecordTypeExists(devUri, "SimpleRecorder"))
-                   && OnlineConfigService.HasAuthorityOnDevice(devUri, AuthorityOnDevice.ReadOnly);
+                   && OnlineConfigService.HasAuthorityOnDevice(devUri, AuthorityOnDevice.ReadConfig);
         }
         #endregion
     }

@@ -8,12 +8,9 @@ using System.Windows;
 using System.Windows.Controls;
 
 using GARDERA.DRALAVIA.EasyConfig;
-using GARDERA.DRALAVIA.TimerRecord.Commands;
-using GARDERA.DRALAVIA.TimerRecord.ViewModel;
 using Microsoft.Win32;
 using Forms = System.Windows.Forms;
 using GARDERA.DRALAVIA.SupportPackage.Interface;
-using GARDERA.ZENRIREX.Framework.Languages;
 using GARDERA.DRALAVIA.TimerRecord.Properties;
 using GARDERA.DRALAVIA.Toolkits.Src.Service;
 using Uri = GARDERA.DRALAVIA.EasyConfig.Uri;

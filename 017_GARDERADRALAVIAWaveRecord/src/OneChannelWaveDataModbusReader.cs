@@ -145,7 +145,7 @@ namespace GARDERA.DRALAVIA.WaveRecord
 
             // The bytes are built in network order and turned into register values, so the high
             // byte of each register comes first.
-            this.ModbusService.WriteRegisters(ModbusRegType.Holding, startAddress, NetworkBytesToHostUInt16(writeBytes));
+            this.ModbusService.WriteRegisters(ModbusRegType.Normal, startAddress, NetworkBytesToHostUInt16(writeBytes));
         }
 
         public static UInt16[] NetworkBytesToHostUInt16(byte[] networkBytes)

@@ -263,12 +263,12 @@ namespace GARDERA.DRALAVIA.WaveRecord
 
                 var offsetRegInfo = _transferInfo.ReadingOffset;
                 offsetRegInfo.Format = (DataFormat)ModbusTransType.UInt32Le;
-                offsetRegInfo.StoreBytes(offsetBytes);
+                offsetRegInfo.StoreBytes(offsetBytes, false);
                 var offset = _regParser.ParseModbusRegister<uint>(offsetRegInfo);
 
                 var readCountRegInfo = _transferInfo.Valid;
                 readCountRegInfo.Format = (DataFormat)ModbusTransType.Int32Le;
-                readCountRegInfo.StoreBytes(readCountBytes);//存值
+                readCountRegInfo.StoreBytes(readCountBytes, false);//存值
                 var readCount = _regParser.ParseModbusRegister<uint>(readCountRegInfo);//有效数据个数
                 //最后一行
                 if (readCount < maxFrameBytesNum - 6)

@@ -13,7 +13,7 @@ namespace GARDERA.DRALAVIA.WaveRecord
         {
             Uri dev = DockerMangerService.GetOnlineCurrentSelectedNode();
             return dev != null && OnlineConfigService.RecordTypeExists(dev, "FaultRecord")
-                   && OnlineConfigService.HasAuthorityOnDevice(dev, AuthorityOnDevice.Read);
+                   && OnlineConfigService.HasAuthorityOnDevice(dev, AuthorityOnDevice.ReadConfig);
         }
     }
 }

@@ -10,6 +10,7 @@ using GARDERA.DRALAVIA.EasyConfig;
 using GARDERA.DRALAVIA.WaveRecord.Properties;
 using GARDERA.ZENRIREX.Framework;
 using GARDERA.ZENRIREX.Framework.Presentation;
+using ThreadTransform = GARDERA.DRALAVIA.EasyConfig.ThreadTransform;
 using Uri = GARDERA.DRALAVIA.EasyConfig.Uri;
 
 namespace GARDERA.DRALAVIA.WaveRecord
@@ -284,7 +285,7 @@ namespace GARDERA.DRALAVIA.WaveRecord
                     }
                     else
                     {
-                        PromptService.ShowExceptionMessageBox(Resources.Prompt_Warn, arg.Error.Message, MessageBoxButton.OK, MessageImage.Error);
+                        PromptService.ShowExceptionMessageBox(Resources.Prompt_Warn, arg.Error.Message, MessageBoxButton.OK, MessageImage.Failed);
                         LoggingService.Warn(arg.Error.StackTrace);
                     }
                 }
@@ -330,7 +331,7 @@ namespace GARDERA.DRALAVIA.WaveRecord
                 // cancelled one saves _savePath as the default for next time.
                 if (!arg.Cancelled && arg.Error != null)
                 {
-                    PromptService.ShowExceptionMessageBox(Resources.Prompt_Warn, arg.Error.Message, MessageBoxButton.OK, MessageImage.Error);
+                    PromptService.ShowExceptionMessageBox(Resources.Prompt_Warn, arg.Error.Message, MessageBoxButton.OK, MessageImage.Failed);
                     LoggingService.Warn(arg.Error.StackTrace);
                 }
                 else
@@ -427,7 +428,7 @@ namespace GARDERA.DRALAVIA.WaveRecord
                 return true;
             }
 
-            bool? result = PromptService.ShowMessageBox(Resources.Prompt_Info, string.Format(Resources.Prompt_FileExit, repeatFiles), MessageBoxButton.YesNo, MessageImage.Question);
+            bool? result = PromptService.ShowMessageBox(Resources.Prompt_Info, string.Format(Resources.Prompt_FileExit, repeatFiles), MessageBoxButton.YesNo, MessageImage.Ask);
             if (result.GetValueOrDefault() && result.HasValue)
             {
                 return true;

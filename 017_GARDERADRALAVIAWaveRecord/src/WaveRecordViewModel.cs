@@ -8,6 +8,7 @@ using System.ComponentModel;
 
 using GARDERA.ZENRIREX.Framework;
 using GARDERA.ZENRIREX.Framework.Presentation;
+using ThreadTransform = GARDERA.DRALAVIA.EasyConfig.ThreadTransform;
 using GARDERA.DRALAVIA.EasyConfig;
 
 using Uri = GARDERA.DRALAVIA.EasyConfig.Uri;
@@ -213,17 +214,17 @@ namespace GARDERA.DRALAVIA.WaveRecord
                     IsSelect = recordInfo[i].IsValid
                 };
                 // The displayed index is 1-based, so the third record shows "3".
-                rows.CellCollection.Add(new TextBlockBaseViewModel((i + 1).ToString(CultureInfo.InvariantCulture)));
+                rows.CellCollection.Add(new TextBlockBaseViewModel((i + 1).ToString(CultureInfo.InvariantCulture), null));
                 var number =
                     recordInfo[i].IsValid
                         ? recordInfo[i].TriggerTime.ToString(Properties.Resources.Format_DateTime)
                         : Properties.Resources.InvalidData;
-                rows.CellCollection.Add(new TextBlockBaseViewModel(number));
+                rows.CellCollection.Add(new TextBlockBaseViewModel(number, null));
                 var number1 =
                     recordInfo[i].IsValid
                         ? recordInfo[i].Remark
                         : Properties.Resources.InvalidData;
-                rows.CellCollection.Add(new TextBlockBaseViewModel(number1));
+                rows.CellCollection.Add(new TextBlockBaseViewModel(number1, null));
                 AllSelectViewModel.RowCollection.Add(rows);
             }
             // Resyncs the header's select-all state with the rebuilt rows.
@@ -276,7 +277,7 @@ namespace GARDERA.DRALAVIA.WaveRecord
                         {
                             PromptService.ShowExceptionMessageBox(Properties.Resources.Prompt_Warn, arg.Error.Message,
                                                       MessageBoxButton.OK,
-                                                      MessageImage.Error);
+                                                      MessageImage.Failed);
                             LoggingService.Warn(arg.Error.StackTrace);
                         }
                     }
@@ -338,7 +339,7 @@ namespace GARDERA.DRALAVIA.WaveRecord
                 {
                     PromptService.ShowExceptionMessageBox(Properties.Resources.Prompt_Warn, arg.Error.Message,
                                               MessageBoxButton.OK,
-                                              MessageImage.Error);
+                                              MessageImage.Failed);
                     LoggingService.Warn(arg.Error.StackTrace);
                 }
                 else
@@ -447,7 +448,7 @@ namespace GARDERA.DRALAVIA.WaveRecord
             {
                 return true;
             }
-            var result = PromptService.ShowMessageBox(Properties.Resources.Prompt_Info, string.Format(Properties.Resources.Prompt_FileExit, repeatFileName), MessageBoxButton.YesNo, MessageImage.Question);
+            var result = PromptService.ShowMessageBox(Properties.Resources.Prompt_Info, string.Format(Properties.Resources.Prompt_FileExit, repeatFileName), MessageBoxButton.YesNo, MessageImage.Ask);
             return result != null && (bool)result;
         }
 

@@ -57,6 +57,17 @@ namespace ModbusDevice
         public Dictionary<ushort, ushort[]> Files { get; private set; }
 
         /// <summary>
+        /// Raised with the start address and count before holding registers are read, so device
+        /// logic (measurements, record buffers) can bring them up to date.
+        /// </summary>
+        public event Action<int, int> Reading;
+
+        /// <summary>
+        /// Raised with the start address and count after holding registers are written.
+        /// </summary>
+        public event Action<int, int> Written;
+
+        /// <summary>
         /// Where the device prints what it does.
         /// </summary>
         public TextWriter Log { get; set; }
@@ -178,11 +189,20 @@ namespace ModbusDevice
                 switch (functionCode)
                 {
                     case 0x03:
+                        if (Reading != null)
+                        {
+                            Reading(Word(pdu, 1), Word(pdu, 3));
+                        }
                         return ReadRegisters(HoldingRegisters, pdu);
                     case 0x46:
                         return ReadRegisters(ExtendRegisters, pdu);
                     case 0x10:
-                        return WriteRegisters(HoldingRegisters, pdu);
+                        byte[] written = WriteRegisters(HoldingRegisters, pdu);
+                        if (Written != null)
+                        {
+                            Written(Word(pdu, 1), Word(pdu, 3));
+                        }
+                        return written;
                     case 0x47:
                         return WriteRegisters(ExtendRegisters, pdu);
                     case 0x05:

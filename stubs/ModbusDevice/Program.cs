@@ -27,7 +27,15 @@ namespace ModbusDevice
                 }
             }
 
-            using (var server = new ModbusDeviceServer(new ModbusSlave(slaveAddress), tcpPort, rtuPort))
+            var slave = new ModbusSlave(slaveAddress);
+            // The measurements and records the sample support package reads.
+            var meter = new SampleMeter(slave);
+            meter.StoreEvents(25);
+            meter.StoreFrozenRecords(10);
+            meter.StoreIntervalRecords(20);
+            meter.StoreBills(6);
+            meter.StoreFaultRecordings(3);
+            using (var server = new ModbusDeviceServer(slave, tcpPort, rtuPort))
             {
                 if (header != null)
                 {

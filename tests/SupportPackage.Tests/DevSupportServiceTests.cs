@@ -45,7 +45,7 @@ namespace SupportPackage.Tests
                 Assert.Equal(new[] { "3P4W", "3P3W" }, device.OptionLst.Single().OptCmdLst.Select(o => o.Key));
 
                 var pages = service.GetModelRootNode(SupportId).ChildrenNodes;
-                Assert.Equal(new[] { "Parameter", "Control", "Realtime" }, pages.Select(n => n.Name));
+                Assert.Equal(new[] { "Parameter", "Control", "Realtime", "Records", "Customization" }, pages.Select(n => n.Name));
                 // One setting of each kind the model parser reads, split settings under their register.
                 var basic = pages[0].ChildrenNodes.Single().ConfigContentLst;
                 Assert.Equal(new[] { "NumericalConfigContent", "NumericalConfigContentWithTime", "EnumerableConfigContent", "StateConfigContent",
@@ -55,7 +55,7 @@ namespace SupportPackage.Tests
                 Assert.Equal(new[] { "SplitBitConfigContent", "SplitBitEnumerableConfigContent" }, basic[6].ChildrenLst.Select(c => c.GetType().Name));
                 Assert.Equal(24, basic[9].ChildrenLst.Count);
                 Assert.Equal(new[] { "CommandConfigContent", "CommandBitConfigContent" }, pages[1].ChildrenNodes.Single().ConfigContentLst.Select(c => c.GetType().Name));
-                Assert.IsType<VectorContent>(pages[2].ChildrenNodes.Single().ConfigContentLst.Single());
+                Assert.IsType<VectorContent>(pages[2].ChildrenNodes.First().ConfigContentLst.Single());
 
                 // The device-information block: model string at 9800, serial number at 9825.
                 var model = (Register)service.QueryRegEntity(SupportId, "DevInfo.DevModel");
