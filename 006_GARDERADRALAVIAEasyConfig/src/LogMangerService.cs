@@ -90,6 +90,9 @@ namespace GARDERA.DRALAVIA.EasyConfig
         /// </summary>
         public static void WriteDebugLog(DateTime operateTime, string operate)
         {
+            // Frames sent before the debug pad exists (no workbench) go only to the traffic file.
+            if (_logManger == null)
+                return;
             _logManger.WriteDebugLog(operateTime, operate);
         }
 

@@ -1,0 +1,67 @@
+using System;
+using GARDERA.DRALAVIA.EasyConfig;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Online.Tests
+{
+    public class ConnectTests
+    {
+        [Theory]
+        [InlineData(CommType.ModbusTcp)]
+        [InlineData(CommType.TcpRtu)]
+        public void ConnectsAndIdentifiesTheDevice(CommType type)
+        {
+            using (var device = new DeviceOnPorts())
+            using (var session = OnlineSession.Connect(device.Settings(type), "PMC-53A"))
+            {
+                Assert.Equal("Modbus", session.Model.Protocol);
+                Assert.Equal("V1.3", session.Model.ProtocolVersion);
+                Assert.Equal("V1.02.03", session.Info.SoftwareVersion);
+                Assert.Equal("240115", session.Info.SoftwareDate);
+                Assert.Equal("0012345678", session.Info.SerialNumber);
+                Assert.Equal("PMC-53A-Modbus" + "V1.3", session.ModelInfo.SupportPackageId);
+            }
+        }
+    
+        [Fact]
+        public void ConnectToANodeWithoutDeviceReportsTheTimeout()
+        {
+            ProgramData.EnsureReady();
+            int port;
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var settings = new CommunicationSettings
+            {
+                CommunicationType = CommType.ModbusTcp,
+                DeviceId = (byte)1,
+                EthernetConfig = new EthernetSettings { IpAddr = "127.0.0.1", Port = port }
+            };
+
+            var error = Assert.Throws<TimeoutException>(() => new OnlineConfig().Connect(settings, "PMC-53A"));
+            Assert.Equal(Resources("Exception_ConnectTimeout"), error.Message);
+        }
+
+        [Fact]
+        public void ConnectToAnotherModelIsRefused()
+        {
+            using (var device = new DeviceOnPorts())
+            {
+                ProgramData.EnsureReady();
+                var online = new OnlineConfig();
+
+                var error = Assert.Throws<DevCommException>(() => online.Connect(device.Settings(CommType.ModbusTcp), "PMC-99"));
+                Assert.Equal(string.Format(Resources("Exception_DeviceTypeNotMatch"), "PMC-99"), error.Message);
+                Assert.Null(online.Device);
+            }
+        }
+
+        internal static string Resources(string key)
+        {
+            return new System.Resources.ResourceManager("GARDERA.DRALAVIA.EasyConfig.Properties.Resources", typeof(OnlineConfig).Assembly).GetString(key);
+        }
+    }
+}

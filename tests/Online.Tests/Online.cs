@@ -1,0 +1,149 @@
+using System;
+using System.IO;
+using System.Threading;
+using GARDERA.DRALAVIA.EasyConfig;
+using ModbusDevice;
+
+namespace Online.Tests
+{
+    /// <summary>
+    /// The program's data folder for the tests: %LOCALAPPDATA% (XDG_DATA_HOME under Mono) points at a
+    /// fresh folder holding the shipped sample packages, set before AppConfig first reads it.
+    /// 014's DevSupportServiceImpl joins paths with '\': on a '/' system each package file is also
+    /// written under the names those joins produce.
+    /// </summary>
+    internal static class ProgramData
+    {
+        private static readonly object SyncLock = new object();
+        private static bool _ready;
+
+        public static readonly string Samples = Path.GetFullPath(Path.Combine(
+            AppDomain.CurrentDomain.BaseDirectory, "../../../../../006_GARDERADRALAVIAEasyConfig/SupportPackage"));
+
+        public static void EnsureReady()
+        {
+            lock (SyncLock)
+            {
+                if (_ready)
+                {
+                    return;
+                }
+                var home = Path.Combine(Path.GetTempPath(), "online-tests-" + Guid.NewGuid().ToString("N"));
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", home);
+                Environment.SetEnvironmentVariable("LOCALAPPDATA", home);
+                string root = AppConfig.SupportPackageDirectory;
+                foreach (var package in Directory.GetDirectories(Samples))
+                {
+                    string name = Path.GetFileName(package);
+                    string dir = Path.Combine(root, name);
+                    Directory.CreateDirectory(dir);
+                    foreach (var file in Directory.GetFiles(package))
+                    {
+                        string fileName = Path.GetFileName(file);
+                        File.Copy(file, Path.Combine(dir, fileName));
+                        if (Path.DirectorySeparatorChar != '\\')
+                        {
+                            File.Copy(file, Path.Combine(dir, "\\" + fileName));
+                            File.Copy(file, Path.Combine(root, name + "\\" + fileName));
+                        }
+                    }
+                }
+                _ready = true;
+            }
+        }
+    }
+
+    /// <summary>
+    /// A device brought online as OnlineConfig.Connect does, up to the ConnectedDevice, whose tree
+    /// view models need the WPF main window: the link, the device information, the compatible
+    /// support package, the session and the OnlineDevice built from the package.
+    /// </summary>
+    internal sealed class OnlineSession : IDisposable
+    {
+        public CommService Service { get; private set; }
+        public DeviceModel Model { get; private set; }
+        public DeviceInfo Info { get; private set; }
+        public DeviceModelInfo ModelInfo { get; private set; }
+        public OnlineDevice Device { get; private set; }
+
+        public static CommService Start(CommunicationSettings settings, string protocol = "")
+        {
+            ProgramData.EnsureReady();
+            var service = CommService.BuildCommService(settings, protocol);
+            service.Start(2000);
+            return service;
+        }
+
+        /// <summary>The steps of OnlineConfig.ConnectInternal, in its order.</summary>
+        public static OnlineSession Connect(CommunicationSettings settings, string deviceModel, string protocol = "")
+        {
+            var session = new OnlineSession();
+            session.Service = Start(settings, protocol);
+            var business = BusinessInstanceCreator.Instance<ISupportPackageManagementBusiness>();
+            session.Model = new DeviceModel(business.QueryDevDefaultOptionsInfo(deviceModel));
+            session.Info = new DeviceInfo();
+            var querior = DeviceInfoQuerior.BuildQuerior(session.Service);
+            querior.ObtainDeviceInfo(session.Model, session.Info, CancellationToken.None);
+            if (!AdvancedConfigManager.DevTypeMatchConfig.DevTypeMatches(deviceModel, session.Model.Model))
+            {
+                throw new DevCommException("model mismatch: " + session.Model.Model);
+            }
+            session.Model.Model = deviceModel;
+            string packageId = business.LoadCompatibleSupportPackage(session.Model.Model, session.Model.Protocol, session.Model.ProtocolVersion);
+            var serialInfo = business.QuerySerialNumberRegInfo(session.Model.Model, session.Model.Protocol, session.Model.ProtocolVersion);
+            if (serialInfo != null)
+            {
+                querior.ObtianDeviceSerialNumber(packageId, serialInfo, session.Info);
+            }
+            session.ModelInfo = new DeviceModelInfo(session.Model, packageId);
+            session.Info.DevSessionManager = SessionManager.BuildSessionManager(session.Service, session.ModelInfo);
+            session.Info.DevSessionManager.LogIn();
+            session.Device = new OnlineDevice(session.ModelInfo, session.Info);
+            session.Device.SwitchDeviceOptions();
+            return session;
+        }
+
+        public void Dispose()
+        {
+            if (Service != null)
+            {
+                Service.Stop();
+            }
+        }
+    }
+
+    /// <summary>A Modbus device stand-in holding the sample package's model, on free local ports.</summary>
+    internal sealed class DeviceOnPorts : IDisposable
+    {
+        public DeviceOnPorts(ushort role = 1, byte slaveAddress = 1)
+        {
+            Slave = SamplePackageModel.Apply(new ModbusSlave(slaveAddress) { Log = Environment.GetEnvironmentVariable("ONLINE_TESTS_LOG") == null ? TextWriter.Null : Console.Out }, role: role);
+            Server = new ModbusDeviceServer(Slave, 0, 0);
+            Server.Start();
+        }
+
+        public ModbusSlave Slave { get; private set; }
+        public ModbusDeviceServer Server { get; private set; }
+
+        public CommunicationSettings Settings(CommType type, object deviceId = null)
+        {
+            return new CommunicationSettings
+            {
+                CommunicationType = type,
+                DeviceId = deviceId ?? (byte)1,
+                ReadTimeout = 1000,
+                WriteTimeout = 1000,
+                EthernetConfig = new EthernetSettings
+                {
+                    IpAddr = "127.0.0.1",
+                    Port = type == CommType.ModbusTcp ? Server.TcpPort : Server.RtuPort
+                }
+            };
+        }
+
+        public void Dispose()
+        {
+            Server.Dispose();
+        }
+    }
+}
