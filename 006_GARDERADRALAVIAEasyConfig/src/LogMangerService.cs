@@ -82,6 +82,9 @@ namespace GARDERA.DRALAVIA.EasyConfig
         /// </summary>
         public static void WriteOperateLog(string operate)
         {
+            // Operations done before the operation pad exists (no workbench) are not shown.
+            if (_logManger == null)
+                return;
             _logManger.WriteOperateLog(DateTime.Now, operate);
         }
 

@@ -1,7 +1,8 @@
 // Stand-in data (the real device can't be had): fills a ModbusSlave with what a device of the sample
 // support package's model (006_GARDERADRALAVIAEasyConfig/SupportPackage/PMC-53A_Modbus) holds: its
 // device-information block at 9800 and 60200, the setup area at 6000, the command coils of the
-// Control and Session regions, and the role register read at log-in.
+// Control and Session regions, the role register read at log-in, the user registers and the user
+// table (four slots of role, name and password from 9900, the first holding "admin").
 using System;
 
 namespace ModbusDevice
@@ -35,12 +36,33 @@ namespace ModbusDevice
             {
                 slave.HoldingRegisters[(ushort)address] = 0;
             }
-            foreach (ushort coil in new ushort[] { 9600, 9601, 9700, 9701, 9702, 9703 })
+            foreach (ushort coil in new ushort[] { 9600, 9601, 9700, 9701, 9702, 9703, 9704, 9705, 9706 })
             {
                 slave.Coils[coil] = false;
             }
+            for (int address = 9710; address < 9738; address++)
+            {
+                slave.HoldingRegisters[(ushort)address] = 0;
+            }
+            for (int address = 9900; address < 9900 + 4 * 17; address++)
+            {
+                slave.HoldingRegisters[(ushort)address] = 0;
+            }
             slave.HoldingRegisters[9710] = role;
+            slave.HoldingRegisters[9711] = 1;
+            slave.HoldingRegisters[9900] = 1;
+            StoreText(slave, 9901, "admin");
+            StoreText(slave, 9909, "Admin#2024");
             return slave;
+        }
+
+        /// <summary>Two characters a register, the first in the high byte.</summary>
+        public static void StoreText(ModbusSlave slave, int address, string text)
+        {
+            for (int i = 0; i < text.Length; i += 2)
+            {
+                slave.HoldingRegisters[(ushort)(address + i / 2)] = (ushort)(text[i] << 8 | (i + 1 < text.Length ? text[i + 1] : 0));
+            }
         }
     }
 }

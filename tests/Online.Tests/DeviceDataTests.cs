@@ -124,7 +124,7 @@ namespace Online.Tests
                 refresher.Stop();
 
                 Assert.True(reads >= 2);
-                Assert.Equal("230.50", Find(group.DataItemCollection, "Voltage Ua").Value);
+                Assert.Equal("230.50", Find(group.DataItemCollection, "Ua").Value);
             }
         }
 

@@ -20,6 +20,39 @@ namespace Online.Tests
         public static readonly string Samples = Path.GetFullPath(Path.Combine(
             AppDomain.CurrentDomain.BaseDirectory, "../../../../../006_GARDERADRALAVIAEasyConfig/SupportPackage"));
 
+        private static void Install(string root, string package, string name, Func<string, string> edit)
+        {
+            string dir = Path.Combine(root, name);
+            Directory.CreateDirectory(dir);
+            foreach (var file in Directory.GetFiles(package))
+            {
+                string fileName = Path.GetFileName(file);
+                string text = edit(File.ReadAllText(file));
+                File.WriteAllText(Path.Combine(dir, fileName), text);
+                if (Path.DirectorySeparatorChar != '\\')
+                {
+                    File.WriteAllText(Path.Combine(dir, "\\" + fileName), text);
+                    File.WriteAllText(Path.Combine(root, name + "\\" + fileName), text);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The realtime grid page the sample model is to hold (its realtime page has a bare vector
+        /// only, which gives no items); added here while the shipped model has no grid page.
+        /// </summary>
+        private static string AddMeasurementsPage(string text)
+        {
+            const string VectorPageEnd = "DispMode=\"vector:Realtime\">";
+            if (!text.Contains(VectorPageEnd) || text.Contains("datagrid:Realtime"))
+            {
+                return text;
+            }
+            int end = text.IndexOf("</Page>", text.IndexOf(VectorPageEnd)) + "</Page>".Length;
+            return text.Insert(end, "\n    <Page Name=\"Measurements\" Name2=\"Measurements\" DispMode=\"datagrid:Realtime\">" +
+                "<NumericalSet Name=\"Ua\" RegName=\"Realtime.Ua\" Format=\"%.2f\" Unit=\"V\" /></Page>");
+        }
+
         public static void EnsureReady()
         {
             lock (SyncLock)
@@ -34,20 +67,12 @@ namespace Online.Tests
                 string root = AppConfig.SupportPackageDirectory;
                 foreach (var package in Directory.GetDirectories(Samples))
                 {
-                    string name = Path.GetFileName(package);
-                    string dir = Path.Combine(root, name);
-                    Directory.CreateDirectory(dir);
-                    foreach (var file in Directory.GetFiles(package))
-                    {
-                        string fileName = Path.GetFileName(file);
-                        File.Copy(file, Path.Combine(dir, fileName));
-                        if (Path.DirectorySeparatorChar != '\\')
-                        {
-                            File.Copy(file, Path.Combine(dir, "\\" + fileName));
-                            File.Copy(file, Path.Combine(root, name + "\\" + fileName));
-                        }
-                    }
+                    Install(root, package, Path.GetFileName(package), AddMeasurementsPage);
                 }
+                // The same model as a Qualatia device (voltage detector) speaks it: its package
+                // names the QualatiaModbusRtu protocol (SGCCModbusRTU in its files).
+                Install(root, Path.Combine(Samples, "PMC-53A_Modbus"), "PMC-53A_QualatiaModbusRtu",
+                    text => text.Replace("Protocol=\"Modbus\"", "Protocol=\"SGCCModbusRTU\"").Replace("ProtocolType=\"Modbus\"", "ProtocolType=\"SGCCModbusRTU\""));
                 _ready = true;
             }
         }
