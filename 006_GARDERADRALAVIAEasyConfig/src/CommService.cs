@@ -75,6 +75,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 switch (settings.CommunicationType)
                 {
                     case CommType.ModbusRtu:
+                    case CommType.DevModelInHeaderWithFixedAddrModbusRtu:
                         return new SerialCommService(settings);
 
                     case CommType.RemoteRtu:

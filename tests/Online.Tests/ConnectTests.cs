@@ -59,6 +59,26 @@ namespace Online.Tests
             }
         }
 
+        [Fact]
+        public void FixedHeaderSerialLinkCarriesTheModelAsHeader()
+        {
+            ProgramData.EnsureReady();
+            // As CommDataViewModel sets up the "fixedheadermodbus" protocol's serial link.
+            var settings = new CommunicationSettings
+            {
+                CommunicationType = CommType.DevModelInHeaderWithFixedAddrModbusRtu,
+                DeviceId = (byte)255,
+                AdditionalInfo = "PMC-1230S-L",
+                SerialConfig = new SerialSettings { PortName = "COM1" }
+            };
+
+            var service = CommService.BuildCommService(settings, "FixedHeaderModbus");
+
+            Assert.Equal(CommType.DevModelInHeaderWithFixedAddrModbusRtu, service.CommunicationType);
+            var registers = Assert.IsType<FixedHeaderModbusService>(service.RegCommService);
+            Assert.Equal("1230S-L", System.Text.Encoding.ASCII.GetString(registers.FixedHeader));
+        }
+
         internal static string Resources(string key)
         {
             return new System.Resources.ResourceManager("GARDERA.DRALAVIA.EasyConfig.Properties.Resources", typeof(OnlineConfig).Assembly).GetString(key);

@@ -73,6 +73,16 @@ namespace Online.Tests
                 // names the QualatiaModbusRtu protocol (SGCCModbusRTU in its files).
                 Install(root, Path.Combine(Samples, "PMC-53A_Modbus"), "PMC-53A_QualatiaModbusRtu",
                     text => text.Replace("Protocol=\"Modbus\"", "Protocol=\"SGCCModbusRTU\"").Replace("ProtocolType=\"Modbus\"", "ProtocolType=\"SGCCModbusRTU\""));
+                // Under Mono the first call into LogMangerService fails: LogManger's view fields
+                // need WPF's PresentationFramework, which Mono lacks. Later calls run (no debug
+                // pad: nothing shown), so that first failure is taken here rather than by a frame.
+                try
+                {
+                    LogMangerService.WriteDebugLog(DateTime.Now, string.Empty);
+                }
+                catch (TypeLoadException)
+                {
+                }
                 _ready = true;
             }
         }
