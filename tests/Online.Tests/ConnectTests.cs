@@ -14,17 +14,43 @@ namespace Online.Tests
         public void ConnectsAndIdentifiesTheDevice(CommType type)
         {
             using (var device = new DeviceOnPorts())
-            using (var session = OnlineSession.Connect(device.Settings(type), "PMC-53A"))
             {
-                Assert.Equal("Modbus", session.Model.Protocol);
-                Assert.Equal("V1.3", session.Model.ProtocolVersion);
-                Assert.Equal("V1.02.03", session.Info.SoftwareVersion);
-                Assert.Equal("240115", session.Info.SoftwareDate);
-                Assert.Equal("0012345678", session.Info.SerialNumber);
-                Assert.Equal("PMC-53A-Modbus" + "V1.3", session.ModelInfo.SupportPackageId);
+                device.Slave.HoldingRegisters[6004] = 1;    // Setup.WiringMode: 3P3W
+                using (var session = OnlineSession.Connect(device.Settings(type), "PMC-53A"))
+                {
+                    Assert.Equal("Modbus", session.Model.Protocol);
+                    Assert.Equal("V1.3", session.Model.ProtocolVersion);
+                    Assert.Equal("V1.02.03", session.Info.SoftwareVersion);
+                    Assert.Equal("240115", session.Info.SoftwareDate);
+                    Assert.Equal("0012345678", session.Info.SerialNumber);
+                    Assert.Equal("PMC-53A-ModbusV1.3", session.ModelInfo.SupportPackageId);
+                    // The package's option match command read the wiring mode from the device.
+                    Assert.Equal("3P3W", session.ModelInfo.OptionType["WiringMode"]);
+                }
             }
         }
-    
+
+        [Fact]
+        public void DeviceWithoutTheBlockAt9800IsIdentifiedFromTheOneAt60200()
+        {
+            using (var device = new DeviceOnPorts())
+            {
+                for (ushort address = 9800; address < 9827; address++)
+                {
+                    device.Slave.HoldingRegisters.Remove(address);
+                }
+                device.Slave.HoldingRegisters[9825] = 0;
+                device.Slave.HoldingRegisters[9826] = 7;
+
+                using (var session = OnlineSession.Connect(device.Settings(CommType.ModbusTcp), "PMC-53A"))
+                {
+                    Assert.Equal("V1.3", session.Model.ProtocolVersion);
+                    // The package's serial-number registers are read where it says (9825).
+                    Assert.Equal("0000000007", session.Info.SerialNumber);
+                }
+            }
+        }
+
         [Fact]
         public void ConnectToANodeWithoutDeviceReportsTheTimeout()
         {
