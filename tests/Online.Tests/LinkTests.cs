@@ -85,6 +85,59 @@ namespace Online.Tests
             }
         }
 
+        [Fact]
+        public void WritesAndReadsBackAGroupOfADlt645Meter()
+        {
+            using (var meter = new Dlt645MeterServer(123456789012ul))
+            {
+                meter.DataTable[0x0400040B] = Ascii("DLT645-M1", 10);
+                meter.DataTable[0x0400040D] = Ascii("V1.0", 16);
+                meter.DataTable[0x04800001] = Ascii("V1.0", 32);
+                meter.DataTable[0x04000103] = new byte[] { 0x15 };
+                meter.DataTable[0x04000A01] = new byte[] { 0x00 };
+                var settings = new CommunicationSettings
+                {
+                    CommunicationType = CommType.Dlt645TcpRtu,
+                    DeviceId = 123456789012ul,
+                    EthernetConfig = new EthernetSettings { IpAddr = "127.0.0.1", Port = meter.Port }
+                };
+                var service = OnlineSession.Start(settings, "DLT645");
+                try
+                {
+                    // As OnlineConfig.ConnectInternal goes on after the identification; the sample
+                    // package's model name is longer than the meter's 10-character model item.
+                    var model = new DeviceModel();
+                    var info = new DeviceInfo();
+                    DeviceInfoQuerior.BuildQuerior(service).ObtainDeviceInfo(model, info, CancellationToken.None);
+                    var business = BusinessInstanceCreator.Instance<ISupportPackageManagementBusiness>();
+                    string packageId = business.LoadCompatibleSupportPackage("DLT645-Meter", model.Protocol, model.ProtocolVersion);
+                    var modelInfo = new DeviceModelInfo("DLT645-Meter", model.Protocol, model.ProtocolVersion, packageId);
+                    info.DevSessionManager = SessionManager.BuildSessionManager(service, modelInfo);
+                    info.DevSessionManager.LogIn();
+                    Assert.True(info.DevSessionManager.HasAuthority(AuthorityOnDevice.WriteConfig));
+                    var device = new OnlineDevice(modelInfo, info);
+                    var group = device.FunctionGroupDict.Values.OfType<ParamConfigGroup>().Single(g => g.GroupName == "Custom Parameters");
+                    var accessor = DeviceDataAccessor.BuildConfigAccessor(packageId, service);
+
+                    group.ReadFromDevice(accessor, CancellationToken.None);
+                    var period = group.ParameterConfigData.Single(c => c.Name == "Demand Period");
+                    Assert.Equal("15", period.Value);
+
+                    period.Value = "30";
+                    group.WriteToDevice(accessor, CancellationToken.None);
+                    Assert.Equal(new byte[] { 0x30 }, meter.DataTable[0x04000103]);
+
+                    period.Value = "1";
+                    group.ReadFromDevice(accessor, CancellationToken.None);
+                    Assert.Equal("30", period.Value);
+                }
+                finally
+                {
+                    service.Stop();
+                }
+            }
+        }
+
         /// <summary>ASCII items go lowest byte first, padded with zeros.</summary>
         private static byte[] Ascii(string text, int length)
         {
