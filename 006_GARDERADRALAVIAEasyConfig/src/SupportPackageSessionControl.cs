@@ -23,6 +23,9 @@ namespace GARDERA.DRALAVIA.EasyConfig
         {
             var info = _devSupportService.GetRoleInfoData(supportPackageId);
             var modbus = new SessionControlModbusInfo();
+            // A package without RoleDataInfo.xml defines no session control.
+            if (info == null)
+                return modbus;
             // A command type that is absent gives a null register, and InitCommandModbusReg skips
             // nulls, so every session field may be null.
             modbus.LogInCommand = FindModbusReg(info.CommandData,"LogInCommand");

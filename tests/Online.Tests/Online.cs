@@ -83,6 +83,14 @@ namespace Online.Tests
                 catch (TypeLoadException)
                 {
                 }
+                // Another model whose package has no RoleDataInfo.xml (no session control).
+                Install(root, Path.Combine(Samples, "PMC-53A_Modbus"), "PMC-53B_Modbus", text => text.Replace("PMC-53A", "PMC-53B"));
+                File.Delete(Path.Combine(root, "PMC-53B_Modbus", "RoleDataInfo.xml"));
+                if (Path.DirectorySeparatorChar != '\\')
+                {
+                    File.Delete(Path.Combine(root, "PMC-53B_Modbus", "\\RoleDataInfo.xml"));
+                    File.Delete(Path.Combine(root, "PMC-53B_Modbus\\RoleDataInfo.xml"));
+                }
                 _ready = true;
             }
         }
@@ -150,9 +158,9 @@ namespace Online.Tests
     /// <summary>A Modbus device stand-in holding the sample package's model, on free local ports.</summary>
     internal sealed class DeviceOnPorts : IDisposable
     {
-        public DeviceOnPorts(ushort role = 1, byte slaveAddress = 1)
+        public DeviceOnPorts(ushort role = 1, string model = SamplePackageModel.Model)
         {
-            Slave = SamplePackageModel.Apply(new ModbusSlave(slaveAddress) { Log = Environment.GetEnvironmentVariable("ONLINE_TESTS_LOG") == null ? TextWriter.Null : Console.Out }, role: role);
+            Slave = SamplePackageModel.Apply(new ModbusSlave(1) { Log = Environment.GetEnvironmentVariable("ONLINE_TESTS_LOG") == null ? TextWriter.Null : Console.Out }, model, role: role);
             Server = new ModbusDeviceServer(Slave, 0, 0);
             Server.Start();
         }

@@ -34,5 +34,16 @@ namespace Online.Tests
                 Assert.False(session.Info.DevSessionManager.HasAuthority(AuthorityOnDevice.WriteConfig));
             }
         }
+    
+        [Fact]
+        public void PackageWithoutRoleDataNeedsNoLogIn()
+        {
+            using (var device = new DeviceOnPorts(model: "PMC-53B"))
+            using (var session = OnlineSession.Connect(device.Settings(CommType.ModbusTcp), "PMC-53B"))
+            {
+                Assert.False(device.Slave.Coils[9700]);
+                Assert.True(session.Info.DevSessionManager.HasAuthority(AuthorityOnDevice.WriteConfig));
+            }
+        }
     }
 }
