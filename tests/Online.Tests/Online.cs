@@ -63,7 +63,6 @@ namespace Online.Tests
                 }
                 var home = Path.Combine(Path.GetTempPath(), "online-tests-" + Guid.NewGuid().ToString("N"));
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", home);
-                Environment.SetEnvironmentVariable("LOCALAPPDATA", home);
                 string root = AppConfig.SupportPackageDirectory;
                 foreach (var package in Directory.GetDirectories(Samples))
                 {
@@ -73,6 +72,14 @@ namespace Online.Tests
                 // names the QualatiaModbusRtu protocol (SGCCModbusRTU in its files).
                 Install(root, Path.Combine(Samples, "PMC-53A_Modbus"), "PMC-53A_QualatiaModbusRtu",
                     text => text.Replace("Protocol=\"Modbus\"", "Protocol=\"SGCCModbusRTU\"").Replace("ProtocolType=\"Modbus\"", "ProtocolType=\"SGCCModbusRTU\""));
+                // Another model whose package has no RoleDataInfo.xml (no session control).
+                Install(root, Path.Combine(Samples, "PMC-53A_Modbus"), "PMC-53B_Modbus", text => text.Replace("PMC-53A", "PMC-53B"));
+                File.Delete(Path.Combine(root, "PMC-53B_Modbus", "RoleDataInfo.xml"));
+                if (Path.DirectorySeparatorChar != '\\')
+                {
+                    File.Delete(Path.Combine(root, "PMC-53B_Modbus", "\\RoleDataInfo.xml"));
+                    File.Delete(Path.Combine(root, "PMC-53B_Modbus\\RoleDataInfo.xml"));
+                }
                 // Under Mono the first call into LogMangerService fails: LogManger's view fields
                 // need WPF's PresentationFramework, which Mono lacks. Later calls run (no debug
                 // pad: nothing shown), so that first failure is taken here rather than by a frame.
@@ -82,14 +89,6 @@ namespace Online.Tests
                 }
                 catch (TypeLoadException)
                 {
-                }
-                // Another model whose package has no RoleDataInfo.xml (no session control).
-                Install(root, Path.Combine(Samples, "PMC-53A_Modbus"), "PMC-53B_Modbus", text => text.Replace("PMC-53A", "PMC-53B"));
-                File.Delete(Path.Combine(root, "PMC-53B_Modbus", "RoleDataInfo.xml"));
-                if (Path.DirectorySeparatorChar != '\\')
-                {
-                    File.Delete(Path.Combine(root, "PMC-53B_Modbus", "\\RoleDataInfo.xml"));
-                    File.Delete(Path.Combine(root, "PMC-53B_Modbus\\RoleDataInfo.xml"));
                 }
                 _ready = true;
             }
@@ -122,28 +121,41 @@ namespace Online.Tests
         {
             var session = new OnlineSession();
             session.Service = Start(settings, protocol);
-            var business = BusinessInstanceCreator.Instance<ISupportPackageManagementBusiness>();
-            session.Model = new DeviceModel(business.QueryDevDefaultOptionsInfo(deviceModel));
-            session.Info = new DeviceInfo();
-            var querior = DeviceInfoQuerior.BuildQuerior(session.Service);
-            querior.ObtainDeviceInfo(session.Model, session.Info, CancellationToken.None);
-            if (!AdvancedConfigManager.DevTypeMatchConfig.DevTypeMatches(deviceModel, session.Model.Model))
+            try
             {
-                throw new DevCommException("model mismatch: " + session.Model.Model);
+                session.ConnectInternal(deviceModel);
             }
-            session.Model.Model = deviceModel;
-            string packageId = business.LoadCompatibleSupportPackage(session.Model.Model, session.Model.Protocol, session.Model.ProtocolVersion);
-            var serialInfo = business.QuerySerialNumberRegInfo(session.Model.Model, session.Model.Protocol, session.Model.ProtocolVersion);
+            catch (Exception)
+            {
+                session.Service.Stop();
+                throw;
+            }
+            return session;
+        }
+
+        private void ConnectInternal(string deviceModel)
+        {
+            var business = BusinessInstanceCreator.Instance<ISupportPackageManagementBusiness>();
+            Model = new DeviceModel(business.QueryDevDefaultOptionsInfo(deviceModel));
+            Info = new DeviceInfo();
+            var querior = DeviceInfoQuerior.BuildQuerior(Service);
+            querior.ObtainDeviceInfo(Model, Info, CancellationToken.None);
+            if (!AdvancedConfigManager.DevTypeMatchConfig.DevTypeMatches(deviceModel, Model.Model))
+            {
+                throw new DevCommException("model mismatch: " + Model.Model);
+            }
+            Model.Model = deviceModel;
+            string packageId = business.LoadCompatibleSupportPackage(Model.Model, Model.Protocol, Model.ProtocolVersion);
+            var serialInfo = business.QuerySerialNumberRegInfo(Model.Model, Model.Protocol, Model.ProtocolVersion);
             if (serialInfo != null)
             {
-                querior.ObtianDeviceSerialNumber(packageId, serialInfo, session.Info);
+                querior.ObtianDeviceSerialNumber(packageId, serialInfo, Info);
             }
-            session.ModelInfo = new DeviceModelInfo(session.Model, packageId);
-            session.Info.DevSessionManager = SessionManager.BuildSessionManager(session.Service, session.ModelInfo);
-            session.Info.DevSessionManager.LogIn();
-            session.Device = new OnlineDevice(session.ModelInfo, session.Info);
-            session.Device.SwitchDeviceOptions();
-            return session;
+            ModelInfo = new DeviceModelInfo(Model, packageId);
+            Info.DevSessionManager = SessionManager.BuildSessionManager(Service, ModelInfo);
+            Info.DevSessionManager.LogIn();
+            Device = new OnlineDevice(ModelInfo, Info);
+            Device.SwitchDeviceOptions();
         }
 
         public void Dispose()
@@ -160,7 +172,7 @@ namespace Online.Tests
     {
         public DeviceOnPorts(ushort role = 1, string model = SamplePackageModel.Model)
         {
-            Slave = SamplePackageModel.Apply(new ModbusSlave(1) { Log = Environment.GetEnvironmentVariable("ONLINE_TESTS_LOG") == null ? TextWriter.Null : Console.Out }, model, role: role);
+            Slave = SamplePackageModel.Apply(new ModbusSlave(1) { Log = TextWriter.Null }, model, role: role);
             Server = new ModbusDeviceServer(Slave, 0, 0);
             Server.Start();
         }
