@@ -27,7 +27,7 @@ namespace ModbusDevice
                 }
             }
 
-            var slave = new ModbusSlave(slaveAddress);
+            var slave = SamplePackageModel.Apply(new ModbusSlave(slaveAddress));
             // The measurements and records the sample support package reads.
             var meter = new SampleMeter(slave);
             meter.StoreEvents(25);

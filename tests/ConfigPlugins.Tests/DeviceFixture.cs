@@ -39,44 +39,9 @@ namespace ConfigPlugins.Tests
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", _dataHome);
             InstallSamplePackage(AppConfig.SupportPackageDirectory);
 
-            Slave = new ModbusSlave(1) { Log = TextWriter.Null };
-            // The setup, control and session register areas, the two logic chart files and the file
-            // that takes the clearing commands.
-            for (int address = 6000; address < 6200; address++)
-            {
-                Slave.HoldingRegisters[(ushort)address] = 0;
-            }
-            for (int address = 9600; address < 9720; address++)
-            {
-                Slave.HoldingRegisters[(ushort)address] = 0;
-                Slave.Coils[(ushort)address] = false;
-            }
-            // The role the device reports after log-in: administrator.
-            Slave.HoldingRegisters[9710] = 1;
-            // The device-information block the program reads on connecting: the model name, the
-            // software version 1.00.00, the protocol version 1.3 and the software date.
-            var block = new ushort[27];
-            for (int i = 0; i < Model.Length; i++)
-            {
-                block[i / 2] |= (ushort)(i % 2 == 0 ? Model[i] << 8 : Model[i]);
-            }
-            block[20] = 10000;
-            block[21] = 13;
-            block[22] = 24;
-            block[23] = 1;
-            block[24] = 15;
-            for (int i = 0; i < block.Length; i++)
-            {
-                Slave.HoldingRegisters[(ushort)(9800 + i)] = block[i];
-                Slave.HoldingRegisters[(ushort)(60200 + i)] = block[i];
-            }
-            // Each chart file starts with the fixed header of LogicDataInfo.xml, which the program
-            // never writes (its writes start at the fourth word), in device words.
-            Slave.Files[10] = new ushort[155];
-            Slave.Files[11] = new ushort[155];
-            new ushort[] { 0x4D50, 0x4C43, 0x0100 }.CopyTo(Slave.Files[10], 0);
-            new ushort[] { 0x4D50, 0x4C43, 0x0100 }.CopyTo(Slave.Files[11], 0);
-            Slave.Files[20] = new ushort[200];
+            // The setup, control and session areas, the device-information block, the logic chart
+            // files and the file that takes the clearing commands, as the sample package describes them.
+            Slave = SamplePackageModel.Apply(new ModbusSlave(1) { Log = TextWriter.Null }, Model);
             Server = new ModbusDeviceServer(Slave, 0, 0);
             Server.Start();
 

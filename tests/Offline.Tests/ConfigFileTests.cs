@@ -114,12 +114,16 @@ namespace Offline.Tests
             Config(file.OfflineDevice, "Setup.PT1").Value = "200";
             string report = Path.Combine(folder, "Report.xlsx");
 
-            file.OfflineDevice.GenerateConfigReport(report, file.OfflineDevice.EditingConfigDict.Keys.ToList(), CancellationToken.None);
+            var groups = file.OfflineDevice.EditingConfigDict.Keys.ToList();
+            file.OfflineDevice.GenerateConfigReport(report, groups, CancellationToken.None);
 
             using (var document = SpreadsheetDocument.Open(report, false))
             {
                 var workbook = document.WorkbookPart;
-                var sheet = Assert.Single(workbook.Workbook.Sheets.Elements<Sheet>());
+                // One sheet a group, named by the group's path.
+                var sheets = workbook.Workbook.Sheets.Elements<Sheet>().ToList();
+                Assert.Equal(groups.Count, sheets.Count);
+                var sheet = Assert.Single(sheets, s => s.Name.Value.EndsWith("Basic"));
                 var part = (WorksheetPart)workbook.GetPartById(sheet.Id);
                 var shared = workbook.SharedStringTablePart;
                 var rows = part.Worksheet.Descendants<Row>()

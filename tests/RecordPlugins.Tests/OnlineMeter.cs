@@ -33,8 +33,7 @@ namespace RecordPlugins.Tests
         {
             _home = InstallPackages();
 
-            Slave = new ModbusSlave(1) { Log = TextWriter.Null };
-            StoreDeviceInformation(Slave);
+            Slave = SamplePackageModel.Apply(new ModbusSlave(1) { Log = TextWriter.Null });
             Meter = new SampleMeter(Slave);
             Server = new ModbusDeviceServer(Slave, 0, 0);
             Server.Start();
@@ -107,37 +106,6 @@ namespace RecordPlugins.Tests
                 }
             }
             return home;
-        }
-
-        /// <summary>
-        /// The identification a PMC-53A answers with: model at 9800, protocol version 13 (V1.3),
-        /// serial number at 9825; the command coils its session writes and the role it reads at log-in
-        /// (1, administrator).
-        /// </summary>
-        private static void StoreDeviceInformation(ModbusSlave slave)
-        {
-            var block = new ushort[27];
-            const string model = "PMC-53A";
-            for (int i = 0; i < model.Length; i++)
-            {
-                block[i / 2] |= (ushort)(i % 2 == 0 ? model[i] << 8 : model[i]);
-            }
-            block[20] = 10203;
-            block[21] = 13;
-            block[22] = 24;
-            block[23] = 1;
-            block[24] = 15;
-            block[26] = 4321;
-            for (int i = 0; i < block.Length; i++)
-            {
-                slave.HoldingRegisters[(ushort)(9800 + i)] = block[i];
-                slave.HoldingRegisters[(ushort)(60200 + i)] = block[i];
-            }
-            foreach (ushort coil in new ushort[] { 9600, 9601, 9700, 9701, 9702, 9703 })
-            {
-                slave.Coils[coil] = false;
-            }
-            slave.HoldingRegisters[9710] = 1;
         }
 
         /// <summary>The steps of OnlineConfig.ConnectInternal, in its order, up to the ConnectedDevice.</summary>
