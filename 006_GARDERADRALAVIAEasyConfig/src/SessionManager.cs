@@ -20,6 +20,9 @@ namespace GARDERA.DRALAVIA.EasyConfig
         private readonly Timer _sessionTimer;
         private IList<AuthorityOnDevice> _authorities;
 
+        /// <summary>登录命令已发送；未登录（如连接失败）时注销不发送命令</summary>
+        private bool _loggedIn;
+
         private SessionManager(CommService commService, DeviceModelInfo modelInfo, SessionControlModbusInfo sessionInfo)
         {
             _commService = commService;
@@ -68,6 +71,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             }
 
             _commService.RegCommService.WriteRegisters(_sessionInfo.LogInCommand);
+            _loggedIn = true;
 
             _authorities = new List<AuthorityOnDevice>();
             if (_sessionInfo.LogInUserAuthority != null)
@@ -85,7 +89,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         }
 
         /// <summary>
-        /// 注销：停止计时并发送注销命令，此后没有任何权限
+        /// 注销：停止计时，已登录时发送注销命令，此后没有任何权限
         /// </summary>
         public void LogOut()
         {
@@ -95,9 +99,19 @@ namespace GARDERA.DRALAVIA.EasyConfig
             }
             _authorities = new List<AuthorityOnDevice>();
 
-            if (_sessionInfo != null)
+            if (_sessionInfo != null && _loggedIn)
             {
-                WriteCommand(_sessionInfo.LogOut);
+                _loggedIn = false;
+                // Callers log out on their failure paths too, before stopping the link and reporting
+                // completion: a device that no longer answers does not stop them.
+                try
+                {
+                    WriteCommand(_sessionInfo.LogOut);
+                }
+                catch (Exception ex)
+                {
+                    GARDERA.ZENRIREX.Framework.LoggingService.Warn(ex.Message);
+                }
             }
         }
 

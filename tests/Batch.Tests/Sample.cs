@@ -142,7 +142,6 @@ namespace Batch.Tests
                 string name = Path.GetFileName(file);
                 string text = File.ReadAllText(file);
                 var doc = XDocument.Parse(newModel == null ? text : text.Replace(model, newModel));
-                AddSession(name, doc);
                 doc.Save(Path.Combine(target, name));
                 if (Path.DirectorySeparatorChar != '\\')
                 {
@@ -153,46 +152,12 @@ namespace Batch.Tests
         }
 
         /// <summary>
-        /// Gives the package the log-in role register a batch download needs to be authorised
-        /// (a session without it has no rights), unless the package has it already.
-        /// </summary>
-        private static void AddSession(string fileName, XDocument doc)
-        {
-            if (fileName == "reg.xml" && !doc.Root.Elements("RegisterRegion").Any(r => (string)r.Attribute("Name") == "User"))
-            {
-                doc.Root.Add(new XElement("RegisterRegion", new XAttribute("Name", "User"), new XAttribute("AddrStart", "9710"), new XAttribute("Type", "normal"),
-                    new XElement("Reg", new XAttribute("RW", "RO"), new XAttribute("Type", "uint16"), new XAttribute("Addr", "9710"), "Role")));
-            }
-            if (fileName == "RoleDataInfo.xml" && !doc.Root.Elements("Command").Any(c => (string)c.Attribute("Type") == "LogInUserAuthority"))
-            {
-                doc.Root.Add(new XElement("Command", new XAttribute("Type", "LogInUserAuthority"), new XAttribute("Reg", "Reg(User.Role)")));
-            }
-        }
-
-        /// <summary>
-        /// A Modbus stand-in answering as a PMC-53A (model text at 9800, protocol version 13 at
-        /// 9821, or the given ones), holding the package's setup and control registers, and
-        /// giving the role after log-in.
+        /// A Modbus stand-in holding what the sample package describes of a PMC-53A (model text at
+        /// 9800, protocol version 13 at 9821, or the given ones), giving the role after log-in.
         /// </summary>
         public static ModbusDeviceServer StartPmc53A(byte slaveAddress, string model = "PMC-53A", ushort protocolVersion = 13, ushort role = 1)
         {
-            var slave = new ModbusSlave(slaveAddress) { Log = TextWriter.Null };
-            for (int i = 0; i < 20; i++)
-            {
-                int high = 2 * i < model.Length ? model[2 * i] : 0;
-                int low = 2 * i + 1 < model.Length ? model[2 * i + 1] : 0;
-                slave.HoldingRegisters[(ushort)(9800 + i)] = (ushort)(high * 256 + low);
-            }
-            slave.HoldingRegisters[9821] = protocolVersion;
-            for (ushort address = 6000; address < 6200; address++)
-            {
-                slave.HoldingRegisters[address] = 0;
-            }
-            foreach (ushort coil in new ushort[] { 9600, 9601, 9700, 9701, 9702, 9703 })
-            {
-                slave.Coils[coil] = false;
-            }
-            slave.HoldingRegisters[9710] = role;   // 1: administrator after log-in
+            var slave = SamplePackageModel.Apply(new ModbusSlave(slaveAddress) { Log = TextWriter.Null }, model, protocolVersion, role: role);
             var server = new ModbusDeviceServer(slave, 0, 0);
             server.Start();
             return server;

@@ -65,6 +65,8 @@ namespace Startup.Tests
                 evaluators.UnionWith(root.Elements("Runtime").Elements("ConditionEvaluator").Select(element => (string)element.Attribute("name")));
             }
 
+            // Several add-ins may extend one path: its codons are counted over all of them.
+            Dictionary<string, int> codonsByPath = new Dictionary<string, int>();
             foreach (AddIn addIn in AddInTree.AddIns)
             {
                 XElement root = XDocument.Load(addIn.FileName).Root;
@@ -72,13 +74,18 @@ namespace Startup.Tests
                 {
                     Assert.Contains(condition, evaluators);
                 }
-                // Every codon of a path is built by a doozer the tree knows (the tree drops a codon of an unknown doozer).
                 foreach (XElement path in root.Elements("Path"))
                 {
-                    int codons = path.Elements().SelectMany(element => element.Name == "Condition" ? element.Elements() : new[] { element }).Count();
-                    int items = AddInTree.BuildItems<object>((string)path.Attribute("name"), null, true).Count;
-                    Assert.True(items == codons, (string)path.Attribute("name") + ": " + items + " items for " + codons + " codons");
+                    int codons;
+                    codonsByPath.TryGetValue((string)path.Attribute("name"), out codons);
+                    codonsByPath[(string)path.Attribute("name")] = codons + path.Elements().SelectMany(element => element.Name == "Condition" ? element.Elements() : new[] { element }).Count();
                 }
+            }
+            // Every codon of a path is built by a doozer the tree knows (the tree drops a codon of an unknown doozer).
+            foreach (KeyValuePair<string, int> path in codonsByPath)
+            {
+                int items = AddInTree.BuildItems<object>(path.Key, null, true).Count;
+                Assert.True(items == path.Value, path.Key + ": " + items + " items for " + path.Value + " codons");
             }
             Assert.Contains(menuItemDoozer.Built, codon => codon.Properties["class"] == typeof(ExitCommand).FullName);
         }
