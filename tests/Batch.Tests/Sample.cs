@@ -105,9 +105,7 @@ namespace Batch.Tests
             if (!_installed)
             {
                 Install("PMC-53A_Modbus");
-                // A meter gives its model in 10 bytes (0x0400040B): the package is installed
-                // under a model name that fits, as a meter can answer it.
-                Install("DLT645-Meter_DLT645", "DLT645-Meter", Dlt645Model);
+                Install("DLT645-M1_DLT645");
                 _installed = true;
             }
         }

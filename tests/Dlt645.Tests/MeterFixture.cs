@@ -16,11 +16,11 @@ namespace Dlt645.Tests
     /// </summary>
     internal static class Sample
     {
-        public const string DevType = "DLT645-Meter";
+        public const string DevType = "DLT645-M1";
         public const string Version = "V1.0";
 
         public static readonly string PackagePath = Path.GetFullPath(Path.Combine(
-            AppDomain.CurrentDomain.BaseDirectory, "../../../../../006_GARDERADRALAVIAEasyConfig/SupportPackage/DLT645-Meter_DLT645"));
+            AppDomain.CurrentDomain.BaseDirectory, "../../../../../006_GARDERADRALAVIAEasyConfig/SupportPackage/DLT645-M1_DLT645"));
 
         private static readonly ResourceManager Resources =
             new ResourceManager("GARDERA.DRALAVIA.DLT645Config.Properties.Resources", typeof(DLT645CommServiceImpl).Assembly);

@@ -15,7 +15,7 @@ namespace Dlt645.Tests
             TNode rootNode;
             string packageId = Sample.Load(service, out rootNode);
 
-            Assert.Equal("DLT645-Meter-DLT645V1.0", packageId);
+            Assert.Equal("DLT645-M1-DLT645V1.0", packageId);
             Assert.Equal(Sample.PackagePath, service.QueryDevSupportPackagePathByPackageId(packageId));
             var nodeNames = rootNode.ChildrenNodes.Select(o => o.Name).ToList();
             Assert.Contains(Sample.Text("Param_Setting"), nodeNames);

@@ -104,14 +104,13 @@ namespace Online.Tests
                 var service = OnlineSession.Start(settings, "DLT645");
                 try
                 {
-                    // As OnlineConfig.ConnectInternal goes on after the identification; the sample
-                    // package's model name is longer than the meter's 10-character model item.
+                    // As OnlineConfig.ConnectInternal goes on after the identification.
                     var model = new DeviceModel();
                     var info = new DeviceInfo();
                     DeviceInfoQuerior.BuildQuerior(service).ObtainDeviceInfo(model, info, CancellationToken.None);
                     var business = BusinessInstanceCreator.Instance<ISupportPackageManagementBusiness>();
-                    string packageId = business.LoadCompatibleSupportPackage("DLT645-Meter", model.Protocol, model.ProtocolVersion);
-                    var modelInfo = new DeviceModelInfo("DLT645-Meter", model.Protocol, model.ProtocolVersion, packageId);
+                    string packageId = business.LoadCompatibleSupportPackage(model.Model, model.Protocol, model.ProtocolVersion);
+                    var modelInfo = new DeviceModelInfo(model.Model, model.Protocol, model.ProtocolVersion, packageId);
                     info.DevSessionManager = SessionManager.BuildSessionManager(service, modelInfo);
                     info.DevSessionManager.LogIn();
                     Assert.True(info.DevSessionManager.HasAuthority(AuthorityOnDevice.WriteConfig));
