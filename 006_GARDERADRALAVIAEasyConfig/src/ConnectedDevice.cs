@@ -297,7 +297,9 @@ namespace GARDERA.DRALAVIA.EasyConfig
         {
             var group = OnlineDevice.FindFunctionGroupByUri(uri);
             // The group for uri is not checked for null; an unknown uri fails when its Tag is
-            // read.
+            // read. A group without a Tag has no same-tag groups.
+            if (string.IsNullOrEmpty(group.Tag))
+                return;
             foreach (var groupUri in OnlineDevice.FunctionGroupDict.Keys)
             {
                 if (groupUri == uri)

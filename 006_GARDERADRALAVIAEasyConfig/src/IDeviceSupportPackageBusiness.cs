@@ -60,6 +60,11 @@ namespace GARDERA.DRALAVIA.EasyConfig
         void ExecuteCommand(string supportPackageId, string commandId, IRegisterAccessor regAccessor);
 
         /// <summary>
+        /// Runs the package command whose TriggerVar names the register of the changed config.
+        /// </summary>
+        void RunRelatedTrigger(string supportPackageId, Uri configUri, IRegisterAccessor regAccessor);
+
+        /// <summary>
         /// regDataFromDev chooses whether register values come from the device or from locally held
         /// data.
         /// </summary>

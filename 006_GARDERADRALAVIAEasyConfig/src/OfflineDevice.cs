@@ -207,8 +207,9 @@ namespace GARDERA.DRALAVIA.EasyConfig
         {
             if (this.Uri.IsBaseOf(args.ConfigUri) && args.PropertyName == "Value")
             {
-                BusinessInstanceCreator.Instance<IDeviceSupportPackageBusiness>()
-                                       .ExecuteCommand(ModelInfo.SupportPackageId, args.ConfigUri, DevRegAccessor.BuildDevRegAccessor(this));
+                var business = BusinessInstanceCreator.Instance<IDeviceSupportPackageBusiness>();
+                business.ExecuteCommand(ModelInfo.SupportPackageId, args.ConfigUri, DevRegAccessor.BuildDevRegAccessor(this));
+                business.RunRelatedTrigger(ModelInfo.SupportPackageId, args.ConfigUri, DevRegAccessor.BuildDevRegAccessor(this));
             }
         }
 

@@ -120,8 +120,11 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     UpdateVectorFigureParameter((VectorConfig)sender);
                 }
 
-                // The changed config's own Uri is passed as the command Uri.
+                // The changed config's own Uri is passed as the command Uri; then the package
+                // commands whose TriggerVar names the changed register run.
                 ExecuteCommand(args.ConfigUri);
+                BusinessInstanceCreator.Instance<IDeviceSupportPackageBusiness>()
+                                       .RunRelatedTrigger(ModelInfo.SupportPackageId, args.ConfigUri, DevRegAccessor.BuildDevRegAccessor(this));
             }
         }
 

@@ -82,12 +82,12 @@ namespace GARDERA.DRALAVIA.EasyConfig
 
         /// <summary>
         /// Collects the other groups that share the Tag of the group at uri, excluding that group
-        /// itself; nothing is added if uri does not resolve.
+        /// itself; nothing is added if uri does not resolve or its group has no Tag.
         /// </summary>
         public void FindConfigGroupsWithSameTag(Uri uri, IList<ParamConfigGroup> sameTagGroups)
         {
             ParamConfigGroup configGroup = OfflineDevice.FindConfigGroupByUri(uri);
-            if (configGroup != null)
+            if (configGroup != null && !string.IsNullOrEmpty(configGroup.Tag))
             {
                 foreach (Uri key in OfflineDevice.EditingConfigDict.Keys)
                 {

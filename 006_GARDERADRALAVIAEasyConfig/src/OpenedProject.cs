@@ -62,7 +62,13 @@ namespace GARDERA.DRALAVIA.EasyConfig
             // Renaming to the same name does nothing.
             if (Project.Name == newName) { return; }
 
+            // The project file is moved to "<newName>.eproj" beside it (a name already taken
+            // throws and leaves the project as it was), then written with the new name.
+            string newFilePath = Path.Combine(Project.RootDirectory, newName + Project.FileExtension);
+            File.Move(Project.ProjectFilePath, newFilePath);
+            Project.ProjectFilePath = newFilePath;
             Project.Name = newName;
+            ObjectXmlFile.Save(newFilePath, Project);
         }
 
         /// <summary>

@@ -31,7 +31,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
 
         // 项目文件的完整路径。
         [XmlIgnore]
-        public string ProjectFilePath { get; private set; }
+        public string ProjectFilePath { get; internal set; }
 
         // 项目文件的版本。
         [XmlAttribute(AttributeName = "Version")]

@@ -4,7 +4,7 @@ using GARDERA.ZENRIREX.Framework.Presentation;
 namespace GARDERA.DRALAVIA.EasyConfig
 {
     /// <summary>
-    /// 由树节点打开视图：该Uri的视图已打开时激活它，否则由显示绑定创建视图、装载其内容并显示在工作台上
+    /// 由树节点打开视图：该Uri的视图已打开时激活它，否则由显示绑定创建视图（视图在构造时装载其内容）并显示在工作台上
     /// </summary>
     public static class TreeNavigationService
     {
@@ -33,12 +33,8 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 return;
             }
 
+            // Each pane loads its content in its constructor.
             IViewContent content = binding.CreateViewContent(uri);
-            var viewContent = content as AbstractViewContent;
-            if (viewContent != null)
-            {
-                viewContent.Load(uri);
-            }
 
             var layout = workbench.WorkbenchLayout as AvalonDockLayout;
             if (layout != null)

@@ -104,6 +104,22 @@ namespace Offline.Tests
             Assert.Equal("250", sibling.ParameterConfigData[0].Value);
             Assert.Equal("100", sibling.ParameterConfigData[1].Value);
             Assert.True(file.OfflineDevice.IsConfigDirty(sibling.Uri));
+
+            // The untagged groups (Characters, Logic) are no copy targets of one another.
+            var untagged = new List<ParamConfigGroup>();
+            file.FindConfigGroupsWithSameTag(file.OfflineDevice.EditingConfigDict.Values.Single(g => g.GroupName == "Characters").Uri, untagged);
+            Assert.Empty(untagged);
+        }
+
+        [Fact]
+        public void A_changed_PT1_runs_the_trigger_that_recomputes_the_PT_ratio()
+        {
+            var file = new OpenedConfigFile(PackageRoot.PackageModel(), Path.Combine(PackageRoot.NewFolder(), "Config.ecfg"));
+
+            // CalcPTRatio (TriggerVar PT1, PT2) writes PT1 / PT2 into its virtual register.
+            Config(file.OfflineDevice, "Setup.PT1").Value = "250";
+
+            Assert.Equal(2.5, Convert.ToDouble(file.OfflineDevice.DeviceDataBuffer["Virtual.PTRatio"]));
         }
 
         [Fact]

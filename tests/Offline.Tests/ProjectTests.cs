@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using GARDERA.DRALAVIA.EasyConfig;
 using Xunit;
 using Uri = GARDERA.DRALAVIA.EasyConfig.Uri;
@@ -69,6 +70,34 @@ namespace Offline.Tests
             Assert.Equal("P1", reopened.Name);
             Assert.Equal(Tree(project), Tree(reopened));
             Assert.All(reopened.ConfigFiles, f => Assert.True(f.IsFileValid));
+        }
+
+        [Fact]
+        public void A_renamed_project_reopens_under_its_new_name()
+        {
+            var project = NewProject("P8");
+            project.AddConfigFile("C1.ecfg", PackageRoot.PackageModel());
+            File.WriteAllText(Path.Combine(project.RootDirectory, "Taken" + Project.FileExtension), "another project");
+            // OpenedProject as OfflineConfig holds it, its WPF tree node left out.
+            var opened = (OpenedProject)FormatterServices.GetUninitializedObject(typeof(OpenedProject));
+            typeof(OpenedProject).GetProperty("Project").SetValue(opened, project, null);
+
+            opened.RenameProject("Renamed");
+
+            string renamed = Path.Combine(project.RootDirectory, "Renamed" + Project.FileExtension);
+            Assert.False(File.Exists(Path.Combine(project.RootDirectory, "P8" + Project.FileExtension)));
+            var reopened = Project.Open(renamed, OnOpeningFile);
+            Assert.Equal("Renamed", reopened.Name);
+            Assert.Equal(Tree(project), Tree(reopened));
+            // Later changes go to the renamed file.
+            project.AddFolder("F");
+            Assert.NotNull(Project.Open(renamed, OnOpeningFile).FindConfigFolder("F"));
+
+            // A name another file holds is refused; the project keeps its name and file.
+            Assert.ThrowsAny<IOException>(() => opened.RenameProject("Taken"));
+            Assert.Equal("Renamed", project.Name);
+            Assert.Equal("another project", File.ReadAllText(Path.Combine(project.RootDirectory, "Taken" + Project.FileExtension)));
+            Assert.True(File.Exists(renamed));
         }
 
         [Fact]
