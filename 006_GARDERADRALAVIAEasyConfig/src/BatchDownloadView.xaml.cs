@@ -16,7 +16,18 @@ namespace GARDERA.DRALAVIA.EasyConfig
         {
             InitializeComponent();
             Owner = WorkbenchSingleton.MainWindow;
-            DataContext = new BatchDownloadViewModel(this, nodeUri);
+            var viewModel = new BatchDownloadViewModel(this, nodeUri);
+            DataContext = viewModel;
+            // Only the panel of the chosen link type is shown, and it follows the type as it
+            // changes.
+            ShowCommPanel(viewModel.CommData.CommEnum);
+            viewModel.CommData.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == "CommEnum")
+                {
+                    ShowCommPanel(viewModel.CommData.CommEnum);
+                }
+            };
         }
 
         /// <summary>A download is running; the inputs are locked until it ends.</summary>
@@ -158,6 +169,25 @@ namespace GARDERA.DRALAVIA.EasyConfig
         }
 
         #endregion
+
+        private void ShowCommPanel(CommType type)
+        {
+            NetPanel.Visibility = VisibleIf(type == CommType.ModbusTcp);
+            SerialPanel.Visibility = VisibleIf(type == CommType.ModbusRtu || type == CommType.Infrared
+                || type == CommType.UserDefined || type == CommType.Dlt645Rtu || type == CommType.Profibus
+                || type == CommType.DevModelInHeaderWithFixedAddrModbusRtu);
+            Panel1380.Visibility = VisibleIf(type == CommType.TcpRtu || type == CommType.Dlt645TcpRtu);
+            RcMqttPanel.Visibility = VisibleIf(type == CommType.RemoteRtu || type == CommType.Dlt645RemoteRtu
+                || type == CommType.RcMqtt350Modbus || type == CommType.Cloud || type == CommType.MqttQualatia);
+            QualatiaPanel.Visibility = VisibleIf(type == CommType.QualatiaRtu);
+            SocketBridgeModbusTcpPanel.Visibility = VisibleIf(type == CommType.SocketBridgeModbusTcp);
+            SocketBridgeRtuPanel.Visibility = VisibleIf(type == CommType.SocketBridgeRtu);
+        }
+
+        private static Visibility VisibleIf(bool visible)
+        {
+            return visible ? Visibility.Visible : Visibility.Collapsed;
+        }
 
         private static bool NoError(params CommonTextBox[] boxes)
         {
