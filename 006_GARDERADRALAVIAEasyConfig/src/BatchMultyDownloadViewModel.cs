@@ -355,6 +355,9 @@ namespace GARDERA.DRALAVIA.EasyConfig
         {
             _win = view;            
             this.Setting = setting;
+            // The device grid binds ConfigDevice, which raises no change notice, so it must
+            // exist before the window takes this as its DataContext.
+            ConfigDevice = new DataGridBaseViewModel();
             _win.DataContext = this;
             IsIdle = true;
             // While a download is running, closing the window is refused and turned into a cancel
@@ -374,7 +377,6 @@ namespace GARDERA.DRALAVIA.EasyConfig
             // With no usable device model the type is left empty, which keeps the template export
             // command disabled.
             this.DevType = this.DevTypeCollection.Count > 0 ? this.DevTypeCollection[0] : "";
-            ConfigDevice = new DataGridBaseViewModel();
         }
         #endregion constructor
 
