@@ -31,6 +31,16 @@ namespace ExtensionMangerUI
             }
         }
 
+        private void List_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            // The view model shows the details of the package chosen in the list.
+            MainViewModel viewModel = DataContext as MainViewModel;
+            if (viewModel != null)
+            {
+                viewModel.SelectItemChangedCmd.Execute(List.SelectedItem);
+            }
+        }
+
         public void SetItemDeatails(string html)
         {
             if (html != string.Empty)
