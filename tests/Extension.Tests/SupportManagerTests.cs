@@ -33,6 +33,9 @@ namespace Extension.Tests
         private static readonly Type Host = typeof(SurportMangerService);
         private static readonly string SampleDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PMC-53A_Modbus");
 
+        /// <summary>The program's name, which the packages are built for.</summary>
+        private const string PackageAppName = "PMC-EasyConfig";
+
         private readonly string _root;
         private readonly string _installPath;
         private readonly string _importPath;
@@ -156,8 +159,8 @@ namespace Extension.Tests
         [Fact]
         public void PackageNeedingANewerProgramIsRefusedByTheVersionGate()
         {
-            // The program is V1.0.0 (AboutWin_Ver); the package asks for 1.0.1.
-            BuildExt("PMC-53A.ext", "1.0.1", "Modbus", "PMC-53A_Modbus", Directory.GetFiles(SampleDir));
+            // The program is V2.06.01 (AboutWin_Ver); the package asks for 2.6.2.
+            BuildExt("PMC-53A.ext", "2.6.2", "Modbus", "PMC-53A_Modbus", Directory.GetFiles(SampleDir));
 
             ExtensionOperateArgs result = Install(ListImportFolder().Single());
 
@@ -258,7 +261,7 @@ namespace Extension.Tests
                 using (var writer = new StreamWriter(zip.CreateEntry("PackInfo.ini").Open()))
                 {
                     writer.Write("[PackInfo]\r\nguid=22222222-0000-0000-0000-" + Math.Abs(title.GetHashCode()).ToString("D12") +
-                                 "\r\nappName=" + _appName + "\r\nappVer=" + appVersion + "\r\ntitle=" + title + "\r\nversion=1.0.0\r\n" +
+                                 "\r\nappName=" + PackageAppName + "\r\nappVer=" + appVersion + "\r\ntitle=" + title + "\r\nversion=1.0.0\r\n" +
                                  "desc=" + title + "\r\ndetails=<p>" + title + "</p>\r\nauthor=tester\r\ndate=2026-12-01\r\ntype=" + type + "\r\n");
                 }
                 foreach (string file in files)
