@@ -68,6 +68,11 @@ namespace ModbusDevice
         public event Action<int, int> Written;
 
         /// <summary>
+        /// Raised with the address and the new state after a coil is written.
+        /// </summary>
+        public event Action<int, bool> CoilWritten;
+
+        /// <summary>
         /// Where the device prints what it does.
         /// </summary>
         public TextWriter Log { get; set; }
@@ -274,6 +279,10 @@ namespace ModbusDevice
                 throw new ModbusFault(2);
             }
             Coils[(ushort)address] = value == 0xFF00;
+            if (CoilWritten != null)
+            {
+                CoilWritten(address, value == 0xFF00);
+            }
             return pdu.Take(5).ToArray();
         }
 

@@ -1,9 +1,10 @@
 // Stand-in data (the real device can't be had): fills a ModbusSlave with what a device of the sample
 // support package's model (006_GARDERADRALAVIAEasyConfig/SupportPackage/PMC-53A_Modbus) holds: its
 // device-information block at 9800 and 60200, the setup area at 6000, the command coils of the
-// Control and Session regions, the role register read at log-in, the user registers, the user
-// table (four slots of role, name and password from 9900, the first holding "admin") and the files
-// of the Customization config (characters in file 1, logic charts in files 10 and 11, clearing in 20).
+// Control and Session regions (the relay at 9601, which the command coil 9602 opens), the role
+// register read at log-in, the user registers, the user table (four slots of role, name and password
+// from 9900, the first holding "admin") and the files of the Customization config (characters in
+// file 1, logic charts in files 10 and 11, clearing in 20).
 using System;
 
 namespace ModbusDevice
@@ -37,10 +38,17 @@ namespace ModbusDevice
             {
                 slave.HoldingRegisters[(ushort)address] = 0;
             }
-            foreach (ushort coil in new ushort[] { 9600, 9601, 9700, 9701, 9702, 9703, 9704, 9705, 9706 })
+            foreach (ushort coil in new ushort[] { 9600, 9601, 9602, 9700, 9701, 9702, 9703, 9704, 9705, 9706 })
             {
                 slave.Coils[coil] = false;
             }
+            slave.CoilWritten += (address, on) =>
+            {
+                if (address == 9602 && on)
+                {
+                    slave.Coils[9601] = false;
+                }
+            };
             for (int address = 9710; address < 9738; address++)
             {
                 slave.HoldingRegisters[(ushort)address] = 0;

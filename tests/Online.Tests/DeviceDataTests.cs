@@ -145,6 +145,8 @@ namespace Online.Tests
                 var relay = group.DigitalOutputData.Single();
                 group.ExecuteCommand(relay.Uri, executor, true);
                 Assert.True(device.Slave.Coils[9601]);
+                group.ExecuteCommand(relay.Uri, executor, false);
+                Assert.False(device.Slave.Coils[9601]);
             }
         }
     }

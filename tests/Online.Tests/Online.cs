@@ -37,22 +37,6 @@ namespace Online.Tests
             }
         }
 
-        /// <summary>
-        /// The realtime grid page the sample model is to hold (its realtime page has a bare vector
-        /// only, which gives no items); added here while the shipped model has no grid page.
-        /// </summary>
-        private static string AddMeasurementsPage(string text)
-        {
-            const string VectorPageEnd = "DispMode=\"vector:Realtime\">";
-            if (!text.Contains(VectorPageEnd) || text.Contains("datagrid:Realtime"))
-            {
-                return text;
-            }
-            int end = text.IndexOf("</Page>", text.IndexOf(VectorPageEnd)) + "</Page>".Length;
-            return text.Insert(end, "\n    <Page Name=\"Measurements\" Name2=\"Measurements\" DispMode=\"datagrid:Realtime\">" +
-                "<NumericalSet Name=\"Ua\" RegName=\"Realtime.Ua\" Format=\"%.2f\" Unit=\"V\" /></Page>");
-        }
-
         public static void EnsureReady()
         {
             lock (SyncLock)
@@ -66,7 +50,7 @@ namespace Online.Tests
                 string root = AppConfig.SupportPackageDirectory;
                 foreach (var package in Directory.GetDirectories(Samples))
                 {
-                    Install(root, package, Path.GetFileName(package), AddMeasurementsPage);
+                    Install(root, package, Path.GetFileName(package), text => text);
                 }
                 // The same model as a Qualatia device (voltage detector) speaks it: its package
                 // names the QualatiaModbusRtu protocol (SGCCModbusRTU in its files).

@@ -56,6 +56,11 @@ namespace RecordPlugins.Tests
             var first = reader.QueryDataUnderCondition(Page(1), out total);
             Assert.Equal(25, total);
             Assert.Equal(SampleMeter.EventTime(25), first[0].Time);
+            // The pane's pager, as it is set after the query.
+            var pager = new PageVeiwModel(GARDERA.DRALAVIA.Historical.Properties.Resources.Event);
+            pager.SetCountPerPage(10);
+            pager.SetTotalRecords(total);
+            Assert.Equal("25 Event, page 1 of 3", pager.PageDesc);
             Assert.Equal("Alarm", first[0].Properties["Type"]);
             Assert.Equal("Over voltage", first[0].Properties["Description"]);
             Assert.Contains("225", first[0].Properties["Value"]);

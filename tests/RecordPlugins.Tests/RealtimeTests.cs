@@ -76,6 +76,32 @@ namespace RecordPlugins.Tests
             }
         }
 
+        [Fact]
+        public void VectorPageHoldsTheVectorGroupWithItsItemsReadFromTheMeter()
+        {
+            Uri uri = _meter.GroupUri("Voltage");
+            var group = (RealtimeDataGroup)_meter.Device.FindFunctionGroupByUri(uri);
+            var ua = (GroupConfig)group.DataItemCollection.OfType<VectorConfig>().Single().SubConfigs.Single();
+            Assert.Equal("Ua", ua.Name);
+            Assert.Equal(new[] { "Amplitude", "Angle", "RatedValue" }, ua.SubConfigs.Select(c => c.Name));
+
+            // As the vector pane refreshes it.
+            var amplitude = ua.SubConfigs[0];
+            var refresher = OnlineConfigService.BuildAutoRefresher(uri);
+            refresher.Start(100);
+            try
+            {
+                double value = double.Parse(WaitForChange(amplitude, amplitude.Value), CultureInfo.InvariantCulture);
+                Assert.True(value > SampleMeter.Voltage(0), amplitude.Value);
+            }
+            finally
+            {
+                refresher.Stop();
+                Thread.Sleep(500);
+            }
+            Assert.Equal("0.0", ua.SubConfigs[1].Value);
+        }
+
         private static string WaitForChange(ParameterConfig config, string old)
         {
             var watch = Stopwatch.StartNew();

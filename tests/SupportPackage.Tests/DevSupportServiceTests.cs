@@ -55,7 +55,9 @@ namespace SupportPackage.Tests
                 Assert.Equal(new[] { "SplitBitConfigContent", "SplitBitEnumerableConfigContent" }, basic[6].ChildrenLst.Select(c => c.GetType().Name));
                 Assert.Equal(24, basic[9].ChildrenLst.Count);
                 Assert.Equal(new[] { "CommandConfigContent", "CommandBitConfigContent" }, pages[1].ChildrenNodes.Single().ConfigContentLst.Select(c => c.GetType().Name));
-                Assert.IsType<VectorContent>(pages[2].ChildrenNodes.First().ConfigContentLst.Single());
+                var vectors = Assert.IsType<GroupContent>(pages[2].ChildrenNodes.First().ConfigContentLst.Single());
+                Assert.Equal("vector", vectors.DispStyle);
+                Assert.IsType<VectorContent>(vectors.ChildrenLst.Single());
 
                 // The device-information block: model string at 9800, serial number at 9825.
                 var model = (Register)service.QueryRegEntity(SupportId, "DevInfo.DevModel");
