@@ -65,27 +65,26 @@ namespace GARDERA.DRALAVIA.EasyConfig
 
         /// <summary>
         /// Loads the .addin files of the installed extensions, from every subfolder of the support
-        /// package folder, as SurportMangerService does after installing one.
+        /// package folder, as SurportMangerService does after installing one; each file on its own, so
+        /// that a broken one is left out alone.
         /// </summary>
-        private static void LoadInstalledAddIns()
+        internal static void LoadInstalledAddIns()
         {
             if (!Directory.Exists(AppConfig.SupportPackageDirectory))
             {
                 return;
             }
-            List<string> addInFiles = new List<string>(Directory.GetFiles(AppConfig.SupportPackageDirectory, "*.addin", SearchOption.AllDirectories));
-            if (addInFiles.Count == 0)
+            foreach (string addInFile in Directory.GetFiles(AppConfig.SupportPackageDirectory, "*.addin", SearchOption.AllDirectories))
             {
-                return;
-            }
-            try
-            {
-                AddInTree.Load(addInFiles, new List<string>());
-            }
-            catch (Exception e)
-            {
-                // An extension that cannot be loaded leaves the program running without it.
-                LoggingService.Error(e);
+                try
+                {
+                    AddInTree.Load(new List<string> { addInFile }, new List<string>());
+                }
+                catch (Exception e)
+                {
+                    // An extension that cannot be loaded leaves the program running without it.
+                    LoggingService.Error(e);
+                }
             }
         }
     }

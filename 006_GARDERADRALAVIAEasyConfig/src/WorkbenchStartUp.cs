@@ -1,5 +1,10 @@
+using System.Globalization;
+using System.Threading;
 using System.Windows;
+using System.Windows.Threading;
 using FeedbackHelper;
+using GARDERA.DRALAVIA.EasyConfig.Properties;
+using GARDERA.ZENRIREX.Framework;
 using GARDERA.ZENRIREX.Framework.Presentation;
 
 namespace GARDERA.DRALAVIA.EasyConfig
@@ -38,10 +43,20 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 commadLineArgs = new string[0];
             }
 
+            // The application runs on this thread's dispatcher: an exception it leaves unhandled is
+            // reported through the error report window.
+            Dispatcher.CurrentDispatcher.UnhandledException += OnUnhandledException;
             wrapper.Run(commadLineArgs);
         }
 
-        private void LoadAppConfig()
+        private static void OnUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
+        {
+            LoggingService.Error(e.Exception);
+            FeedbackWindow.ShowErrorReport(
+                string.Format("{0}({1}-{2})", Resources.AboutWin_SoftEnName, Resources.AboutWin_Ver, Resources.AboutWin_Date), e.Exception);
+        }
+
+        internal void LoadAppConfig()
         {
             // The path is relative to the working directory, not to the executable's folder.
             string optionsDllPath = ".\\" + "AdvancedOptions.dll";
@@ -54,6 +69,10 @@ namespace GARDERA.DRALAVIA.EasyConfig
             AdvancedConfigManager.CommTypeHideConfig.Load(optionsDllPath);
 
             AdvancedConfigManager.AboutConfig.Load(optionsDllPath);
+
+            // The saved language is the UI culture, which the menus' and dialogs' "en" rules read.
+            // AppConfig is read here, after the OEM options that name its folder.
+            Thread.CurrentThread.CurrentUICulture = new CultureInfo(AppConfig.Language);
         }
     }
 }

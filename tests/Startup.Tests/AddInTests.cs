@@ -13,7 +13,8 @@ using Xunit;
 namespace Startup.Tests
 {
     /// <summary>
-    /// J1: the .addin files of the program's folder load through the add-in tree as Main loads them, and
+    /// J1: the .addin files of the program's folder, and those of the installed extensions, load through the
+    /// add-in tree as Main loads them, and
     /// the menus, evaluators and display bindings they name are in the program's assemblies. The WPF menu
     /// doozer cannot run under Mono: a checking doozer stands in its place as "MenuItem".
     /// </summary>
@@ -120,6 +121,33 @@ namespace Startup.Tests
 
             Assert.Equal(new[] { "About" }, english.Select(codon => codon.Id));
             Assert.Equal(new[] { "Helper", "Upgrade", "Feedback", "About" }, american.Select(codon => codon.Id));
+        }
+
+        [Fact]
+        public void ABrokenExtensionAddInLeavesTheOtherInstalledExtensionsInTheTree()
+        {
+            string good = Path.Combine(AppConfig.SupportPackageDirectory, "GoodFunction");
+            string broken = Path.Combine(AppConfig.SupportPackageDirectory, "BrokenFunction");
+            Directory.CreateDirectory(good);
+            Directory.CreateDirectory(broken);
+            try
+            {
+                File.WriteAllText(Path.Combine(good, "GoodFunction.addin"),
+                    "<AddIn name=\"GoodFunction\"><Path name=\"/Workbench/MainMenu/Extension\"><MenuItem id=\"GoodItem\" class=\"" + typeof(ExitCommand).FullName + "\"/></Path></AddIn>");
+                // Its assembly is not installed.
+                File.WriteAllText(Path.Combine(broken, "BrokenFunction.addin"),
+                    "<AddIn name=\"BrokenFunction\"><Runtime><Import assembly=\"BrokenFunction.dll\"/></Runtime>" +
+                    "<Path name=\"/Workbench/MainMenu/Extension\"><MenuItem id=\"BrokenItem\" class=\"BrokenFunction.Command\"/></Path></AddIn>");
+
+                Program.LoadInstalledAddIns();
+
+                Assert.Equal(new[] { "GoodItem" }, AddInTree.BuildItems<Codon>("/Workbench/MainMenu/Extension", null, true).Select(codon => codon.Id));
+            }
+            finally
+            {
+                Directory.Delete(good, true);
+                Directory.Delete(broken, true);
+            }
         }
 
         /// <summary>Builds the codon itself, and the items nested in a menu, so their classes can be checked.</summary>

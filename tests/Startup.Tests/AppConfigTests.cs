@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.Ports;
 using System.Linq;
+using System.Threading;
+using System.Xml.Linq;
 using GARDERA.DRALAVIA.EasyConfig;
 using Xunit;
 
@@ -89,6 +92,18 @@ namespace Startup.Tests
             Assert.Empty(recent[0]);
             Assert.Empty(recent[1]);
         }
+
+        [Fact]
+        public void TheSavedLanguageIsTheUiCultureAfterTheSettingsStepOfTheStart()
+        {
+            AppConfig.SaveAppConfig(new OpenedHistory());
+            string file = Path.Combine(AppConfig.AppDataPath, "appConfig.xml");
+            XDocument saved = XDocument.Load(file);
+            saved.Root.SetAttributeValue("Language", "en");
+            saved.Save(file);
+
+            Assert.Equal("en", AtNextStart(nextStart => nextStart.UiCultureAfterTheSettingsStep()));
+        }
     }
 
     /// <summary>Reads AppConfig in another application domain, where its static constructor loads the file again.</summary>
@@ -106,6 +121,22 @@ namespace Startup.Tests
                 string.Join(",", AppConfig.DeviceModel.Options.Select(option => option.Key + "=" + option.Value)),
                 string.Join(",", AppConfig.RealtimeInfoSettings.Select(info => info.Protocol + " " + info.Version + " " + info.RefreshPeriod)),
             };
+        }
+
+        public string UiCultureAfterTheSettingsStep()
+        {
+            TestEnvironment.Prepare();
+            CultureInfo machine = Thread.CurrentThread.CurrentUICulture;
+            Thread.CurrentThread.CurrentUICulture = CultureInfo.InvariantCulture;
+            try
+            {
+                new WorkbenchStartUp().LoadAppConfig();
+                return Thread.CurrentThread.CurrentUICulture.Name;
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentUICulture = machine;
+            }
         }
 
         public string[][] RecentLists()
