@@ -251,7 +251,9 @@ namespace GARDERA.DRALAVIA.WaveRecord
                     maxFrameBytesNum = pos + 6;
                 }
                 // Register count is half the byte count because each Modbus register is 2 bytes;
-                // an odd remainder is rounded down.
+                // an odd byte count is rounded up, so the last byte of an odd-length file is read
+                // too (the spare byte of its register lies past the valid count).
+                maxFrameBytesNum += maxFrameBytesNum % 2;
                 int num = (int)maxFrameBytesNum / 2;
                 var bytes = new ModbusReg(_transferInfo.ReadingOffset.StartAddress, num);
                 ModbusService.ReadRegisters(bytes);

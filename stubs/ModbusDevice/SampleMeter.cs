@@ -1,7 +1,8 @@
 // Stand-in for the measuring and recording side of a PMC-53A meter (the real device can't be had):
 // fills a ModbusSlave with the areas the sample support package
-// (006_GARDERADRALAVIAEasyConfig/SupportPackage/PMC-53A_Modbus) reads. Measurements change on every
-// read; records are computed from their number, so a test knows what record n holds.
+// (006_GARDERADRALAVIAEasyConfig/SupportPackage/PMC-53A_Modbus) reads, and the FaultWave region of a
+// device keeping its fault recordings in registers. Measurements change on every read; records are
+// computed from their number, so a test knows what record n holds.
 using System;
 using System.Collections.Generic;
 
@@ -48,6 +49,14 @@ namespace ModbusDevice
         public const int WaveWindowAddress = WaveStart + 14;
         public const int WaveWindowWords = 120;
 
+        /// <summary>
+        /// FaultWave region, for a device keeping its fault recordings in registers: Count (uint32),
+        /// Index (uint32; writing it loads that recording into the buffer), then the buffer.
+        /// </summary>
+        public const int RegisterWaveStart = 5000;
+        public const int RegisterWaveBufferStart = RegisterWaveStart + 4;
+        public const int RegisterWaveWords = 160;
+
         private static readonly DateTime FirstEventTime = new DateTime(2024, 1, 1);
 
         private readonly Dictionary<string, byte[]> _files = new Dictionary<string, byte[]>();
@@ -87,6 +96,10 @@ namespace ModbusDevice
             {
                 _slave.HoldingRegisters[(ushort)address] = 0;
             }
+            for (int address = RegisterWaveStart; address < RegisterWaveBufferStart + RegisterWaveWords; address++)
+            {
+                _slave.HoldingRegisters[(ushort)address] = 0;
+            }
             StoreMaxLog(230.5f, new DateTime(2024, 3, 1, 8, 15, 30, 250), 5.125f, new DateTime(2024, 3, 2, 17, 45, 0, 0));
             Measure();
             _slave.Reading += (start, count) =>
@@ -119,6 +132,10 @@ namespace ModbusDevice
                 if (Covers(start, count, WaveFileNameAddress))
                 {
                     SelectFile();
+                }
+                if (Covers(start, count, RegisterWaveStart + 2))
+                {
+                    Store(RegisterWaveBufferStart, RegisterFaultRecording((int)ReadUInt32(RegisterWaveStart + 2)));
                 }
             };
         }
@@ -215,8 +232,7 @@ namespace ModbusDevice
 
         /// <summary>
         /// Keeps fault recordings 1..count as COMTRADE files WAVEnnnn.cfg and WAVEnnnn.dat (two analog
-        /// channels, 40 samples at 1000 Hz of a 50 Hz wave) and sets the count. Both files have an even
-        /// length: the program reads a file in whole registers.
+        /// channels, 40 samples at 1000 Hz of a 50 Hz wave) and sets the count.
         /// </summary>
         public void StoreFaultRecordings(int count)
         {
@@ -276,6 +292,58 @@ namespace ModbusDevice
                 bytes.AddRange(BitConverter.GetBytes(FaultSample(n, 1, k)));
             }
             return bytes.ToArray();
+        }
+
+        /// <summary>Sets the count of the fault recordings kept in registers (FaultWave region).</summary>
+        public void StoreRegisterFaultRecordings(int count)
+        {
+            Store(RegisterWaveStart, new[] { (ushort)(count >> 16), (ushort)count });
+        }
+
+        /// <summary>Trigger time of register recording n (1-based); the recording starts 20 ms before.</summary>
+        public static DateTime RegisterFaultTime(int n)
+        {
+            return new DateTime(2024, 6, n, 8, 0, 5, 250);
+        }
+
+        /// <summary>Sample k of channel Ua, Ia or In (0, 1, 2) of register recording n: a 50 Hz wave sampled at 1000 Hz.</summary>
+        public static short RegisterFaultSample(int n, int channel, int k)
+        {
+            return (short)Math.Round((1000 * (channel + 1) + 100 * n) * Math.Sin(2 * Math.PI * 50 * k / 1000.0));
+        }
+
+        /// <summary>
+        /// Register recording n, <see cref="RegisterWaveWords"/> registers: valid flag 1, event class 1,
+        /// trigger DPI 1 + n mod 2, the trigger time (year in two digits) and the start time (year, month,
+        /// day, hour, minute, second, millisecond a register each), record parameter class 3, voltage and
+        /// current coefficients 0.1 and 0.01 and frequency 50 (fp32), 2 sample rates (1000 and 500 Hz,
+        /// ending at samples 20 and 40), the rated primary (220, 100, 100) and secondary values (100, 5, 5)
+        /// of the channels, and from register 40 the 40 samples of Ua, Ia and In in turn.
+        /// </summary>
+        public static ushort[] RegisterFaultRecording(int n)
+        {
+            DateTime trigger = RegisterFaultTime(n);
+            DateTime start = trigger.AddMilliseconds(-20);
+            var words = new List<ushort> { 1, 1, (ushort)(1 + n % 2) };
+            words.AddRange(new[] { (ushort)(trigger.Year - 2000), (ushort)trigger.Month, (ushort)trigger.Day, (ushort)trigger.Hour, (ushort)trigger.Minute, (ushort)trigger.Second, (ushort)trigger.Millisecond });
+            words.AddRange(new[] { (ushort)start.Year, (ushort)start.Month, (ushort)start.Day, (ushort)start.Hour, (ushort)start.Minute, (ushort)start.Second, (ushort)start.Millisecond });
+            words.Add(3);
+            words.AddRange(Float(0.1f));
+            words.AddRange(Float(0.01f));
+            words.AddRange(Float(50f));
+            words.AddRange(new ushort[] { 2, 1000, 500, 20, 40, 220, 100, 100, 100, 5, 5 });
+            while (words.Count < 40)
+            {
+                words.Add(0);
+            }
+            for (int channel = 0; channel < 3; channel++)
+            {
+                for (int k = 0; k < 40; k++)
+                {
+                    words.Add((ushort)RegisterFaultSample(n, channel, k));
+                }
+            }
+            return words.ToArray();
         }
 
         public void StoreMaxLog(float uaMax, DateTime uaTime, float iaMax, DateTime iaTime)

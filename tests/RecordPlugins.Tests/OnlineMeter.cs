@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Threading;
+using System.Xml.Linq;
 using GARDERA.DRALAVIA.EasyConfig;
 using ModbusDevice;
 using Xunit;
@@ -19,15 +20,19 @@ namespace RecordPlugins.Tests
     }
 
     /// <summary>
-    /// The sample PMC-53A package installed in a fresh program data folder (%LOCALAPPDATA%, XDG_DATA_HOME
-    /// under Mono) and a Modbus TCP stand-in holding the package's measurements and records, brought
-    /// online the way OnlineConfig.Connect does. The ConnectedDevice is made without its tree (view
-    /// models of the WPF main window) and handed to OnlineConfigService, where the readers find it.
+    /// The sample PMC-53A package (and PMC-53W made from it, see RegisterFaultRecord.xml) installed in a
+    /// fresh program data folder (%LOCALAPPDATA%, XDG_DATA_HOME under Mono) and a Modbus TCP stand-in
+    /// holding the package's measurements and records, brought online the way OnlineConfig.Connect
+    /// does. The ConnectedDevice is made without its tree (view models of the WPF main window) and
+    /// handed to OnlineConfigService, where the readers find it.
     /// </summary>
     public sealed class OnlineMeter : IDisposable
     {
         public static readonly string Samples = Path.GetFullPath(Path.Combine(
             AppDomain.CurrentDomain.BaseDirectory, "../../../../../006_GARDERADRALAVIAEasyConfig/SupportPackage"));
+
+        /// <summary>The model of the package that reads fault recordings from registers.</summary>
+        public const string RegisterWaveModel = "PMC-53W";
 
         public OnlineMeter()
         {
@@ -37,16 +42,32 @@ namespace RecordPlugins.Tests
             Meter = new SampleMeter(Slave);
             Server = new ModbusDeviceServer(Slave, 0, 0);
             Server.Start();
+            Device = Connect(Settings(Server), "PMC-53A");
+        }
 
-            var settings = new CommunicationSettings
+        private static CommunicationSettings Settings(ModbusDeviceServer server)
+        {
+            return new CommunicationSettings
             {
                 CommunicationType = CommType.ModbusTcp,
                 DeviceId = (byte)1,
                 ReadTimeout = 2000,
                 WriteTimeout = 2000,
-                EthernetConfig = new EthernetSettings { IpAddr = "127.0.0.1", Port = Server.TcpPort }
+                EthernetConfig = new EthernetSettings { IpAddr = "127.0.0.1", Port = server.TcpPort }
             };
-            Device = Connect(settings, "PMC-53A");
+        }
+
+        /// <summary>
+        /// Another device of that model on its own stand-in, brought online the same way; the meter
+        /// stays the device OnlineConfigService knows.
+        /// </summary>
+        public OnlineDevice ConnectOther(ModbusDeviceServer server, string model)
+        {
+            var field = typeof(OnlineConfigService).GetField("_onlineConfig", BindingFlags.NonPublic | BindingFlags.Static);
+            object online = field.GetValue(null);
+            var device = Connect(Settings(server), model);
+            field.SetValue(null, online);
+            return device;
         }
 
         private readonly string _home;
@@ -90,22 +111,41 @@ namespace RecordPlugins.Tests
             foreach (var package in Directory.GetDirectories(Samples))
             {
                 string name = Path.GetFileName(package);
-                string dir = Path.Combine(root, name);
-                Directory.CreateDirectory(dir);
                 foreach (var file in Directory.GetFiles(package))
                 {
-                    string fileName = Path.GetFileName(file);
-                    File.Copy(file, Path.Combine(dir, fileName));
-                    // 014 joins package paths with '\': on a '/' system the files also stand under
-                    // the names those joins give.
-                    if (Path.DirectorySeparatorChar != '\\')
-                    {
-                        File.Copy(file, Path.Combine(dir, "\\" + fileName));
-                        File.Copy(file, Path.Combine(root, name + "\\" + fileName));
-                    }
+                    Install(root, name, Path.GetFileName(file), File.ReadAllBytes(file));
                 }
             }
+            var change = XElement.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../RegisterFaultRecord.xml"));
+            foreach (var file in Directory.GetFiles(Path.Combine(Samples, "PMC-53A_Modbus")))
+            {
+                string fileName = Path.GetFileName(file);
+                var doc = XDocument.Parse(File.ReadAllText(file).Replace(SamplePackageModel.Model, RegisterWaveModel));
+                if (fileName == "reg.xml")
+                {
+                    doc.Root.Add(change.Element("RegisterRegion"));
+                }
+                if (fileName == "recorddatainfo.xml")
+                {
+                    doc.Root.Element("FaultRecord").ReplaceWith(change.Element("FaultRecord"));
+                }
+                Install(root, RegisterWaveModel + "_Modbus", fileName, System.Text.Encoding.UTF8.GetBytes(doc.ToString()));
+            }
             return home;
+        }
+
+        private static void Install(string root, string package, string fileName, byte[] content)
+        {
+            string dir = Path.Combine(root, package);
+            Directory.CreateDirectory(dir);
+            File.WriteAllBytes(Path.Combine(dir, fileName), content);
+            // 014 joins package paths with '\': on a '/' system the files also stand under the names
+            // those joins give.
+            if (Path.DirectorySeparatorChar != '\\')
+            {
+                File.WriteAllBytes(Path.Combine(dir, "\\" + fileName), content);
+                File.WriteAllBytes(Path.Combine(root, package + "\\" + fileName), content);
+            }
         }
 
         /// <summary>The steps of OnlineConfig.ConnectInternal, in its order, up to the ConnectedDevice.</summary>
