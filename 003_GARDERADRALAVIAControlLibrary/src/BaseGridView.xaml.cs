@@ -1,4 +1,5 @@
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace GARDERA.DRALAVIA.ControlLibrary
 {
@@ -10,6 +11,15 @@ namespace GARDERA.DRALAVIA.ControlLibrary
         public BaseGridView()
         {
             InitializeComponent();
+        }
+
+        private void OnRowDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            var row = ((DataGridRow)sender).Item as RowDataViewModel;
+            if (row != null && row.DoubleClickCommand != null)
+            {
+                row.DoubleClickCommand.Execute(null);
+            }
         }
     }
 }
