@@ -136,12 +136,16 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 if (goupGroup == null) continue;
                 AllSelectRowViewModel firstColumnData = new AllSelectRowViewModel(goupGroup.Uri)
                     {
-                        ClickCmd = DownloadContent.SelectedSingleCmd
+                        ClickCmd = DownloadContent.SelectedSingleCmd,
+                        IsSelectEnable = true
                     };
                 firstColumnData.CellCollection.Add(new TextBlockBaseViewModel(GetConfigGroupName(goupGroup.Uri), goupGroup.Uri));
                 firstColumnData.CellCollection.Add(new TextBlockBaseViewModel(goupGroup.Description, goupGroup.Uri));
                 DownloadContent.RowCollection.Add(firstColumnData);
             }
+
+            // The header's select-all state follows the rows, as in the save dialog.
+            DownloadContent.ResetAllSelectState();
         }
 
         private string GetConfigGroupName(Uri groupUri)
