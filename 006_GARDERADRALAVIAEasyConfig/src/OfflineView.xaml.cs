@@ -44,6 +44,12 @@ namespace GARDERA.DRALAVIA.EasyConfig
                         {
                             e.Handled = true;
                         }
+                        else
+                        {
+                            // The menu's commands act on the selected node, so the node clicked
+                            // on is selected first.
+                            itemVm.IsSelected = true;
+                        }
                     }
                 }
             }

@@ -32,6 +32,12 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     {
                         e.Handled = true;
                     }
+                    else if (item != null)
+                    {
+                        // The menu's commands act on the selected node, so the node clicked on is
+                        // selected first.
+                        item.IsSelected = true;
+                    }
                 }
             }
         }

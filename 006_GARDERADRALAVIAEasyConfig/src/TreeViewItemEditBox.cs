@@ -40,6 +40,13 @@ namespace GARDERA.DRALAVIA.EasyConfig
             else
             {
                 window.PreviewMouseDown -= ParentWindowOnPreviewMouseDown;
+                // A box hidden while focused gets no LostFocus, so the edited text is written to
+                // the bound name here (after Escape it is the original text, which changes nothing).
+                var binding = GetBindingExpression(TextProperty);
+                if (binding != null)
+                {
+                    binding.UpdateSource();
+                }
             }
         }
 
