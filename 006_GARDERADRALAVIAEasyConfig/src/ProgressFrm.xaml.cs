@@ -28,6 +28,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             // Seeds the displayed value so the dialog shows a zero reading before the first
             // SetProgress call.
             _progressValue = "0.00" + _unit;
+            _cancelCmd = new DelegateCommand(Cancel);
         }
 
         public string ProgressMessage

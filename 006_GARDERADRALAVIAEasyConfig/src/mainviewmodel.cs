@@ -109,6 +109,13 @@ namespace GARDERA.DRALAVIA.EasyConfig
       }
     }
     public ObservableCollection<StatusBarItem> StatusBarCollection { get; set; }
+    /// <summary>
+    /// The progress overlay's view model, driven by ShowProgress, SetProgress and CloseProgress.
+    /// </summary>
+    public ProgressFrmViewModel ProgressViewModel
+    {
+      get { return _progressViewModel; }
+    }
     #endregion
 
     #region 方法
