@@ -6,6 +6,7 @@ using GARDERA.DRALAVIA.EasyConfig;
 using GARDERA.DRALAVIA.ParamConfig;
 using GARDERA.ZENRIREX.Framework.Presentation;
 using Uri = GARDERA.DRALAVIA.EasyConfig.Uri;
+using DataGridBaseViewModel = GARDERA.DRALAVIA.ControlLibrary.DataGridBaseViewModel;
 
 namespace GARDERA.DRALAVIA.DeviceControl
 {
@@ -41,8 +42,8 @@ namespace GARDERA.DRALAVIA.DeviceControl
         }
 
         /// <summary>
-        /// Shows the command's parameter in WriteParametersView; true when, after the window is
-        /// closed, the parameter has no error and the user confirms writing it.
+        /// Shows the command's parameter in WriteParametersView; true when the window is closed
+        /// with OK, the parameter has no error and the user confirms writing it.
         /// </summary>
         private bool EditParameter(WriteParameterCommand writeCmd)
         {
@@ -56,8 +57,28 @@ namespace GARDERA.DRALAVIA.DeviceControl
                     new DatagridHeader { HeaderDesc = ParamConfig.Properties.Resources.DataGid_Header_Desc }
                 });
             gridViewModel.FillDataGridContent(new List<ParameterConfig> { writeCmd.CommandParameter });
-            view.ShowDialog();
-            return gridViewModel.CheckErrors().Count == 0
+
+            // The search box finds cells of the grid, as on the parameter panes.
+            var searchViewModel = new SearchViewModel();
+            view.SearchTextBox.DataContext = searchViewModel;
+            searchViewModel.Search += (sender, args) =>
+            {
+                DataGridBaseViewModel currentCell;
+                var searchedCells = new List<DataGridBaseViewModel>();
+                gridViewModel.Search(searchViewModel.SearchStr, searchedCells, out currentCell);
+                searchViewModel.CurrentCell = currentCell;
+                searchViewModel.SearchedCellList = searchedCells;
+            };
+            searchViewModel.CurrentCellChanged += (sender, args) =>
+            {
+                if (searchViewModel.CurrentCell != null)
+                {
+                    view.ConfigGrid.DataGrid.ScrollIntoView(searchViewModel.CurrentCell.Row);
+                }
+            };
+
+            return view.ShowDialog() == true
+                   && gridViewModel.CheckErrors().Count == 0
                    && PromptService.ShowConfirmView(new List<string> { writeCmd.CommandParameter.Name });
         }
 

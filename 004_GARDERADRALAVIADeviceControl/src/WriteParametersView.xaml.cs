@@ -47,6 +47,14 @@ namespace GARDERA.DRALAVIA.DeviceControl
             };
         }
 
+        /// <summary>
+        /// OK closes the window as confirmed; Cancel (IsCancel) closes it as not confirmed.
+        /// </summary>
+        private void OnConfirmClick(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
+
         #region 窗体设置状态
 
         /// <summary>
