@@ -19,6 +19,8 @@ namespace GARDERA.DRALAVIA.ParamConfig
         private string _searchStr;
 
         private DataGridBaseViewModel _currentCell;
+
+        private List<DataGridBaseViewModel> _searchedCellList;
         #endregion
 
         #region 事件
@@ -105,7 +107,16 @@ namespace GARDERA.DRALAVIA.ParamConfig
         /// <summary>
         /// 搜索到的列表
         /// </summary>
-        public List<DataGridBaseViewModel> SearchedCellList { get; set; }
+        public List<DataGridBaseViewModel> SearchedCellList
+        {
+            get { return _searchedCellList; }
+            set
+            {
+                // The box shows the count of hits, so a new list is announced.
+                _searchedCellList = value;
+                Notify("SearchedCellList");
+            }
+        }
 
         #endregion
 
