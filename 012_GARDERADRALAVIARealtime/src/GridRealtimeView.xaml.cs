@@ -10,8 +10,8 @@ namespace GARDERA.DRALAVIA.Realtime
     internal partial class GridRealtimeView : UserControl
     {
         /// <summary>
-        /// The XAML holds only the shared BaseGrid, which the view model binds to its own grid
-        /// model.
+        /// The XAML holds the refresh-period settings and the shared BaseGrid, which the view
+        /// model binds to its own models.
         /// </summary>
         public GridRealtimeView()
         {

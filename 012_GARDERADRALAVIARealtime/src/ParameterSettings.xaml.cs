@@ -9,7 +9,8 @@ namespace GARDERA.DRALAVIA.Realtime
     internal partial class ParameterSettings : UserControl
     {
         /// <summary>
-        /// The XAML is an empty grid with no bindings yet.
+        /// Holds the refresh-period button; its DataContext is the realtime pane's
+        /// ParameterSettingsViewModel.
         /// </summary>
         public ParameterSettings()
         {

@@ -114,6 +114,7 @@ namespace GARDERA.DRALAVIA.Realtime
         private Uri _realtimeUri;
         private readonly FunctionGroupAutoRefresher _autoRefresher;
         private readonly RealtimeGridViewModel _baseViewModel;
+        private readonly ParameterSettingsViewModel _settingsViewModel;
         private bool _hasInitialed;
 
         public GridRealtimeViewModel(GridRealtimeView view, EasyConfig.Uri uri)
@@ -127,6 +128,8 @@ namespace GARDERA.DRALAVIA.Realtime
             // Events are subscribed here and must be undone by FireEvent, or the static events
             // keep this instance alive.
             _autoRefresher = OnlineConfigService.BuildAutoRefresher(uri);
+            _settingsViewModel = new ParameterSettingsViewModel(_autoRefresher);
+            view.Settings.DataContext = _settingsViewModel;
             HireEvent();
         }
 
@@ -156,6 +159,7 @@ namespace GARDERA.DRALAVIA.Realtime
         /// </summary>
         public void Active(bool isActive)
         {
+            _settingsViewModel.Active(isActive);
             if (_hasInitialed)
             {
                 if (isActive)

@@ -15,6 +15,7 @@ namespace GARDERA.DRALAVIA.Realtime
         private VectorInfo _vectorInfo { get; set; }
         private readonly RealtimeGridViewModel _baseViewModel;
         private FunctionGroupAutoRefresher _autoRefresher;
+        private readonly ParameterSettingsViewModel _settingsViewModel;
         private bool _hasInitialed;
 
         /// <summary>
@@ -33,6 +34,8 @@ namespace GARDERA.DRALAVIA.Realtime
             _baseViewModel.AnalysisComplete += new EventHandler(OnAnalysisComplete);
             // 添加定时器
             _autoRefresher = OnlineConfigService.BuildAutoRefresher(uri);
+            _settingsViewModel = new ParameterSettingsViewModel(_autoRefresher);
+            view.Settings.DataContext = _settingsViewModel;
             _vectorInfo = new VectorInfo();
             HireEvent();
         }
@@ -67,6 +70,7 @@ namespace GARDERA.DRALAVIA.Realtime
         /// </summary>
         public void Active(bool isActive)
         {
+            _settingsViewModel.Active(isActive);
             if (_hasInitialed)
             {
                 if (isActive)
