@@ -65,6 +65,20 @@ namespace GARDERA.DRALAVIA.TimerRecord
             LockFuncExtension(false);
         }
 
+        /// <summary>
+        /// Tells the view model that another recorder's tab was chosen; SelectIndex is already
+        /// updated by its binding. Selection changes of the grid inside the tab bubble up here
+        /// too and are left alone.
+        /// </summary>
+        private void OnRecordSelectionChanged(object sender, SelectionChangedEventArgs arg)
+        {
+            var viewModel = DataContext as TimerRecordMultiViewModel;
+            if (arg.OriginalSource == RecordControl && viewModel != null)
+            {
+                viewModel.SelectedChanged.Execute(null);
+            }
+        }
+
         protected override void OnSourceInitialized(EventArgs e)
         {
             // Hides the window icon. This needs the native handle, which exists only from
