@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Collections.Generic;
 using GARDERA.DRALAVIA.EasyConfig;
@@ -37,6 +38,20 @@ namespace GARDERA.DRALAVIA.WaveRecord
             }
             LockFuncExtension(false);
         }
+        /// <summary>
+        /// Tells the view model that another record type's tab was chosen; SelectIndex is already
+        /// updated by its binding. Selection changes of the grid inside the tab bubble up here
+        /// too and are left alone.
+        /// </summary>
+        private void OnRecordSelectionChanged(object sender, SelectionChangedEventArgs arg)
+        {
+            var viewModel = DataContext as WaveRecordMultiViewModel;
+            if (arg.OriginalSource == RecordControl && viewModel != null)
+            {
+                viewModel.SelectedChanged.Execute(null);
+            }
+        }
+
         protected override void OnSourceInitialized(EventArgs e)
         {
             WindowHelper.SetWindowIconVisibility(this, false);
