@@ -258,7 +258,9 @@ namespace GARDERA.DRALAVIA.FontConfig
                         CustomizedCharacterConfig customConfig = config as CustomizedCharacterConfig;
                         FontDataViewModel font = new FontDataViewModel(customConfig);
                         font.ClickCmd = SelectedSingleCmd;
-                        DataCollection.Add(font);
+                        // The grid is bound to DataCollection, so rows are added on the main
+                        // window's thread.
+                        ThreadTransform.Invoke(GARDERA.ZENRIREX.Framework.Presentation.WorkbenchSingleton.MainWindow, () => DataCollection.Add(font), true);
                         // A duplicate Uri makes Add throw partway through the list on the worker
                         // thread.
                         RowDictionary.Add(config.Uri, font);
