@@ -228,7 +228,9 @@ namespace GARDERA.DRALAVIA.LogicConfig
                     {
                         var funcObj = config as LogicChartConfig;
                         var recordItem = new LogicDataViewModel(funcObj) { ClickCmd = SelectedSingleCmd };
-                        DataCollection.Add(recordItem);
+                        // The grid is bound to DataCollection, so rows are added on the main
+                        // window's thread.
+                        ThreadTransform.Invoke(WorkbenchSingleton.MainWindow, () => DataCollection.Add(recordItem), true);
                         // Uri is the dictionary key, so two configs with the same Uri in one list
                         // throw here.
                         RowDictionary.Add(config.Uri, recordItem);
