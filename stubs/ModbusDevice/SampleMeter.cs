@@ -1,7 +1,7 @@
 // Stand-in for the measuring and recording side of a PMC-53A meter (the real device can't be had):
 // fills a ModbusSlave with the areas the sample support package
 // (006_GARDERADRALAVIAEasyConfig/SupportPackage/PMC-53A_Modbus) reads, and the FaultWave region of a
-// device keeping its fault recordings in registers. Measurements change on every read; records are
+// device keeping its fault recordings in registers, and the Audit area of a device keeping audit records. Measurements change on every read; records are
 // computed from their number, so a test knows what record n holds.
 using System;
 using System.Collections.Generic;
@@ -57,6 +57,12 @@ namespace ModbusDevice
         public const int RegisterWaveBufferStart = RegisterWaveStart + 4;
         public const int RegisterWaveWords = 160;
 
+        /// <summary>Audit.Count (uint32), then a ring of <see cref="AuditCapacity"/> audit records of <see cref="AuditWords"/> words.</summary>
+        public const int AuditCountAddress = 7000;
+        public const int AuditStart = 7010;
+        public const int AuditCapacity = 10;
+        public const int AuditWords = 10;
+
         private static readonly DateTime FirstEventTime = new DateTime(2024, 1, 1);
 
         private readonly Dictionary<string, byte[]> _files = new Dictionary<string, byte[]>();
@@ -97,6 +103,10 @@ namespace ModbusDevice
                 _slave.HoldingRegisters[(ushort)address] = 0;
             }
             for (int address = RegisterWaveStart; address < RegisterWaveBufferStart + RegisterWaveWords; address++)
+            {
+                _slave.HoldingRegisters[(ushort)address] = 0;
+            }
+            for (int address = AuditCountAddress; address < AuditStart + AuditCapacity * AuditWords; address++)
             {
                 _slave.HoldingRegisters[(ushort)address] = 0;
             }
@@ -185,6 +195,35 @@ namespace ModbusDevice
                 });
             }
             Store(EventCountAddress, new[] { (ushort)(count >> 16), (ushort)count });
+        }
+
+        /// <summary>Local time of audit record n (1-based), kept as seconds since 1970 (UTC) and milliseconds.</summary>
+        public static DateTime AuditTime(int n)
+        {
+            return FirstEventTime.AddHours(n).AddMilliseconds(10 * n);
+        }
+
+        /// <summary>
+        /// Writes audit records 1..count into the ring and sets the count. Odd n: record code 1, task 1,
+        /// user 1, result 0, parameter codes 0 and 0; even n: record code 2, task 2, user 2n - 1, result 1,
+        /// parameter codes 1 and 2. Each record: the four codes, the time (uint32), its milliseconds, the
+        /// parameter codes and a reserved word.
+        /// </summary>
+        public void StoreAuditRecords(int count)
+        {
+            for (int n = 1; n <= count; n++)
+            {
+                DateTime time = AuditTime(n);
+                uint seconds = (uint)new DateTimeOffset(time).ToUnixTimeSeconds();
+                ushort odd = (ushort)(n % 2);
+                Store(AuditStart + (n - 1) % AuditCapacity * AuditWords, new[]
+                {
+                    (ushort)(2 - odd), (ushort)(2 - odd), (ushort)(2 * n - 1), (ushort)(1 - odd),
+                    (ushort)(seconds >> 16), (ushort)seconds, (ushort)time.Millisecond,
+                    (ushort)(1 - odd), (ushort)(2 - 2 * odd), (ushort)0
+                });
+            }
+            Store(AuditCountAddress, new[] { (ushort)(count >> 16), (ushort)count });
         }
 
         /// <summary>Daily record n (1-based): the energy at midnight of day n.</summary>

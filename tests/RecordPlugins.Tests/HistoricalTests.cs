@@ -112,6 +112,25 @@ namespace RecordPlugins.Tests
         }
 
         [Fact]
+        public void AuditRecordsAreReadWithTheirCodesDescribed()
+        {
+            _meter.Meter.StoreAuditRecords(2);
+            var reader = new RecordDataReader(_meter.GroupUri("Audit"));
+            reader.ReadData(CancellationToken.None);
+
+            int total;
+            var records = reader.QueryDataUnderCondition(null, out total);
+            Assert.Equal(2, total);
+            Assert.Equal(new[] { SampleMeter.AuditTime(1), SampleMeter.AuditTime(2) }, records.Select(r => r.Time));
+            // Codes listed in the package's tables read as their descriptions, others as their number;
+            // result code 0, the one ResultTable lists, is a success; unused parameter slots are blank.
+            Assert.Equal(new[] { "Log in", "Local", "admin", "Success", "" },
+                new[] { "Record", "Task", "User", "Result", "Parameters" }.Select(p => records[0].Properties[p]));
+            Assert.Equal(new[] { "Parameter change", "Remote", "3", "Failure", "PT1 CT1" },
+                new[] { "Record", "Task", "User", "Result", "Parameters" }.Select(p => records[1].Properties[p]));
+        }
+
+        [Fact]
         public void DailyFrozenRecordsAreReadByNumber()
         {
             _meter.Meter.StoreFrozenRecords(5);

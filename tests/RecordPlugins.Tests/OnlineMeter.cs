@@ -20,7 +20,8 @@ namespace RecordPlugins.Tests
     }
 
     /// <summary>
-    /// The sample PMC-53A package (and PMC-53W made from it, see RegisterFaultRecord.xml) installed in a
+    /// The sample PMC-53A package with the audit record of AuditRecord.xml (and PMC-53W made from the
+    /// sample, see RegisterFaultRecord.xml) installed in a
     /// fresh program data folder (%LOCALAPPDATA%, XDG_DATA_HOME under Mono) and a Modbus TCP stand-in
     /// holding the package's measurements and records, brought online the way OnlineConfig.Connect
     /// does. The ConnectedDevice is made without its tree (view models of the WPF main window) and
@@ -108,12 +109,14 @@ namespace RecordPlugins.Tests
             var home = Path.Combine(Path.GetTempPath(), "record-tests-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", home);
             string root = AppConfig.SupportPackageDirectory;
+            var audit = XElement.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../AuditRecord.xml"));
             foreach (var package in Directory.GetDirectories(Samples))
             {
                 string name = Path.GetFileName(package);
                 foreach (var file in Directory.GetFiles(package))
                 {
-                    Install(root, name, Path.GetFileName(file), File.ReadAllBytes(file));
+                    byte[] content = name == SamplePackageModel.Model + "_Modbus" ? AddAuditRecord(file, audit) : File.ReadAllBytes(file);
+                    Install(root, name, Path.GetFileName(file), content);
                 }
             }
             var change = XElement.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../RegisterFaultRecord.xml"));
@@ -132,6 +135,30 @@ namespace RecordPlugins.Tests
                 Install(root, RegisterWaveModel + "_Modbus", fileName, System.Text.Encoding.UTF8.GetBytes(doc.ToString()));
             }
             return home;
+        }
+
+        /// <summary>The audit record of AuditRecord.xml added to a file of the PMC-53A package.</summary>
+        private static byte[] AddAuditRecord(string file, XElement audit)
+        {
+            string fileName = Path.GetFileName(file);
+            var doc = XDocument.Load(file);
+            if (fileName == "reg.xml")
+            {
+                doc.Root.Add(audit.Element("RegisterRegion"));
+            }
+            else if (fileName == "model.xml")
+            {
+                doc.Root.Elements("Config").Single(c => (string)c.Attribute("Name") == "Records").Add(audit.Element("Page"));
+            }
+            else if (fileName == "recorddatainfo.xml")
+            {
+                doc.Root.Add(audit.Element("AuditRecord"));
+            }
+            else
+            {
+                return File.ReadAllBytes(file);
+            }
+            return System.Text.Encoding.UTF8.GetBytes(doc.ToString());
         }
 
         private static void Install(string root, string package, string fileName, byte[] content)

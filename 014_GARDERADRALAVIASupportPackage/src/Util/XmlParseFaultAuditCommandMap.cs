@@ -171,5 +171,60 @@ namespace GARDERA.DRALAVIA.SupportPackage.Src.Util
         public List<IRecordVar> UserVarLst { get; set; }
 
         public List<IRecordVar> ResultVarLst { get; set; }
+
+        /// <summary>
+        /// 创建内部变量实例
+        /// </summary>
+        /// <param name="clsName">变量类型名</param>
+        /// <returns>变量对象</returns>
+        protected override InterVarBase CreateInterValInst(string clsName)
+        {
+            // Only Audit_Inter and DateTime_Inter are created. Any other name returns null.
+            InterVarBase obj = null;
+            string instStr = "GARDERA.DRALAVIA.SupportPackage.Interface." + clsName;
+            if (clsName.Equals("Audit_Inter"))
+            {
+                obj = (Audit_Inter)Assembly.Load("GARDERA.DRALAVIA.SupportPackage").CreateInstance(instStr);
+            }
+            else if (clsName.Equals("DateTime_Inter"))
+            {
+                obj = (DateTime_Inter)Assembly.Load("GARDERA.DRALAVIA.SupportPackage").CreateInstance(instStr);
+            }
+            return obj;
+        }
+
+        /// <summary>
+        /// The record, task and user codes take their descriptions from CodeParseTable,
+        /// TaskParseTable and UserParseTable, or their number when not listed there. The operation
+        /// succeeded when ResultTable lists its result code. Each parameter code takes its
+        /// description from ParamParseTable, blank when not listed (an unused slot). The time is
+        /// UnixTime (seconds since 1970-01-01 UTC) plus Ms, in local time.
+        /// </summary>
+        protected override bool ParseInterVar(RecordInterVarBase interVar, IParsedRawData parsedData, short varIndex = -1)
+        {
+            Audit_Inter auditVar = interVar as Audit_Inter;
+            ParsedRawAudit audit = parsedData as ParsedRawAudit;
+            if (auditVar == null || audit == null)
+            {
+                return false;
+            }
+
+            audit.StampTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(auditVar.UnixTime).AddMilliseconds(auditVar.Ms).ToLocalTime();
+            audit.RecodeNum = GetDesc(CodeVarLst, auditVar.RecodeCode) ?? auditVar.RecodeCode.ToString();
+            audit.OperateTaskCode = GetDesc(TaskVarLst, auditVar.TaskCode) ?? auditVar.TaskCode.ToString();
+            audit.UserName = GetDesc(UserVarLst, auditVar.UserCode) ?? auditVar.UserCode.ToString();
+            audit.IsSuccess = GetDesc(ResultVarLst, auditVar.ResultCode) != null;
+            audit.ParamValLst = auditVar.ParamCodes.Select(code => GetDesc(RecordVarLst, code) ?? "").ToList();
+            return true;
+        }
+
+        /// <summary>
+        /// The first description of the table's entry of that class, or null.
+        /// </summary>
+        private static string GetDesc(List<IRecordVar> table, int code)
+        {
+            SOEParseTable entry = table == null ? null : table.OfType<SOEParseTable>().FirstOrDefault(e => e.SOEClass == code);
+            return entry == null ? null : entry.DescLst[0];
+        }
     }
 }
