@@ -14,6 +14,11 @@ namespace GARDERA.DRALAVIA.EasyConfig
     /// </summary>
     public class CommDataViewModel : BaseViewModel
     {
+        /// <summary>
+        /// The PQ device entry of the link types (PQ device over MQTT).
+        /// </summary>
+        public const string PqCommType = "PQ装置远程透传";
+
         private EthernetSettings _ethernetInfos;
         private EthernetSettings _1380Infos;
         private RcMqttSettings _rcMqttInfos;
@@ -902,7 +907,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     commTypeCollection.Add(Resources.Connect_SocketBridgeModbusTcp);
                     commTypeCollection.Add(Resources.Connect_SocketBridgRtu);
                     commTypeCollection.Add(Resources.Connect_350mqtt);
-                    commTypeCollection.Add("PQ装置远程透传");
+                    commTypeCollection.Add(PqCommType);
                 }
 
                 for (Int32 i = 0; i < systemComs.Length; i++)
@@ -1296,7 +1301,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     DeviceIdRcMqtt = currentSetting.DeviceId.ToString();
                 }
             }
-            else if(currentSetting.CommunicationType == CommType.Cloud)
+            else if(currentSetting.CommunicationType == CommType.PqMqttModbusTcp)
             {
                 // PQ装置（设备监控终端）
                 if (null != currentSetting.RcMqttConfig)
@@ -1458,8 +1463,8 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 return CommType.Dlt645Rtu;
             }
 
-            // Guards the index access. If the type matches neither of the first two entries, it is
-            // taken to be a serial port.
+            // Guards the index access. The entries LoadCommType adds after the first two are told by
+            // their names; anything else is taken to be a serial port.
             if (OrigionCommTypeCollection.Count >= 2)
             {
                 if (_commType == OrigionCommTypeCollection[0])
@@ -1470,6 +1475,26 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 {
                     return CommType.TcpRtu;
                 }
+            }
+            if (_commType == Resources.Connect_Remote)
+            {
+                return CommType.RemoteRtu;
+            }
+            if (_commType == Resources.Connect_SocketBridgeModbusTcp)
+            {
+                return CommType.SocketBridgeModbusTcp;
+            }
+            if (_commType == Resources.Connect_SocketBridgRtu)
+            {
+                return CommType.SocketBridgeRtu;
+            }
+            if (_commType == Resources.Connect_350mqtt)
+            {
+                return CommType.RcMqtt350Modbus;
+            }
+            if (_commType == PqCommType)
+            {
+                return CommType.PqMqttModbusTcp;
             }
 
             return CommType.ModbusRtu;
@@ -1702,7 +1727,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 Byte deviceId;
                 result.DeviceId = Byte.TryParse(DeviceIdRcMqtt, out deviceId) ? deviceId : (Byte)1;
             }
-            else if (result.CommunicationType == CommType.Cloud)
+            else if (result.CommunicationType == CommType.PqMqttModbusTcp)
             {
                 // PQ装置Mqtt+modbus通讯参数
                 result.RcMqttConfig = new RcMqttSettings
@@ -1729,7 +1754,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     SmartGateClientId = _rcMqttInfos.SmartGateClientId
                 };
                 // The PQ type always saves address 255.
-                result.DeviceId = 255;
+                result.DeviceId = (Byte)255;
             }
             return result;
         }
@@ -1806,7 +1831,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                         || commSetting.CommunicationType == CommType.SocketBridgeModbusTcp
                         || commSetting.CommunicationType == CommType.SocketBridgeRtu
                         || commSetting.CommunicationType == CommType.RcMqtt350Modbus
-                        || commSetting.CommunicationType == CommType.Cloud)
+                        || commSetting.CommunicationType == CommType.PqMqttModbusTcp)
                     {
                         typeStr = "modbus";
                         UInt64 deviceIdValue;

@@ -99,7 +99,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                         // These cloud links overwrite the caller's DeviceId with 255 in the passed
                         // settings object, before the constructor decides whether to build a
                         // register service.
-                        settings.DeviceId = 255;
+                        settings.DeviceId = (byte)255;
                         return new CloudCommService(settings);
                     case CommType.SocketBridgeModbusTcp:
                         return new SocketBridgeCommService(settings);

@@ -22,7 +22,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
     {
         /// <summary>
         /// Returns three items whose commands are gated by the connection and the session authority
-        /// of the serial-connected device.
+        /// of the device connected over the Qualatia link.
         /// </summary>
         public ICollection BuildItems(Codon codon, object owner)
         {
@@ -82,7 +82,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
 
         private bool ModifyPassword_CanExecute(object obj)
         {
-            // Changing a password needs only a serial connection, with no authority check.
+            // Changing a password needs only a Qualatia connection, with no authority check.
             return GetOnlineVoltageMonitor() != null;
         }
 
@@ -94,8 +94,8 @@ namespace GARDERA.DRALAVIA.EasyConfig
         }
 
         /// <summary>
-        /// Only a device connected over a serial port counts. Any other link disables every item in
-        /// this menu.
+        /// Only a device connected over the Qualatia link counts. Any other link disables every item
+        /// in this menu.
         /// </summary>
         private ConnectedDevice GetOnlineVoltageMonitor()
         {
@@ -108,7 +108,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             {
                 return null;
             }
-            if (onlineDevice.OnlineDevice.Device.DevCommService.CommunicationType != CommType.ModbusRtu)
+            if (onlineDevice.OnlineDevice.Device.DevCommService.CommunicationType != CommType.QualatiaRtu)
             {
                 return null;
             }

@@ -1,6 +1,7 @@
 // Stand-in for a metering device reached over the network (the real device can't be had): listens on
 // 127.0.0.1 for Modbus TCP and for RTU frames over TCP, optionally behind a fixed ASCII header, and
-// answers from a ModbusSlave register map.
+// answers from a ModbusSlave register map; behind a socket bridge it first takes the bridge's
+// registration code.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,6 +26,7 @@ namespace ModbusDevice
         {
             Slave = slave;
             FixedHeader = new byte[0];
+            RegistrationCode = new byte[0];
             _tcpListener = new TcpListener(IPAddress.Loopback, tcpPort);
             _rtuListener = new TcpListener(IPAddress.Loopback, rtuPort);
         }
@@ -36,6 +38,12 @@ namespace ModbusDevice
         /// devices); empty for plain Modbus.
         /// </summary>
         public byte[] FixedHeader { get; set; }
+
+        /// <summary>
+        /// The registration code a socket bridge expects first on every connection; a connection
+        /// with another code matches no device and is closed. Empty when not behind a bridge.
+        /// </summary>
+        public byte[] RegistrationCode { get; set; }
 
         public int TcpPort
         {
@@ -99,6 +107,12 @@ namespace ModbusDevice
             Func<int, byte[]> read = count => ReadExactly(stream, count);
             try
             {
+                byte[] code = read(RegistrationCode.Length);
+                if (!code.SequenceEqual(RegistrationCode))
+                {
+                    Slave.Log.WriteLine("Registration code {0} matches no device", BitConverter.ToString(code));
+                    return;
+                }
                 while (!_stopped)
                 {
                     byte[] header = read(FixedHeader.Length);

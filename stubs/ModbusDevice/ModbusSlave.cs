@@ -104,7 +104,8 @@ namespace ModbusDevice
         public byte[] ProcessTcpFrame(byte[] frame)
         {
             Print("RX", frame);
-            byte[] responsePdu = Process(frame[6], frame.Skip(7).ToArray());
+            // Over Modbus TCP, unit 0 addresses the device itself: TCP has no broadcast.
+            byte[] responsePdu = Process(frame[6] == 0 ? SlaveAddress : frame[6], frame.Skip(7).ToArray());
             if (responsePdu == null)
             {
                 return null;

@@ -39,7 +39,7 @@ namespace Online.Tests
         }
 
         /// <summary>Starts the link as QualatiaCommService does and lets the device connect in.</summary>
-        private static OnlineSession ConnectIn(ModbusSlave slave, out QualatiaDevice.QualatiaDevice device)
+        internal static OnlineSession ConnectIn(ModbusSlave slave, out QualatiaDevice.QualatiaDevice device)
         {
             ushort port = FreePort();
             var connecting = new QualatiaDevice.QualatiaDevice(slave, "127.0.0.1", port, "Q-0001");
