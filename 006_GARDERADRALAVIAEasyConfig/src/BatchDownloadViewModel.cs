@@ -431,9 +431,9 @@ namespace GARDERA.DRALAVIA.EasyConfig
                         var comm = CommData.GetCommParam();
                         comm.DeviceId = null;
                         // Each spreadsheet row gets fresh settings from the current form, with
-                        // only the ID and timeouts replaced. ulong.Parse throws on text that is
-                        // not a number.
-                        comm.DeviceId = ulong.Parse(ippdId);
+                        // only the ID and timeouts replaced. The ID is stored as Confirm reads it:
+                        // a DL/T 645 address as ulong, a Modbus ID as byte (Parse throws beyond).
+                        comm.DeviceId = IsDlt645 ? (object)ulong.Parse(ippdId) : byte.Parse(ippdId);
                         comm.ReadTimeout = AppConfig.CommSettings.ReadTimeout;
                         comm.WriteTimeout = AppConfig.CommSettings.WriteTimeout;
                         // Duplicates from the file are skipped silently, not reported. The imports
@@ -670,17 +670,18 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     {
                         loader = service.BuildBatchDownloader(ModelInfo.Protocol, _commList);
                     }
-                    else if (_currentCommType == CommType.Dlt645RemoteRtu || _currentCommType == CommType.MqttQualatia )
+                    else if (_currentCommType == CommType.Dlt645RemoteRtu || _currentCommType == CommType.PqMqttModbusTcp ||
+                             _currentCommType == CommType.RemoteRtu && _commList.Any(comm => comm.RcMqttConfig.SmartGateClientId != _commList[0].RcMqttConfig.SmartGateClientId))
                     {
-                        //IPPD私网MQTT通讯批量下载
+                        //IPPD私网MQTT通讯批量下载; targets on different gateways each through their own
                         loader = service.BuildBatchDownloader(ModelInfo.Protocol, _commList);
                     }
                     else
                     {
-                        // For serial, infrared and remote-style links, one downloader is built
-                        // from the last target's settings together with every target's DeviceId.
-                        // This relies on all targets sharing one comm type, which CheckCommType
-                        // enforces.
+                        // For serial, infrared and remote links on one gateway, one downloader is
+                        // built from the last target's settings together with every target's
+                        // DeviceId. This relies on all targets sharing one comm type, which
+                        // CheckCommType enforces.
                         var lastComm = _commList[_commList.Count - 1];
                         //如果是645的话 ID是6字节
                         if (ModelInfo.Protocol.ToLowerInvariant() == "dlt645")
@@ -913,8 +914,8 @@ namespace GARDERA.DRALAVIA.EasyConfig
             foreach (var comm in _commList)
             {
                 // The duplicate key depends on the new entry's type: IP, registration code,
-                // gateway client ID or serial number. For any other type the DeviceId is compared
-                // as text.
+                // gateway client ID (with the device ID behind a remote gateway) or serial number.
+                // For any other type the DeviceId is compared as text.
                 if (currentComm.CommunicationType == CommType.ModbusTcp)
                 {
                     if (currentComm.EthernetConfig.IpAddr == comm.EthernetConfig.IpAddr)
@@ -939,10 +940,18 @@ namespace GARDERA.DRALAVIA.EasyConfig
                         return true;
                     }
                 }
-                else if (currentComm.CommunicationType == CommType.MqttQualatia )
+                else if (currentComm.CommunicationType == CommType.PqMqttModbusTcp)
                 {
                     //差分设备序列号
                     if (currentComm.RcMqttConfig.SmartGateClientId == comm.RcMqttConfig.SmartGateClientId)
+                    {
+                        return true;
+                    }
+                }
+                else if (currentComm.CommunicationType == CommType.RemoteRtu)
+                {
+                    if (currentComm.RcMqttConfig.SmartGateClientId == comm.RcMqttConfig.SmartGateClientId &&
+                        currentComm.DeviceId.ToString() == comm.DeviceId.ToString())
                     {
                         return true;
                     }
@@ -971,10 +980,17 @@ namespace GARDERA.DRALAVIA.EasyConfig
                             return currentComm;
                         }
                     }
-                    else if (currentComm.CommunicationType == CommType.Dlt645RemoteRtu || currentComm.CommunicationType == CommType.MqttQualatia)
+                    else if (currentComm.CommunicationType == CommType.Dlt645RemoteRtu || currentComm.CommunicationType == CommType.PqMqttModbusTcp)
                     {
                         //差分设备序列号或差分客户端ID
                         if (currentComm.RcMqttConfig.SmartGateClientId == comm.RcMqttConfig.SmartGateClientId)
+                        {
+                            return currentComm;
+                        }
+                    }
+                    else if (currentComm.CommunicationType == CommType.RemoteRtu)
+                    {
+                        if (currentComm.RcMqttConfig.SmartGateClientId == comm.RcMqttConfig.SmartGateClientId && Equals(currentComm.DeviceId, comm.DeviceId))
                         {
                             return currentComm;
                         }
@@ -1173,7 +1189,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 var senderId = args.SubjectId.Split(':');//0 ip或Id 1：ID
                 //Mqtt645的senderId中是过滤后的表号，SGCC的senderId是业务设备序列号
                 if (ModelInfo.Protocol.ToLowerInvariant() != "dlt645" && senderId.Length < 2 
-                    && _commList[0].CommunicationType != CommType.Dlt645RemoteRtu && _commList[0].CommunicationType != CommType.MqttQualatia)
+                    && _commList[0].CommunicationType != CommType.Dlt645RemoteRtu && _commList[0].CommunicationType != CommType.PqMqttModbusTcp)
                 {
                     return;
                 }
@@ -1213,8 +1229,17 @@ namespace GARDERA.DRALAVIA.EasyConfig
                             break;
                         }
                     }
+                    //网关ID与器件编号
+                    else if (_commList[i].CommunicationType == CommType.RemoteRtu)
+                    {
+                        if (_commList[i].RcMqttConfig.SmartGateClientId == senderId[0] && _commList[i].DeviceId.ToString() == senderId[1])
+                        {
+                            index = i;
+                            break;
+                        }
+                    }
                     //设备序列号是唯一的
-                    else if (_commList[i].CommunicationType == CommType.MqttQualatia )
+                    else if (_commList[i].CommunicationType == CommType.PqMqttModbusTcp)
                     {
                         string smartGateID = _commList[i].RcMqttConfig.SmartGateClientId;
                         if (smartGateID == senderId[0])

@@ -193,8 +193,8 @@ namespace GARDERA.DRALAVIA.EasyConfig
 		}
 
 		/// <summary>
-		/// Builds "link:address", such as "COM3:5" on a serial port; other link types give the
-		/// address alone.
+		/// Builds "link:address", such as "COM3:5" on a serial port or "gateway:5" behind a remote
+		/// gateway; other link types give the address alone.
 		/// </summary>
 		protected string BuildDeviceId(CommService commService)
 		{
@@ -235,7 +235,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
 				var rcMqttService = (RcMqttCommService) commService;
 				return string.Format(
 					"{0}:{1}",
-					rcMqttService.Settings.ServerAddress,
+					rcMqttService.Settings.SmartGateClientId,
 					rcMqttService.RegCommService.DeviceId);
 			}
 			return commService.RegCommService.DeviceId.ToString();

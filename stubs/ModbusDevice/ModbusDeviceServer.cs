@@ -25,6 +25,7 @@ namespace ModbusDevice
         public ModbusDeviceServer(ModbusSlave slave, int tcpPort, int rtuPort)
         {
             Slave = slave;
+            Line = new List<ModbusSlave> { slave };
             FixedHeader = new byte[0];
             RegistrationCode = new byte[0];
             _tcpListener = new TcpListener(IPAddress.Loopback, tcpPort);
@@ -32,6 +33,12 @@ namespace ModbusDevice
         }
 
         public ModbusSlave Slave { get; private set; }
+
+        /// <summary>
+        /// The devices on the line behind this address (a terminal's RS-485 line), Slave first;
+        /// each request is answered by the one it addresses.
+        /// </summary>
+        public List<ModbusSlave> Line { get; private set; }
 
         /// <summary>
         /// A header expected before every request and sent before every answer (fixed-header
@@ -125,13 +132,14 @@ namespace ModbusDevice
                     byte[] response;
                     if (rtu)
                     {
-                        response = Slave.ProcessRtuFrame(ModbusSlave.ReadRtuRequest(read));
+                        byte[] request = ModbusSlave.ReadRtuRequest(read);
+                        response = Line.Select(slave => slave.ProcessRtuFrame(request)).FirstOrDefault(answer => answer != null);
                     }
                     else
                     {
                         byte[] mbap = read(6);
                         byte[] rest = read((mbap[4] << 8) | mbap[5]);
-                        response = Slave.ProcessTcpFrame(mbap.Concat(rest).ToArray());
+                        response = Line.Select(slave => slave.ProcessTcpFrame(mbap.Concat(rest).ToArray())).FirstOrDefault(answer => answer != null);
                     }
 
                     if (response != null)

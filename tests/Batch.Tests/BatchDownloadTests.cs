@@ -22,7 +22,7 @@ namespace Batch.Tests
             };
         }
 
-        private static List<ProgressEventArgs> Run(BatchDownloader downloader, OfflineDevice device, CancellationToken token, Action<ProgressEventArgs> onReport = null)
+        internal static List<ProgressEventArgs> Run(BatchDownloader downloader, OfflineDevice device, CancellationToken token, Action<ProgressEventArgs> onReport = null)
         {
             var reports = new ConcurrentQueue<ProgressEventArgs>();
             var completed = new ManualResetEventSlim();

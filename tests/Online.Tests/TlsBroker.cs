@@ -12,13 +12,14 @@ namespace Online.Tests
     /// <summary>
     /// A broker for the links that speak TLS (the dialog's MQTT links keep SSL on, the 350 meter link
     /// always): mosquitto on two free ports of 127.0.0.1, plain for the device stand-ins and TLS with
-    /// the test certificate in Tls/ for the program. Mono trusts that certificate through a user
-    /// store of the tests' own (XDG_CONFIG_HOME), set before the first TLS link.
+    /// the test certificate in Online.Tests/Tls/ for the program (the batch tests share this file).
+    /// Mono trusts that certificate through a user store of the tests' own (XDG_CONFIG_HOME), set
+    /// before the first TLS link.
     /// </summary>
     internal sealed class TlsBroker : IDisposable
     {
         private static readonly string Certificates = Path.GetFullPath(Path.Combine(
-            AppDomain.CurrentDomain.BaseDirectory, "../../../Tls"));
+            AppDomain.CurrentDomain.BaseDirectory, "../../../../Online.Tests/Tls"));
 
         private readonly string _folder;
         private readonly Process _process;
