@@ -1,6 +1,7 @@
 // Stand-in for a metering device reached over the network (the real device can't be had): listens on
 // 127.0.0.1 for Modbus TCP and for RTU frames over TCP, optionally behind a fixed ASCII header, and
-// answers from a ModbusSlave register map.
+// answers from a ModbusSlave register map; behind a socket bridge it first takes the bridge's
+// registration code.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,7 +25,9 @@ namespace ModbusDevice
         public ModbusDeviceServer(ModbusSlave slave, int tcpPort, int rtuPort)
         {
             Slave = slave;
+            Line = new List<ModbusSlave> { slave };
             FixedHeader = new byte[0];
+            RegistrationCode = new byte[0];
             _tcpListener = new TcpListener(IPAddress.Loopback, tcpPort);
             _rtuListener = new TcpListener(IPAddress.Loopback, rtuPort);
         }
@@ -32,10 +35,22 @@ namespace ModbusDevice
         public ModbusSlave Slave { get; private set; }
 
         /// <summary>
+        /// The devices on the line behind this address (a terminal's RS-485 line), Slave first;
+        /// each request is answered by the one it addresses.
+        /// </summary>
+        public List<ModbusSlave> Line { get; private set; }
+
+        /// <summary>
         /// A header expected before every request and sent before every answer (fixed-header
         /// devices); empty for plain Modbus.
         /// </summary>
         public byte[] FixedHeader { get; set; }
+
+        /// <summary>
+        /// The registration code a socket bridge expects first on every connection; a connection
+        /// with another code matches no device and is closed. Empty when not behind a bridge.
+        /// </summary>
+        public byte[] RegistrationCode { get; set; }
 
         public int TcpPort
         {
@@ -99,6 +114,12 @@ namespace ModbusDevice
             Func<int, byte[]> read = count => ReadExactly(stream, count);
             try
             {
+                byte[] code = read(RegistrationCode.Length);
+                if (!code.SequenceEqual(RegistrationCode))
+                {
+                    Slave.Log.WriteLine("Registration code {0} matches no device", BitConverter.ToString(code));
+                    return;
+                }
                 while (!_stopped)
                 {
                     byte[] header = read(FixedHeader.Length);
@@ -111,13 +132,14 @@ namespace ModbusDevice
                     byte[] response;
                     if (rtu)
                     {
-                        response = Slave.ProcessRtuFrame(ModbusSlave.ReadRtuRequest(read));
+                        byte[] request = ModbusSlave.ReadRtuRequest(read);
+                        response = Line.Select(slave => slave.ProcessRtuFrame(request)).FirstOrDefault(answer => answer != null);
                     }
                     else
                     {
                         byte[] mbap = read(6);
                         byte[] rest = read((mbap[4] << 8) | mbap[5]);
-                        response = Slave.ProcessTcpFrame(mbap.Concat(rest).ToArray());
+                        response = Line.Select(slave => slave.ProcessTcpFrame(mbap.Concat(rest).ToArray())).FirstOrDefault(answer => answer != null);
                     }
 
                     if (response != null)
