@@ -178,7 +178,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 || type == CommType.DevModelInHeaderWithFixedAddrModbusRtu);
             Panel1380.Visibility = VisibleIf(type == CommType.TcpRtu || type == CommType.Dlt645TcpRtu);
             RcMqttPanel.Visibility = VisibleIf(type == CommType.RemoteRtu || type == CommType.Dlt645RemoteRtu
-                || type == CommType.RcMqtt350Modbus || type == CommType.Cloud || type == CommType.MqttQualatia);
+                || type == CommType.RcMqtt350Modbus || type == CommType.PqMqttModbusTcp);
             QualatiaPanel.Visibility = VisibleIf(type == CommType.QualatiaRtu);
             SocketBridgeModbusTcpPanel.Visibility = VisibleIf(type == CommType.SocketBridgeModbusTcp);
             SocketBridgeRtuPanel.Visibility = VisibleIf(type == CommType.SocketBridgeRtu);

@@ -52,8 +52,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         ProfibusTcp,
         FactoryModbus,
         Infrared,
-        UserDefined,
-        MqttQualatia
+        UserDefined
     }
 
     /// <summary>
