@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -29,6 +30,17 @@ namespace RecordPlugins.Tests
     /// </summary>
     public sealed class OnlineMeter : IDisposable
     {
+        /// <summary>Starts an asynchronous read and waits for its completion event (30 s at most).</summary>
+        internal static AsyncCompletedEventArgs Wait(Action<EventHandler<AsyncCompletedEventArgs>> subscribe, Action start)
+        {
+            AsyncCompletedEventArgs result = null;
+            var done = new ManualResetEventSlim();
+            subscribe((s, e) => { result = e; done.Set(); });
+            start();
+            Assert.True(done.Wait(30000), "no completion");
+            return result;
+        }
+
         public static readonly string Samples = Path.GetFullPath(Path.Combine(
             AppDomain.CurrentDomain.BaseDirectory, "../../../../../006_GARDERADRALAVIAEasyConfig/SupportPackage"));
 

@@ -8,6 +8,7 @@ using GARDERA.DRALAVIA.EasyConfig;
 using GARDERA.DRALAVIA.TimerRecord;
 using ModbusDevice;
 using Xunit;
+using static RecordPlugins.Tests.OnlineMeter;
 
 namespace RecordPlugins.Tests
 {
@@ -27,16 +28,6 @@ namespace RecordPlugins.Tests
         public void Dispose()
         {
             Directory.Delete(_folder, true);
-        }
-
-        private static AsyncCompletedEventArgs Wait(Action<EventHandler<AsyncCompletedEventArgs>> subscribe, Action start)
-        {
-            AsyncCompletedEventArgs result = null;
-            var done = new ManualResetEventSlim();
-            subscribe((s, e) => { result = e; done.Set(); });
-            start();
-            Assert.True(done.Wait(30000), "no completion");
-            return result;
         }
 
         [Fact]
