@@ -5,7 +5,7 @@ namespace GARDERA.DRALAVIA.TimerRecord.Properties {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class Resources {
+    public class Resources {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
@@ -19,7 +19,7 @@ namespace GARDERA.DRALAVIA.TimerRecord.Properties {
         ///   Returns the cached ResourceManager instance used by this class.
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Resources.ResourceManager ResourceManager {
+        public static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
                     global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("GARDERA.DRALAVIA.TimerRecord.Properties.Resources", typeof(Resources).Assembly);
@@ -34,7 +34,7 @@ namespace GARDERA.DRALAVIA.TimerRecord.Properties {
         ///   resource lookups using this strongly typed resource class.
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Globalization.CultureInfo Culture {
+        public static global::System.Globalization.CultureInfo Culture {
             get {
                 return resourceCulture;
             }
@@ -43,205 +43,205 @@ namespace GARDERA.DRALAVIA.TimerRecord.Properties {
             }
         }
         
-        internal static string BasicInfo {
+        public static string BasicInfo {
             get {
                 return ResourceManager.GetString("BasicInfo", resourceCulture);
             }
         }
         
-        internal static string Browsring {
+        public static string Browsring {
             get {
                 return ResourceManager.GetString("Browsring", resourceCulture);
             }
         }
         
-        internal static string Cancel {
+        public static string Cancel {
             get {
                 return ResourceManager.GetString("Cancel", resourceCulture);
             }
         }
         
-        internal static string EnergyBill {
+        public static string EnergyBill {
             get {
                 return ResourceManager.GetString("EnergyBill", resourceCulture);
             }
         }
         
-        internal static string Export {
+        public static string Export {
             get {
                 return ResourceManager.GetString("Export", resourceCulture);
             }
         }
         
-        internal static string ExportExcel {
+        public static string ExportExcel {
             get {
                 return ResourceManager.GetString("ExportExcel", resourceCulture);
             }
         }
         
-        internal static string ExportRecord {
+        public static string ExportRecord {
             get {
                 return ResourceManager.GetString("ExportRecord", resourceCulture);
             }
         }
         
-        internal static string ExportRecordToWave {
+        public static string ExportRecordToWave {
             get {
                 return ResourceManager.GetString("ExportRecordToWave", resourceCulture);
             }
         }
         
-        internal static string ExportWave {
+        public static string ExportWave {
             get {
                 return ResourceManager.GetString("ExportWave", resourceCulture);
             }
         }
         
-        internal static string Generate_ExcelTitle {
+        public static string Generate_ExcelTitle {
             get {
                 return ResourceManager.GetString("Generate_ExcelTitle", resourceCulture);
             }
         }
         
-        internal static string Index_Range_Invalid {
+        public static string Index_Range_Invalid {
             get {
                 return ResourceManager.GetString("Index_Range_Invalid", resourceCulture);
             }
         }
         
-        internal static string Log_Cancel {
+        public static string Log_Cancel {
             get {
                 return ResourceManager.GetString("Log_Cancel", resourceCulture);
             }
         }
         
-        internal static string Log_Failed {
+        public static string Log_Failed {
             get {
                 return ResourceManager.GetString("Log_Failed", resourceCulture);
             }
         }
         
-        internal static string Log_Success {
+        public static string Log_Success {
             get {
                 return ResourceManager.GetString("Log_Success", resourceCulture);
             }
         }
         
-        internal static string Prompt_DataCountError {
+        public static string Prompt_DataCountError {
             get {
                 return ResourceManager.GetString("Prompt_DataCountError", resourceCulture);
             }
         }
         
-        internal static string Prompt_FileExit {
+        public static string Prompt_FileExit {
             get {
                 return ResourceManager.GetString("Prompt_FileExit", resourceCulture);
             }
         }
         
-        internal static string Prompt_Info {
+        public static string Prompt_Info {
             get {
                 return ResourceManager.GetString("Prompt_Info", resourceCulture);
             }
         }
         
-        internal static string Prompt_Reading {
+        public static string Prompt_Reading {
             get {
                 return ResourceManager.GetString("Prompt_Reading", resourceCulture);
             }
         }
         
-        internal static string Prompt_Warn {
+        public static string Prompt_Warn {
             get {
                 return ResourceManager.GetString("Prompt_Warn", resourceCulture);
             }
         }
         
-        internal static string Read {
+        public static string Read {
             get {
                 return ResourceManager.GetString("Read", resourceCulture);
             }
         }
         
-        internal static string ReadRecordData {
+        public static string ReadRecordData {
             get {
                 return ResourceManager.GetString("ReadRecordData", resourceCulture);
             }
         }
         
-        internal static string Record_Count {
+        public static string Record_Count {
             get {
                 return ResourceManager.GetString("Record_Count", resourceCulture);
             }
         }
         
-        internal static string Record_Index {
+        public static string Record_Index {
             get {
                 return ResourceManager.GetString("Record_Index", resourceCulture);
             }
         }
         
-        internal static string Record_IndexRange {
+        public static string Record_IndexRange {
             get {
                 return ResourceManager.GetString("Record_IndexRange", resourceCulture);
             }
         }
         
-        internal static string Record_Interval {
+        public static string Record_Interval {
             get {
                 return ResourceManager.GetString("Record_Interval", resourceCulture);
             }
         }
         
-        internal static string Record_Message {
+        public static string Record_Message {
             get {
                 return ResourceManager.GetString("Record_Message", resourceCulture);
             }
         }
         
-        internal static string Record_Time {
+        public static string Record_Time {
             get {
                 return ResourceManager.GetString("Record_Time", resourceCulture);
             }
         }
         
-        internal static string Refresh {
+        public static string Refresh {
             get {
                 return ResourceManager.GetString("Refresh", resourceCulture);
             }
         }
         
-        internal static string Save {
+        public static string Save {
             get {
                 return ResourceManager.GetString("Save", resourceCulture);
             }
         }
         
-        internal static string Save_FileName {
+        public static string Save_FileName {
             get {
                 return ResourceManager.GetString("Save_FileName", resourceCulture);
             }
         }
         
-        internal static string Save_Path {
+        public static string Save_Path {
             get {
                 return ResourceManager.GetString("Save_Path", resourceCulture);
             }
         }
         
-        internal static string Save_Type {
+        public static string Save_Type {
             get {
                 return ResourceManager.GetString("Save_Type", resourceCulture);
             }
         }
         
-        internal static string Time {
+        public static string Time {
             get {
                 return ResourceManager.GetString("Time", resourceCulture);
             }
         }
         
-        internal static string TimerRecord {
+        public static string TimerRecord {
             get {
                 return ResourceManager.GetString("TimerRecord", resourceCulture);
             }
