@@ -95,6 +95,16 @@ namespace GARDERA.DRALAVIA.BatchMultyDownload
                         throw innerException;
                     }
                 }
+                else if (ex is OperationCanceledException)
+                {
+                    //取消传输
+                    NotifyLogServiceInvoked($"{"取消下载任务"}", "INFO");
+                }
+                else
+                {
+                    NotifyLogServiceInvoked($"{"执行升级任务时出错 :"}{ex}", "ERROR");
+                    throw;
+                }
             }
             finally
             {
