@@ -119,7 +119,7 @@ namespace GARDERA.DRALAVIA.BatchMultyDownload
                 // On any failure the built-in 350 model is added. Models added before a
                 // duplicate-name error stay in the dictionary as well.
                 var model = DeviceModel.Init350();
-                models.Add(model.Name, model);
+                models[model.Name] = model;
                 return;
             }
         }
