@@ -102,9 +102,10 @@ namespace GARDERA.DRALAVIA.ControlLibrary
             _unitStr = unit;
             _selectedValue = content;
             SelectedItems = new ObservableCollection<string>(items.Values);
-            // If content is not among the items, the index is -1 and the next line throws.
+            // If content is not among the items, the index is -1 and the content is kept as given.
             _selectedIndex = SelectedItems.IndexOf(SelectedValue);
-            _selectedValue = SelectedItems[_selectedIndex];
+            if (_selectedIndex >= 0)
+                _selectedValue = SelectedItems[_selectedIndex];
         }
 
         /// <summary>
