@@ -177,7 +177,19 @@ namespace GARDERA.DRALAVIA.ControlLibrary
             if (reg.IsMatch(content))
             {
                 //是否在特定范围内
-                uint numberBinary = Convert.ToUInt32(content, 2);
+                uint numberBinary;
+                try
+                {
+                    numberBinary = Convert.ToUInt32(content, 2);
+                }
+                catch (OverflowException)
+                {
+                    return false;
+                }
+                catch (FormatException)
+                {
+                    return false;
+                }
                 if (numberBinary > Max || numberBinary < Min)
                 {
                     return false;
@@ -202,11 +214,11 @@ namespace GARDERA.DRALAVIA.ControlLibrary
     public class NumberWithExpectVerify : BaseVerify
     {
         public static readonly DependencyProperty MaxProperty =
-            DependencyProperty.Register("Max", typeof (double), typeof (ContinuousNumberVerify),
+            DependencyProperty.Register("Max", typeof (double), typeof (NumberWithExpectVerify),
                 new PropertyMetadata(200.0));
 
         public static readonly DependencyProperty MinProperty =
-            DependencyProperty.Register("Min", typeof (double), typeof (ContinuousNumberVerify),
+            DependencyProperty.Register("Min", typeof (double), typeof (NumberWithExpectVerify),
                 new PropertyMetadata(0.0));
 
         public NumberWithExpectVerify()
@@ -281,11 +293,11 @@ namespace GARDERA.DRALAVIA.ControlLibrary
     public class NumberWithUnExpectVerify : BaseVerify
     {
         public static readonly DependencyProperty MaxProperty =
-            DependencyProperty.Register("Max", typeof (double), typeof (ContinuousNumberVerify),
+            DependencyProperty.Register("Max", typeof (double), typeof (NumberWithUnExpectVerify),
                 new PropertyMetadata(200.0));
 
         public static readonly DependencyProperty MinProperty =
-            DependencyProperty.Register("Min", typeof (double), typeof (ContinuousNumberVerify),
+            DependencyProperty.Register("Min", typeof (double), typeof (NumberWithUnExpectVerify),
                 new PropertyMetadata(0.0));
 
         public NumberWithUnExpectVerify()
@@ -338,8 +350,8 @@ namespace GARDERA.DRALAVIA.ControlLibrary
             if ((result <= Max) && (result >= Min))
             {
                 bool flag = false;
-                // UnExpectNumberList must be set for any in-range value, or this throws.
-                foreach (double unexpectdata in UnExpectNumberList)
+                // An unset list excludes nothing.
+                foreach (double unexpectdata in UnExpectNumberList ?? new List<double>())
                 {
                     if (result == unexpectdata)
                     {
