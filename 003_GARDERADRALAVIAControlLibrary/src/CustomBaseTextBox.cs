@@ -157,7 +157,7 @@ namespace GARDERA.DRALAVIA.ControlLibrary
             }
             else if (_contentType == ImputType.NumberAndLetters)         //仅接收数字和字母
             {
-                _vertifyReg = new Regex(@"^[A-Za-z0-9]+$");
+                _vertifyReg = new Regex(@"^[A-Za-z0-9]*$");
             }
             else if (_contentType == ImputType.CharacterWithoutSignal)    //不包括 %&',:
             {
