@@ -110,9 +110,8 @@ namespace GARDERA.DRALAVIA.ControlLibrary
                     }
                     while (true);
 
-                    if (row != null)
+                    if (row != null && this.CurrentColumn != null)
                     {
-                        // CurrentColumn is null if no cell is current, and the next line reads it.
                         FrameworkElement fw = this.CurrentColumn.GetCellContent(row);
                         if (fw != null)
                         {
@@ -125,6 +124,10 @@ namespace GARDERA.DRALAVIA.ControlLibrary
                         }
                     }
                 }
+            }
+            else
+            {
+                base.OnKeyDown(e);
             }
         }
 
