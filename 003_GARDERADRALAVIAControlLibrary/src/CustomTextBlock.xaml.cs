@@ -51,9 +51,9 @@ namespace GARDERA.DRALAVIA.ControlLibrary
                     UnRegisterChangedEvent();
                     RegisterChangedEvent();
                     // Pushes the current values into the inner TextBlock after a reload, because
-                    // changes made while unloaded were not observed. The error mark is not
-                    // refreshed here.
+                    // changes made while unloaded were not observed.
                     EditedStateChanged(this, EventArgs.Empty);
+                    ErrorStateChanged(this, EventArgs.Empty);
                     TextChanged(this, EventArgs.Empty);
                 };
         }
