@@ -165,7 +165,7 @@ namespace GARDERA.DRALAVIA.ControlLibrary
             {
                 //获得可配置的对象
                 StateConfig config = this.QueryConfig() as StateConfig;
-                if (config != null)
+                if (config != null && config.Value.Length >= CalcStringLength(config) + 1)
                 {
                     int strLen = (int)CalcStringLength(config) + 1;
 
