@@ -99,11 +99,11 @@ namespace GARDERA.DRALAVIA.ControlLibrary
                 return;
             }
 
-            // Any format that contains 'x' or 'X' reads the text as base 2 and adds 1, whatever
-            // Step is. For example, "101" becomes 6 before formatting.
+            // Any format that contains 'x' or 'X' reads the text as base 16 and adds 1, whatever
+            // Step is. For example, "101" becomes 258 before formatting.
             if (Format.ToLowerInvariant().Contains("x"))
             {
-                var data = Convert.ToInt32(Text.Trim(), 2);
+                var data = Convert.ToInt32(Text.Trim(), 16);
                 data++;
                 Text = string.Format(Format, data);
             }
@@ -136,7 +136,7 @@ namespace GARDERA.DRALAVIA.ControlLibrary
 
             if (Format.ToLowerInvariant().Contains("x"))
             {
-                var data = Convert.ToInt32(Text.Trim(), 2);
+                var data = Convert.ToInt32(Text.Trim(), 16);
                 data--;
                 Text = string.Format(Format, data);
             }
