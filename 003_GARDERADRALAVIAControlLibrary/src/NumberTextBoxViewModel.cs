@@ -169,6 +169,7 @@ namespace GARDERA.DRALAVIA.ControlLibrary
             this._min = min;
             this._step = step;
             this._unitStr = unit;
+            _transformLimit = 1e10f;
 
             // The verifier starts as the continuous kind and is swapped for HexVerify on the first
             // validation once the format contains x.
@@ -199,8 +200,9 @@ namespace GARDERA.DRALAVIA.ControlLibrary
                 string innerformat = transformedformat.ToLowerInvariant();
                 if (transformedformat.Contains("d"))
                 {
-                    var outputlong = (long)Convert.ToDouble(content);
-                    formatedstring = string.Format(transformedformat, outputlong);
+                    double parsedvalue = 0;
+                    if (content == null || double.TryParse(content, out parsedvalue))
+                        formatedstring = string.Format(transformedformat, (long)parsedvalue);
                 }
                 else if (innerformat.Contains("x"))
                 {
