@@ -144,10 +144,14 @@ namespace GARDERA.DRALAVIA.ControlLibrary
         {
             var vertify = (ContinuousNumberVerify) VerifyMethod;
             // Once the verifier has the new MaxPage, the current text is checked again, so a page
-            // above the new maximum is reverted.
+            // above the new maximum is replaced by the new maximum.
             if (vertify != null)
             {
                 vertify.Max = MaxPage;
+                if (!VerifyMethod.CheckValidation(Text.Trim()))
+                {
+                    _beforePage = MaxPage.ToString();
+                }
                 OnPageChanged(null, null);
             }
         }
