@@ -56,13 +56,12 @@ namespace GARDERA.DRALAVIA.ControlLibrary
         public TimeTextBoxViewModel(Uri uri, RowDataViewModel row, int column)
             : base(uri, row, column)
         {
+            _verify = new TimeVerify(null);
         }
 
         public TimeTextBoxViewModel(Uri uri, RowDataViewModel row, int column, string format)
             : base(uri, row, column)
         {
-            // Only this constructor creates the verifier. A cell made with the three-argument
-            // constructor has no verifier for CheckValidate to use.
             _verify = new TimeVerify(format);
         }
 
