@@ -36,7 +36,8 @@ namespace GARDERA.DRALAVIA.DeviceControl
                     // Clicks inside the focused TextBox, or inside the DatePicker that contains
                     // it, leave the edit open.
                     if (((DependencyObject)args.OriginalSource).VisualUpwardSearch<TextBox>() == Keyboard.FocusedElement
-                        || (((DependencyObject)args.OriginalSource).VisualUpwardSearch<DatePicker>()
+                        || ((Keyboard.FocusedElement as DependencyObject).VisualUpwardSearch<DatePicker>() != null
+                            && ((DependencyObject)args.OriginalSource).VisualUpwardSearch<DatePicker>()
                             == ((Keyboard.FocusedElement as DependencyObject).VisualUpwardSearch<DatePicker>())))
                     {
                         return;
