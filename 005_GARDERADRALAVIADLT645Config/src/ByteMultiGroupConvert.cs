@@ -174,7 +174,7 @@ namespace GARDERA.DRALAVIA.DLT645Config
                     // Inverse of SetDeviceRawData: each member is shifted up by 100^key and
                     // summed. For example, 12 at key 0 plus 34 at key 1 gives 3412. Each member
                     // must fit in its own digit pairs, or it spills into the next member.
-                    val += subPair.Value.GetSimpleValue()*(int) Math.Pow(10, subPair.Key*2);
+                    val += subPair.Value.GetSimpleValue()*(long) Math.Pow(10, subPair.Key*2);
                 }
                 var length = pair.Value.Sum(x => x.Value.Length);
                 // Groups are appended in enumeration order, with no gaps, whatever their offset
