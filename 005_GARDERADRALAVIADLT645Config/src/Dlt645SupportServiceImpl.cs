@@ -79,9 +79,9 @@ namespace GARDERA.DRALAVIA.DLT645Config
                 if (!DevModelDict.ContainsKey(dev_id))
                 {
                     DeviceModel DevModel = new DeviceModel(devType, ProtocolType.DLT645, version);
-                    // ModelPath always comes from the first version in the list, not from the
-                    // version that was matched.
-                    DevModel.ModelPath = deviceSupport.VersionLst[0].PackagePath;
+                    var matched = deviceSupport.VersionLst.Where(ver => ver.VerName.Equals(version)).ToList();
+                    DevModel.ModelPath = matched.Count > 1 ? matched.First(ver => ver.VerType.ToString().ToLowerInvariant().Equals("dlt645")).PackagePath
+                        : matched.Count == 1 ? matched[0].PackagePath : "";
                     DevModelDict.Add(dev_id, DevModel);
                 }
                 return dev_id;
@@ -173,7 +173,7 @@ namespace GARDERA.DRALAVIA.DLT645Config
             if (!DevModelDict.ContainsKey(dev_id))
             {
                 DeviceModel DevModel = new DeviceModel(devType, ProtocolType.DLT645, version);
-                DevModel.ModelPath = deviceSupport.VersionLst[0].PackagePath;
+                DevModel.ModelPath = rootPath;
                 DevModelDict.Add(dev_id, DevModel);
             }
             return dev_id;
@@ -557,6 +557,7 @@ namespace GARDERA.DRALAVIA.DLT645Config
                     // IsBcd set to "0" forces binary parsing. An empty or other value keeps BCD
                     // parsing.
                     bool notBcd = !string.IsNullOrEmpty(recordRaw.IsBcd) && recordRaw.IsBcd.Equals("0");
+                    _record_value = ConvertHelper.ParseIntVal(tmpBytes_4, !notBcd);
                     // When HighBitDirection is "1", the top bit of the last byte is a sign flag.
                     // It is cleared before parsing, and the result is negated if it was set.
                     if (!string.IsNullOrEmpty(recordRaw.HighBitDirection) && recordRaw.HighBitDirection.Equals("1"))
