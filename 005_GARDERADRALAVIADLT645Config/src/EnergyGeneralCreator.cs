@@ -27,8 +27,8 @@ namespace GARDERA.DRALAVIA.DLT645Config
         private static readonly EnergyGeneralCreator _instance = new EnergyGeneralCreator();
 
         /// <summary>
-        /// Set by CreateDeviceParams and never reset, so once a singleton call has seen energy or
-        /// demand, later calls still add those tree nodes.
+        /// Set by CreateDeviceParams and reset at the start of each call, so they reflect only the
+        /// group most recently passed in.
         /// </summary>
         private bool _hasEnergy;
         private bool _hasDemand;
@@ -39,6 +39,8 @@ namespace GARDERA.DRALAVIA.DLT645Config
         /// </summary>
         public List<DataParam> CreateDeviceParams(XElement groupElement, int phaseCount, int circuitCount)
         {
+            _hasEnergy = false;
+            _hasDemand = false;
             List<DataParam> res = new List<DataParam>();
             Uri ruri = new Uri(Properties.Resources.Real_Time_Data).CreateUriBasedSelf(Properties.Resources.Energy_Data);
             Uri euri = new Uri("电能数据");
