@@ -180,9 +180,9 @@ namespace GARDERA.DRALAVIA.DLT645Config
             #region 需要根据数据位数忽略的选项匹配类型
             if (source.SubGetInvalidNum > 0)
             {
-                // Both values are divided by 10^SubGetInvalidNum and rounded by Convert.ToInt64,
+                // Both values are divided by 10^SubGetInvalidNum and truncated to whole numbers,
                 // e.g. with 2, values 1234 and 1250 both give 12 and match.
-                var candInvalid = candidate2.Where(o => (Convert.ToInt64(o.Key / Math.Pow(10, source.SubGetInvalidNum)) == Convert.ToInt64(val / Math.Pow(10, source.SubGetInvalidNum))));
+                var candInvalid = candidate2.Where(o => ((long)(o.Key / Math.Pow(10, source.SubGetInvalidNum)) == (long)(val / Math.Pow(10, source.SubGetInvalidNum))));
                 if (candInvalid.Any())
                 {
                     source.DispValue = candInvalid.First().Value;
