@@ -1480,9 +1480,9 @@ namespace GARDERA.DRALAVIA.DLT645Config
 
             List<string> multiUri = new List<string> { "违章电器有功功率值", "违章回路编号" };
 
-            // The declared record length depends on the circuit count: 8 bytes when there are
-            // several circuits, otherwise 9.
-            int totalLen = circuitCount > 1 ? 8 : 9;
+            // The declared record length depends on the circuit count: 9 bytes when there are
+            // several circuits, otherwise 8.
+            int totalLen = circuitCount > 1 ? 9 : 8;
 
             for (int i = 0; i < num; i++)
             {

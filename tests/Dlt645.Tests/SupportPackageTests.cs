@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Xml.Linq;
 using GARDERA.DRALAVIA.DLT645Config;
 using GARDERA.DRALAVIA.EasyConfig;
 using GARDERA.DRALAVIA.SupportPackage.Interface;
@@ -38,6 +39,20 @@ namespace Dlt645.Tests
             Assert.Null(trip.CommandParameter);
             var freeze = commands.Single(o => o.CommandName == Sample.Text("Frozen"));
             Assert.IsType<GroupConfig>(freeze.CommandParameter);
+        }
+
+        [Fact]
+        public void IllegalUseRecordsCarryTheCircuitNumberOnlyOnMultiCircuitMeters()
+        {
+            var group = XElement.Parse("<Group><Data Type='IllegalPowerUseageRecord' Count='2'/></Group>");
+            var creator = PrepaymentGeneralCreator.GetInstance();
+
+            var multiCircuit = creator.CreateDeviceParams(group, 3, 3).Where(o => o.Indentifier >> 8 == 0x039100);
+            var singleCircuit = creator.CreateDeviceParams(group, 3, 1).Where(o => o.Indentifier >> 8 == 0x039100);
+
+            // Time (5 bytes) and power (3), then the circuit number (1) with several circuits.
+            Assert.Equal(new[] { 9, 9 }, multiCircuit.Select(o => o.Length));
+            Assert.Equal(new[] { 8, 8 }, singleCircuit.Select(o => o.Length));
         }
 
         [Fact]
