@@ -121,7 +121,7 @@ namespace GARDERA.DRALAVIA.DLT645Config
                 Format            = "%d",
                 Unit              = "",
                 GroupTypeName     = groupName,
-                Uri               = parentUri.CreateUriBasedSelf("事件记录").CreateUriBasedSelf("SoeIndex"),
+                Uri               = parentUri.CreateUriBasedSelf("SoeIndex"),
                 NeedAuthority     = true
             };
             return param;
