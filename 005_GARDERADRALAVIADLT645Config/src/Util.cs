@@ -85,7 +85,7 @@ namespace GARDERA.DRALAVIA.DLT645Config
         public static byte[] HexStringToByteArray(string s)
         {
             // Odd-length input gets a leading '0', so "ABC" becomes {0x0A, 0xBC}.
-            if (s != null && s.Trim().Length % 2 != 0)
+            if (s != null && s.Replace(" ", "").Length % 2 != 0)
             {
                 s = '0' + s;
             }
