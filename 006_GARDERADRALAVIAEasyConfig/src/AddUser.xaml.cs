@@ -58,12 +58,12 @@ namespace GARDERA.DRALAVIA.EasyConfig
 
         private void ConfirmButtonOnClick(object sender, RoutedEventArgs args)
         {
-            if (ValidateInput())
+            if (ValidateInput() && RoleComboBox.SelectedIndex >= 0)
             {
                 User.UserName = NameTextBox.Text;
                 User.Password = PasswordTextBox.Text;
                 // Relies on that index alignment. With an empty Roles list SelectedIndex is -1 and
-                // this lookup throws.
+                // confirm does nothing.
                 User.RoleId = _addUserInfo.Roles[RoleComboBox.SelectedIndex].RoleId;
                 DialogResult = true;
                 Close();
