@@ -546,8 +546,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
 
         private static void SaveCommPara(XElement xRoot)
         {
-            // Only the base attributes are written. DevAclEnable and SerialEncoding are not saved,
-            // so on the next load they come back through the default-supplying reads.
+            // The base attributes are written here, DevAclEnable and SerialEncoding included.
             var commParaElement = new XElement("CommPara",
                                                new XAttribute("Type", CommSettings.CommunicationType.ToString()),
                                                new XAttribute("DevId", CommSettings.DeviceId.ToString()),
@@ -556,7 +555,9 @@ namespace GARDERA.DRALAVIA.EasyConfig
                                                new XAttribute("ModbusFrameInterval",
                                                               CommSettings.ModbusFrameInterval),
                                                new XAttribute("DTR", CommSettings.DtrOn),
-                                               new XAttribute("RTS", CommSettings.RtsOn)
+                                               new XAttribute("RTS", CommSettings.RtsOn),
+                                               new XAttribute("SerialEncoding", CommSettings.SerialEncoding),
+                                               new XAttribute("DevAclEnable", CommSettings.DevAclEnable)
                                                        );
 
             // 串口通信参数
