@@ -410,6 +410,12 @@ namespace GARDERA.DRALAVIA.EasyConfig
         /// <param name="o"></param>
         private void MultiImport(object o)
         {
+            if (!CheckCommType())
+            {
+                PromptService.ShowMessageBox(Resources.Prompt_Info, Resources.Prompt_SingleCommType,
+                                                MessageBoxButton.OK, MessageImage.Information);
+                return;
+            }
             var dialog = new OpenFileDialog
                              {
                                  Filter = "Excel 工作簿(*.xls,*.xlsx)|*.xls;*.xlsx"
@@ -459,6 +465,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     PromptService.ShowMessageBox(Resources.Prompt_Info, ucRemark, MessageBoxButton.OK, MessageImage.Information);
                 }
             }
+            RefreshCommTypeComboBoxEnableState();
         }
         /// <summary>
         /// 导入是否可用
@@ -475,6 +482,12 @@ namespace GARDERA.DRALAVIA.EasyConfig
         /// <param name="o"></param>
         private void MultiDeviceRemoteCmdImport(object o)
         {
+            if (!CheckCommType())
+            {
+                PromptService.ShowMessageBox(Resources.Prompt_Info, Resources.Prompt_SingleCommType,
+                                                MessageBoxButton.OK, MessageImage.Information);
+                return;
+            }
             var dialog = new OpenFileDialog
                              {
                                  Filter = "Excel 工作簿(*.xls,*.xlsx)|*.xls;*.xlsx"
@@ -514,6 +527,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     PromptService.ShowMessageBox(Resources.Prompt_Info, ucRemark, MessageBoxButton.OK, MessageImage.Information);
                 }
             }
+            RefreshCommTypeComboBoxEnableState();
         }
         /// <summary>
         /// 导入PQMQTT设备序列号文件
@@ -521,6 +535,12 @@ namespace GARDERA.DRALAVIA.EasyConfig
         /// <param name="o"></param>
         private void MultiImportPqSn(object o)
         {
+            if (!CheckCommType())
+            {
+                PromptService.ShowMessageBox(Resources.Prompt_Info, Resources.Prompt_SingleCommType,
+                                                MessageBoxButton.OK, MessageImage.Information);
+                return;
+            }
             var dialog = new OpenFileDialog
                              {
                                  Filter = "Excel 工作簿(*.xls,*.xlsx)|*.xls;*.xlsx"
@@ -561,6 +581,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     PromptService.ShowMessageBox(Resources.Prompt_Info, ucRemark, MessageBoxButton.OK, MessageImage.Information);
                 }
             }
+            RefreshCommTypeComboBoxEnableState();
         }
         /// <summary>
         /// 导出PQMQTt空白设备序列号模板文件
