@@ -363,8 +363,8 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     // segment end use the last segment.
                     int sampleInfoIndex = ObtainSampleInfoIndex(waveData.SampleInfos, sampleIndex);
                     int previousIndex = sampleInfoIndex == 0 ? 0 : waveData.SampleInfos[sampleInfoIndex - 1].SegmentEnd - 1;
-                    // The earlier sample is looked up in lstDatInfo by its absolute index.
-                    int preStampTime = sampleInfoIndex == 0 ? 0 : lstDatInfo[previousIndex].StampTime;
+                    // The earlier sample's timestamp is computed from the rate segments by its absolute index.
+                    int preStampTime = sampleInfoIndex == 0 ? 0 : ObtainSegmentStampTime(waveData.SampleInfos, previousIndex);
                     // The timestamp continues from the last sample of the previous rate segment at
                     // this segment's frequency. For example, at 4000 Hz a sample 10 steps later is
                     // 1000000*10/4000 = 2500 µs later.
@@ -437,6 +437,17 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     // Any other unit is taken as already in microseconds.
                     return interval;
             }
+        }
+
+        /// <summary>
+        /// Timestamp (µs) of the absolute sample index across the rate segments.
+        /// </summary>
+        private static int ObtainSegmentStampTime(List<SampleInfo> sampleInfos, int sampleIndex)
+        {
+            int sampleInfoIndex = ObtainSampleInfoIndex(sampleInfos, sampleIndex);
+            int previousIndex = sampleInfoIndex == 0 ? 0 : sampleInfos[sampleInfoIndex - 1].SegmentEnd - 1;
+            int preStampTime = sampleInfoIndex == 0 ? 0 : ObtainSegmentStampTime(sampleInfos, previousIndex);
+            return (int)(preStampTime + (1000000L * (sampleIndex - previousIndex) / sampleInfos[sampleInfoIndex].Frequency));
         }
 
         /// <summary>
