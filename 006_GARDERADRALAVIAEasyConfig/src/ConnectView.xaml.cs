@@ -371,10 +371,11 @@ namespace GARDERA.DRALAVIA.EasyConfig
             if (this.Shade.Visibility == Visibility.Visible)
             {
                 e.Cancel = true;
+                return;
             }
             
             // Detaches from the static service event so it no longer references this window. This
-            // also runs when the close was cancelled above.
+            // runs only when the close goes ahead.
             OnlineConfigService.ConnectCompleted -= this.OnConnectCompleted;
         }
 
