@@ -36,11 +36,15 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 CommStateService.ReceiveData();  // 显示绿色接收指示图标
                 this.OnPacketsReceived(sender, args);
             };
-            // Any link event marks the state as Exception first; the override below may then
-            // restore it through a successful reconnect.
+            // A link event outside the Idle state marks the state as Exception first, so an error
+            // while starting still reaches the override below as Idle and aborts at once; after a
+            // start the override may restore the state through a successful reconnect.
             this.DLT645CommService.LinkEventOccurred += delegate
             {
-                this.State = CommState.Exception;
+                if (this.State != CommState.Idle)
+                {
+                    this.State = CommState.Exception;
+                }
             };
             this.DLT645CommService.LinkEventOccurred += this.OnLinkEventOccurred;
             this.DLT645CommService.PacketsTransferred += delegate(object sender, PacketsTransferredEventArgs arg)
