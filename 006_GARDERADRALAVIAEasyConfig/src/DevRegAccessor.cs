@@ -362,7 +362,15 @@ namespace GARDERA.DRALAVIA.EasyConfig
             ModbusReg modbusReg = BuildModbusRegFromId(regId);
 
             ModbusRegBuilder builder = new ModbusRegBuilder(_packageId);
-            builder.FillInRegData(config, modbusReg);
+            if (RegBuffer.ContainsKey(regId))
+            {
+                modbusReg.StoreRegData(RegBuffer[regId]);
+            }
+            else
+            {
+                // Seeded from the whole register (all its bytes), not from this one byte.
+                builder.FillInRegData(FindRegById(regId) as ParameterConfig ?? config, modbusReg);
+            }
 
             // Bytes count from the low end: word = Count-1-byteIndex/2, and even indexes are the
             // low byte. For example, with 3 words, byteIndex 3 is the high byte of word 1. With
@@ -376,6 +384,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             {
                 modbusReg.Data[position] = (ushort)(value * 256 + modbusReg.Data[position] % 256);
             }
+            RegBuffer[regId] = modbusReg.ParseRegData();
 
             ModbusRegParser parser = new ModbusRegParser(_packageId);
             parser.ParseRegData(modbusReg, config);
