@@ -241,11 +241,12 @@ namespace GARDERA.DRALAVIA.EasyConfig
         {
             string funcType = historicDataGroup.FunctionType.Replace("HistoricData.", string.Empty);
             List<ConfigurableRecordsGroupInfo> regGroups = _regBuilder.BuildConfigurableRecordGroupRegs(funcType);
-            // Declared outside the loop and never reset, so after one group fails later groups,
-            // including skipped ones, report that same exception.
+            // Reset for every group, so each group, skipped ones included, reports only its own
+            // exception.
             Exception exceptionInCurrentGroup = null;
             for (int i = 0; i < regGroups.Count; ++i)
             {
+                exceptionInCurrentGroup = null;
                 if (index.Contains(i))
                 {
                     ConfigurableRecordsGroupInfo regGroup = regGroups[i];
@@ -335,7 +336,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             {
                 FileConfigurableRecordsGroupInfo regGroup = (FileConfigurableRecordsGroupInfo)regGroups[groupIndex];
                 List<ModbusFileReg> fileRegs = new List<ModbusFileReg>();
-                bool canRead = _regBuilder.BuildRecordFileRegs(regGroup, groupBasicInfo, recordStartIndex % groupBasicInfo.RecordMaxCount, recordEndIndex % groupBasicInfo.RecordMaxCount, segmentIndex, fileRegs);
+                bool canRead = _regBuilder.BuildRecordFileRegs(regGroup, groupBasicInfo, (recordStartIndex - 1) % groupBasicInfo.RecordMaxCount + 1, (recordEndIndex - 1) % groupBasicInfo.RecordMaxCount + 1, segmentIndex, fileRegs);
                 for (int i = 0; i < fileRegs.Count; ++i)
                 {
                     Thread.Sleep(AppConfig.CommSettings.ModbusFrameInterval);
@@ -452,8 +453,8 @@ namespace GARDERA.DRALAVIA.EasyConfig
             }
             if (groupReg is FileConfigurableRecordsGroupInfo)
             {
-                info.StartTime = ReadConfigurableRecordTime(groupReg, variableCount, info.StartIndex % info.RecordMaxCount);
-                info.EndTime = ReadConfigurableRecordTime(groupReg, variableCount, info.EndIndex % info.RecordMaxCount);
+                info.StartTime = ReadConfigurableRecordTime(groupReg, variableCount, (info.StartIndex - 1) % info.RecordMaxCount + 1);
+                info.EndTime = ReadConfigurableRecordTime(groupReg, variableCount, (info.EndIndex - 1) % info.RecordMaxCount + 1);
             }
             else
             {
@@ -575,9 +576,8 @@ namespace GARDERA.DRALAVIA.EasyConfig
                         if (timeIndex > 0)
                         {
                             // The words of one record are the buffer length divided by
-                            // RecordCountInBuffer; this assumes the buffer was grown to hold
-                            // exactly that many records.
-                            int RecordWordCount = variableReg.Data.Count / (groupInfo.RecordCountInBuffer);
+                            // dataLen, the number of records the buffer was grown to hold.
+                            int RecordWordCount = variableReg.Data.Count / dataLen;
                             for (int i = 0; i < RecordWordCount; i++)
                             {
                                 variableReg.Data[i] = variableReg.Data[timeIndex * RecordWordCount + i];
