@@ -4,6 +4,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
 
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using System.Windows;
     using System.Windows.Controls;
     using GARDERA.ZENRIREX.Framework;
@@ -52,6 +53,10 @@ namespace GARDERA.DRALAVIA.EasyConfig
             {
                 PromptService.ShowExceptionMessageBox(DRALAVIA.EasyConfig.Properties.Resources.Prompt_Warn, exception.Message, MessageBoxButton.OK, MessageImage.Warn);
                 GARDERA.ZENRIREX.Framework.LoggingService.Warn(exception.StackTrace);
+            }
+            finally
+            {
+                base.EndDeserialization();
             }
         }
 
@@ -194,8 +199,8 @@ namespace GARDERA.DRALAVIA.EasyConfig
         /// <returns>返回嵌套的文档组</returns>
         private LayoutDocumentPaneGroup FindGroupLayoutPanel(LayoutPanel panel)
         {
-            // This is a depth-first search down the first nested panel only; a document group in a
-            // later sibling panel is not reached.
+            // This is a depth-first search; a nested panel without a document group is passed over
+            // and later siblings are checked.
             foreach (ILayoutPanelElement element in panel.Children)
             {
                 if (element is LayoutDocumentPaneGroup)
@@ -205,7 +210,11 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 else if (element is LayoutPanel)
                 {
                     LayoutPanel nextPanel = element as LayoutPanel;
-                    return FindGroupLayoutPanel(nextPanel);
+                    LayoutDocumentPaneGroup found = FindGroupLayoutPanel(nextPanel);
+                    if (found != null)
+                    {
+                        return found;
+                    }
                 }
             }
             return null;
@@ -272,11 +281,10 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     if (document != null)
                     {
                         LayoutDocumentPane documentPane = null;
-                        // Only the first direct child is used, and only if it is a plain pane. If
-                        // that child is a nested group, the floating document is not docked.
-                        foreach (ILayoutDocumentPane element in documentGroup.Children)
+                        // The first plain pane found in the group, at any depth, is used.
+                        foreach (LayoutDocumentPane element in documentGroup.Descendents().OfType<LayoutDocumentPane>())
                         {
-                            documentPane = element as LayoutDocumentPane;
+                            documentPane = element;
                             break;
                         }
                         if (documentPane != null)

@@ -158,6 +158,15 @@ namespace Xceed.Wpf.AvalonDock.Layout
         }
     }
 
+    public static class Extensions
+    {
+        /// <summary>Everything below the element, parents before children.</summary>
+        public static IEnumerable<ILayoutElement> Descendents(this ILayoutElement element)
+        {
+            return LayoutElement.Descendants(element).Skip(1);
+        }
+    }
+
     /// <summary>The children of a layout container: adding a child sets its parent and takes it out of its old container.</summary>
     internal sealed class LayoutChildren<T> : ObservableCollection<T> where T : class, ILayoutElement
     {

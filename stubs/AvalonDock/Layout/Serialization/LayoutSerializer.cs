@@ -26,6 +26,12 @@ namespace Xceed.Wpf.AvalonDock.Layout.Serialization
             previousContents = LayoutXml.Contents(manager.Layout);
         }
 
+        /// <summary>Forgets the remembered contents once a layout has been restored.</summary>
+        protected void EndDeserialization()
+        {
+            previousContents = new List<LayoutContent>();
+        }
+
         /// <summary>Replaces each content of <paramref name="layout"/> by the remembered live content with its ContentId.</summary>
         protected virtual void FixupLayout(LayoutRoot layout)
         {
@@ -51,6 +57,7 @@ namespace Xceed.Wpf.AvalonDock.Layout.Serialization
             LayoutRoot layout = LayoutXml.Read(filepath);
             FixupLayout(layout);
             Manager.Layout = layout;
+            EndDeserialization();
         }
     }
 }
