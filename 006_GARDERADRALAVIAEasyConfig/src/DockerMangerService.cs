@@ -728,8 +728,18 @@ namespace GARDERA.DRALAVIA.EasyConfig
         {
             foreach (var child in group.Children)
             {
-                // Every child of the group must be a LayoutAnchorablePane; any other child makes
-                // pane null, and reading its Children then throws.
+                // A child is either a LayoutAnchorablePane or a nested LayoutAnchorablePaneGroup,
+                // which is searched recursively.
+                var nestedGroup = child as LayoutAnchorablePaneGroup;
+                if (nestedGroup != null)
+                {
+                    var nestedResult = FindAnchorableInGroup(contentId, nestedGroup);
+                    if (nestedResult != null)
+                    {
+                        return nestedResult;
+                    }
+                    continue;
+                }
                 var pane = child as LayoutAnchorablePane;
                 foreach (var child1 in pane.Children)
                 {
