@@ -261,10 +261,14 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 return;
             }
 
-            // Convert.ToInt16 throws on non-numeric text and on values outside the Int16 range.
-            // The last octet is not otherwise checked to be within 0..255.
-            int lowVal = Convert.ToInt16(startIpDigites[3]);
-            int highVal = Convert.ToInt16(endIpDigites[3]);
+            // Non-numeric text or a last octet outside 0..255 adds nothing.
+            int lowVal;
+            int highVal;
+            if (!Int32.TryParse(startIpDigites[3], out lowVal) || !Int32.TryParse(endIpDigites[3], out highVal)
+                || lowVal < 0 || highVal > 255)
+            {
+                return;
+            }
             //the start value must be less than the end value
             if (lowVal > highVal)
             {
