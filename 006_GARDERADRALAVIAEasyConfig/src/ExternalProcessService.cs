@@ -114,9 +114,18 @@ namespace GARDERA.DRALAVIA.EasyConfig
             {
                 // MainModule can throw for processes this one may not inspect. Comparing full
                 // paths keeps a same-named program from another folder from matching.
-                if (p.MainModule.FileName == filePath)
+                try
                 {
-                    return p;
+                    if (p.MainModule.FileName == filePath)
+                    {
+                        return p;
+                    }
+                }
+                catch (Win32Exception)
+                {
+                }
+                catch (InvalidOperationException)
+                {
                 }
             }
             return null;
