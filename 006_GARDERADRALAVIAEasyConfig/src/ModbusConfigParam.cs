@@ -202,13 +202,12 @@ namespace GARDERA.DRALAVIA.EasyConfig
             //如果是小端模式，则数据高位在数组较后部分，每两个字节为一个字，最后一个字节为第一个寄存器
             if (isLittleEndian)
             {
-                // This compares and indexes with the absolute index i rather than i - startIndex,
-                // so a non-zero startIndex shifts which registers are written.
+                // Register positions are taken relative to startIndex, i.e. from i - startIndex.
                 for (int i = startIndex + count - 1; i >= startIndex; i -= 2)
                 {
-                    if (i / 2 < Data.Count)
+                    if ((i - startIndex) / 2 < Data.Count)
                     {
-                        Data[Data.Count - 1 - i / 2] = (ushort)((dataBytes[i] << 8) | (dataBytes[i - 1]));
+                        Data[Data.Count - 1 - (i - startIndex) / 2] = (ushort)((dataBytes[i] << 8) | (dataBytes[i - 1]));
                     }
                 }
             }
