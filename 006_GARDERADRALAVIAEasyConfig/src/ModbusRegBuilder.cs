@@ -492,6 +492,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     // After a backward cut the next frame restarts at groupCount, which
                     // re-collects the registers that were left out of the previous frame.
                     startIndex = groupCount;
+                    i = startIndex;
                     startAddr = originalRegs[startIndex].StartAddress;
                     endAddr = startAddr;
                     mReg = new ModbusReg { StartAddress = startAddr, RegType = originalRegs[startIndex].RegType };
