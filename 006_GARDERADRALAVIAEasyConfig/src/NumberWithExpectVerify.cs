@@ -94,9 +94,8 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 if (string.IsNullOrEmpty(this.ExpectNumberStr)) return false;
 
                 var numberList = this.ExpectNumberStr.Split(',').ToList();
-                // Matched as text against number.ToString(), so "4.0" in the list never matches
-                // because 4 prints as "4", and list entries with spaces never match.
-                return numberList.Contains(number.ToString());
+                // Each list entry is trimmed, parsed as a number and compared by value.
+                return numberList.Any(s => { double expect; return Double.TryParse(s.Trim(), out expect) && expect == number; });
             }
 
             return true;
