@@ -91,9 +91,9 @@ namespace GARDERA.DRALAVIA.EasyConfig
             // outside fails.
             if (number <= this.Max && number >= this.Min)
             {
-                // UnExpectNumberList has to be set before a value in range is checked; an empty
+                // UnExpectNumberList may be left unset; an unset or empty
                 // list excludes nothing.
-                return this.UnExpectNumberList.All(unexpectdata => number != unexpectdata);
+                return this.UnExpectNumberList == null || this.UnExpectNumberList.All(unexpectdata => number != unexpectdata);
             }
 
             return false;
