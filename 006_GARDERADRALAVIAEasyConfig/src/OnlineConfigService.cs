@@ -520,11 +520,17 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     {
                         TabMangerService.ActiveRealTimeTab(false);
                     }, null); 
-                device.OnlineDevice.GenerateConfigReport(path, groupUris, token);
-                _uiContext.Send(_ =>
-                    {
-                        TabMangerService.ActiveRealTimeTab(true);
-                    }, null); 
+                try
+                {
+                    device.OnlineDevice.GenerateConfigReport(path, groupUris, token);
+                }
+                finally
+                {
+                    _uiContext.Send(_ =>
+                        {
+                            TabMangerService.ActiveRealTimeTab(true);
+                        }, null);
+                }
             }, null, device.OnlineDevice.ModelInfo.Model, ExportRealtimeDataCompleted);
             PromptService.ShowShade(null, Resources.Prompt_ExportingRealtimeData, null);
         }
