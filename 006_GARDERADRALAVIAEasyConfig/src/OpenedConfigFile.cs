@@ -147,20 +147,26 @@ namespace GARDERA.DRALAVIA.EasyConfig
             newFile.OfflineDevice = OfflineDevice.Clone();
             newFile.OfflineDevice.SaveConfig(filePath);
             newFile.CreateTreeNode();
+            DeviceFunction.PropertyChanged += newFile.OfflineDevice.ConfigValueChangedHandler;
             return newFile;
         }
 
         public void Close()
         {
             int counter = 0;
-            // The counter is never incremented, so this loop ends only when closing each window
-            // removes its tab through the Closed handler added in AddFileTab.
+            // Closing a window removes its tab through the Closed handler added in AddFileTab;
+            // tabs that stay in the list are stepped over.
             while(counter < _fileTabs.Count)
             {
+                int count = _fileTabs.Count;
                 AbstractViewContent content = _fileTabs[counter] as AbstractViewContent;
                 if (content != null && content.WorkbenchWindow != null)
                 {
                     content.WorkbenchWindow.CloseWindow(true);
+                }
+                if (_fileTabs.Count == count)
+                {
+                    counter++;
                 }
             }
 
