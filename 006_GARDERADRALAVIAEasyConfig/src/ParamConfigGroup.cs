@@ -132,18 +132,23 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 }
             }
 
-            //读取
-            accessor.ReadFromDevice(ParameterConfigData, token);
-
-            //读取完后恢复信道
-            if (!string.IsNullOrEmpty(this.MultiCircuitType))
+            try
             {
-                var modbusAccessor = accessor as DeviceDataModbusAccessor;
-                if (modbusAccessor != null)
+                //读取
+                accessor.ReadFromDevice(ParameterConfigData, token);
+            }
+            finally
+            {
+                //读取完后恢复信道
+                if (!string.IsNullOrEmpty(this.MultiCircuitType))
                 {
-                    // The default circuit is restored so that later groups that do not switch
-                    // still address it.
-                    modbusAccessor.RevertCircuitId();
+                    var modbusAccessor = accessor as DeviceDataModbusAccessor;
+                    if (modbusAccessor != null)
+                    {
+                        // The default circuit is restored so that later groups that do not switch
+                        // still address it.
+                        modbusAccessor.RevertCircuitId();
+                    }
                 }
             }
         }
@@ -166,16 +171,21 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 }
             }
 
-            //写入
-            accessor.WriteToDevice(ParameterConfigData, token);
-
-            //写入后恢复信道
-            if (!string.IsNullOrEmpty(this.MultiCircuitType))
+            try
             {
-                var modbusAccessor = accessor as DeviceDataModbusAccessor;
-                if (modbusAccessor != null)
+                //写入
+                accessor.WriteToDevice(ParameterConfigData, token);
+            }
+            finally
+            {
+                //写入后恢复信道
+                if (!string.IsNullOrEmpty(this.MultiCircuitType))
                 {
-                    modbusAccessor.RevertCircuitId();
+                    var modbusAccessor = accessor as DeviceDataModbusAccessor;
+                    if (modbusAccessor != null)
+                    {
+                        modbusAccessor.RevertCircuitId();
+                    }
                 }
             }
         }
