@@ -139,11 +139,13 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     quantity, 1,
                     (startIndex, count) =>
                     {
-                        // The device read sits outside the retry wrapper, so only the copy is
-                        // retried and a failed read propagates at once.
-                        var segment = _profibusMaster.ReadHoldingRegisters(
-                            DeviceId, (ushort)(startAddress + startIndex), (ushort)count, token);
-                        SendProfibusCommand(() => Array.Copy(segment, 0, regData, startIndex, count));
+                        // Each device read and its copy are retried together.
+                        SendProfibusCommand(() =>
+                        {
+                            var segment = _profibusMaster.ReadHoldingRegisters(
+                                DeviceId, (ushort)(startAddress + startIndex), (ushort)count, token);
+                            Array.Copy(segment, 0, regData, startIndex, count);
+                        });
                     });
             }
 
