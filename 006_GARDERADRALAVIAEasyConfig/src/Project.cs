@@ -335,6 +335,9 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 }
             }
 
+            // 若被删除的工程目录所在的父目录已没有配置文件，则恢复该空目录。
+            AddConfigFolder(Path.GetDirectoryName(folderAbsPath));
+
             SaveProject();
 
             // Runs after the project lists change, since it tests the clipboard item against the
@@ -404,6 +407,9 @@ namespace GARDERA.DRALAVIA.EasyConfig
 
             // 更新项目中所有配置文件的相对路径。
             ConfigFiles.ForEach(f => f.Move(srcPathInProject, destPathInProject));
+
+            // 若移走的工程目录所在的父目录已没有配置文件，则恢复该空目录。
+            AddConfigFolder(Path.GetDirectoryName(srcFolderPath));
 
             SaveProject();
 
@@ -805,6 +811,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
 
             // 为目标目录生成唯一的目录名。
             destFolderPath = CreateNonRepeatingFolder(destFolderPath);
+            AddConfigFolder(destFolderPath);
 
             // 生成对应的目录结构。
             subDirs.ForEach(d =>
@@ -875,6 +882,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
 
             // 为目标目录生成唯一的目录名。
             destFolderPath = CreateNonRepeatingFolder(destFolderPath);
+            AddConfigFolder(destFolderPath);
 
             // 生成对应的目录结构。
             subDirs.ForEach(f =>

@@ -147,6 +147,27 @@ namespace Offline.Tests
         }
 
         [Fact]
+        public void A_folder_whose_files_are_deleted_or_moved_away_stays_in_the_project()
+        {
+            var project = NewProject("P10");
+            var model = PackageRoot.PackageModel();
+            project.AddFolder("B");
+            project.AddFolder(Path.Combine("B", "A"));
+            project.AddConfigFile(Path.Combine("B", "A", "C1.ecfg"), model);
+            project.AddFolder("D");
+            project.AddFolder(Path.Combine("D", "E"));
+            project.AddConfigFile(Path.Combine("D", "E", "C2.ecfg"), model);
+
+            project.DeleteFolder(Path.Combine("B", "A"));
+            project.MoveFolder(Path.Combine("D", "E"), string.Empty);
+
+            var reopened = Project.Open(project.ProjectFilePath, OnOpeningFile);
+            Assert.NotNull(reopened.FindConfigFolder("B"));
+            Assert.NotNull(reopened.FindConfigFolder("D"));
+            Assert.NotNull(reopened.FindConfigFile(Path.Combine("E", "C2.ecfg")));
+        }
+
+        [Fact]
         public void Config_files_are_copied_moved_renamed_exported_and_deleted()
         {
             var project = NewProject("P4");
