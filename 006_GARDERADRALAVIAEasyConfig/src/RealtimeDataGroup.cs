@@ -113,15 +113,20 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 }
             }
 
-            accessor.ReadFromDevice(DataItemCollection, token);
-
-            // Reverting is skipped if the read throws, leaving the accessor on this circuit id.
-            if (!string.IsNullOrEmpty(MultiCircuitType))
+            try
             {
-                DeviceDataModbusAccessor modbusAccessor = accessor as DeviceDataModbusAccessor;
-                if (modbusAccessor != null)
+                accessor.ReadFromDevice(DataItemCollection, token);
+            }
+            finally
+            {
+                // The circuit id is reverted even if the read throws.
+                if (!string.IsNullOrEmpty(MultiCircuitType))
                 {
-                    modbusAccessor.RevertCircuitId();
+                    DeviceDataModbusAccessor modbusAccessor = accessor as DeviceDataModbusAccessor;
+                    if (modbusAccessor != null)
+                    {
+                        modbusAccessor.RevertCircuitId();
+                    }
                 }
             }
         }

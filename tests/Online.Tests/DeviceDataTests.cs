@@ -100,6 +100,26 @@ namespace Online.Tests
         }
 
         [Fact]
+        public void AMultiCircuitGroupWhoseReadFailsGivesTheDeviceAddressBack()
+        {
+            using (var device = new DeviceOnPorts())
+            using (var session = OnlineSession.Connect(device.Settings(CommType.ModbusTcp), "PMC-53A"))
+            {
+                byte deviceId = session.Service.RegCommService.DeviceId;
+                var parameters = Group<ParamConfigGroup>(session, "Basic");
+                var measurements = Group<RealtimeDataGroup>(session, "Measurements");
+                parameters.MultiCircuitType = measurements.MultiCircuitType = "Loop";
+                parameters.MultiCircuitAddress = measurements.MultiCircuitAddress = 7;
+                var cancelled = new CancellationToken(true);
+
+                Assert.ThrowsAny<OperationCanceledException>(() => parameters.ReadFromDevice(Accessor(session), cancelled));
+                Assert.Equal(deviceId, session.Service.RegCommService.DeviceId);
+                Assert.ThrowsAny<OperationCanceledException>(() => measurements.ReadFromDevice(Accessor(session), cancelled));
+                Assert.Equal(deviceId, session.Service.RegCommService.DeviceId);
+            }
+        }
+
+        [Fact]
         public void RealtimeRefresherReadsTheGroupEachPeriod()
         {
             using (var device = new DeviceOnPorts())
