@@ -46,6 +46,10 @@ namespace GARDERA.DRALAVIA.EasyConfig
             {
                 if (index < 0)
                 {
+                    if (result.Length - prefixLength - 1 - extesion <= 3)
+                    {
+                        break;
+                    }
                     // The parity of the remaining name length decides which side of the middle
                     // "..." loses the next character, so the cut grows evenly on both sides.
                     if ((result.Length - prefixLength - 1 - extesion)%2 == 1)
@@ -75,6 +79,8 @@ namespace GARDERA.DRALAVIA.EasyConfig
                         // No folder is left to drop. The midpoint of the name without its
                         // extension gets a "...", with one character replaced. A 9-char
                         // "\name.txt" tail gives 6 + 1 + 4 / 2 = 9.
+                        result.Length = prefixLength;
+                        result.Append(path.Substring(path.LastIndexOf(Path.DirectorySeparatorChar)));
                         otherwise = prefixLength + 1 + (result.Length - prefixLength - 1 - extesion)/2;
                         result.Remove(otherwise, 1);
                         result.Insert(otherwise, "...");
