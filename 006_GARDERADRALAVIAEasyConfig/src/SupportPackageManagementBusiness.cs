@@ -128,8 +128,8 @@ namespace GARDERA.DRALAVIA.EasyConfig
             var supportDevSupport = FindSupportDeviceModel(model);
             if (supportDevSupport != null)
             {
-                // Each entry is "<VerType> <VerName>", with VerType formatted as its raw value
-                // rather than cast to the enum; FindCompatibleProtocolVersion reads the text from
+                // Each entry is "<VerType> <VerName>"; VerType is a ProtocolType, so its name is
+                // formatted (e.g. "Modbus V1.3"); FindCompatibleProtocolVersion reads the text from
                 // the first 'v' onward.
                 var protocolVersions = from version in supportDevSupport.VersionLst
                                        select string.Format("{0} {1}", version.VerType, version.VerName);
@@ -427,9 +427,8 @@ namespace GARDERA.DRALAVIA.EasyConfig
 
             // 目前背板需要使用配置选型匹配指令
             // 未来与背板配合后可能需要对其他型号使用配置选型匹配指令，这里再做调整，保持通用
-            var optionMatchCommand = supportDevSupport.OnlineOptionMatchCmd;
-            // For other ids, supportDevSupport must be non-null, since its OnlineOptionMatchCmd is
-            // read before this check.
+            var optionMatchCommand = supportDevSupport != null ? supportDevSupport.OnlineOptionMatchCmd : null;
+            // For other ids, a model missing from the support list has no match command.
             if (!string.IsNullOrWhiteSpace(optionMatchCommand))
             {
                 IDictionary<string, string> resultOptions = new Dictionary<string, string>();
