@@ -268,9 +268,9 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     while (i < AddInTree.AddIns.Count)
                     {
                         var dir = Path.GetDirectoryName(AddInTree.AddIns[i].FileName);
-                        // Only add-ins that sit directly in the package folder are removed, while
-                        // installation loaded add-ins from all of its subfolders.
-                        if (dir == arg.Extension.Path)
+                        // Add-ins in the package folder and in all of its subfolders are removed,
+                        // matching what installation loaded.
+                        if (dir == arg.Extension.Path || (dir != null && dir.StartsWith(arg.Extension.Path + Path.DirectorySeparatorChar)))
                         {
                             AddInTree.RemoveAddIn(AddInTree.AddIns[i]);
                         }
@@ -345,9 +345,9 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 {
                     if (!string.IsNullOrEmpty(fileInfo.DirectoryName) && !string.IsNullOrEmpty(fileInfo.Name))
                     {
-                        // Dictionary.Add throws if one folder holds two add-in files, and because
-                        // Initial does not catch this, startup fails.
-                        _funcExtensionDictionary.Add(fileInfo.DirectoryName, Path.GetFileNameWithoutExtension(fileInfo.Name));
+                        // If one folder holds several add-in files, the last one found is kept for
+                        // that folder.
+                        _funcExtensionDictionary[fileInfo.DirectoryName] = Path.GetFileNameWithoutExtension(fileInfo.Name);
                     }
                 }
                 var dirs = item.GetDirectories();

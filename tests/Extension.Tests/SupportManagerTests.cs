@@ -187,7 +187,7 @@ namespace Extension.Tests
             Assert.Equal(Path.Combine(_installPath, "DemoTool_function", "DemoTool.addin"), loaded.FileName);
             Assert.IsType<System.Text.StringBuilder>(AddInTree.BuildItems<object>("/Workbench/Tools/DemoTool", null, true).Single());
 
-            // On uninstall the host takes out the add-ins whose folder is the package's path.
+            // On uninstall the host takes out the add-ins whose folder is the package's path or lies below it.
             Assert.Equal(_service.InstalledExtension.Single().Path, Path.GetDirectoryName(loaded.FileName));
         }
 
