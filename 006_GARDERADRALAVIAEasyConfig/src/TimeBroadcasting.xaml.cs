@@ -386,7 +386,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         private void UpdateTime(DateTime time)
         {
             DatePicker.SelectedDate = time;
-            TimeTextBox.Text = time.ToString("HH:mm:ss");
+            TimeTextBox.Text = time.ToString("HH:mm:ss", CultureInfo.InvariantCulture);
             MillisecondTextBox.Text = time.Millisecond.ToString();
         }
 
