@@ -24,6 +24,7 @@ namespace GARDERA.DRALAVIA.EasyConfig.Src.UI.View.Dialog.DLT645
         private DLT645BatchReader _reader;
         private List<ulong> _ids = new List<ulong>();
         private List<string> _res;
+        private int _running;
         /// <summary>
         /// Address and port are prefilled with defaults so a single meter can be read without
         /// typing.
@@ -55,8 +56,13 @@ namespace GARDERA.DRALAVIA.EasyConfig.Src.UI.View.Dialog.DLT645
                 {
                     return;
                 }
-                // ulong.Parse throws on any non-numeric or empty cell, and that exception is not
-                // caught here.
+                // Any non-numeric or empty cell rejects the whole import.
+                ulong id;
+                if (res.Any(o => !ulong.TryParse(o, out id)))
+                {
+                    PromptService.ShowMessageBox(Properties.Resources.Prompt_Warn, "导入失败", MessageBoxButton.OK, MessageImage.Warn);
+                    return;
+                }
                 _ids = res.Select(o => ulong.Parse(o)).ToList();
                 PromptService.ShowMessageBox(Properties.Resources.Prompt_Info, "导入成功", MessageBoxButton.OK, MessageImage.Information);
             }
@@ -67,8 +73,13 @@ namespace GARDERA.DRALAVIA.EasyConfig.Src.UI.View.Dialog.DLT645
             // batch.
             _res = new List<string>();
             string addr = this.addr.Text.ToString();
-            // int.Parse throws on an empty or non-numeric port before any reading starts.
-            int port = int.Parse(this.port.Text.ToString());
+            // An empty or non-numeric port is reported before any reading starts.
+            int port;
+            if (!int.TryParse(this.port.Text.ToString(), out port))
+            {
+                PromptService.ShowMessageBox(Properties.Resources.Prompt_Warn, "端口无效", MessageBoxButton.OK, MessageImage.Warn);
+                return;
+            }
             _reader = new DLT645BatchReader(addr, port);
             _reader.Ids = _ids;
             _reader.PacketsTransferred += (s, a) =>
@@ -79,11 +90,14 @@ namespace GARDERA.DRALAVIA.EasyConfig.Src.UI.View.Dialog.DLT645
             };
             // The reading runs on a pool thread so the dialog stays responsive; failures are shown
             // back on the UI thread through the Dispatcher.
+            var reader = _reader;
+            var list = _res;
+            Interlocked.Increment(ref _running);
             ThreadPool.QueueUserWorkItem((o) =>
             {
                 try
                 {
-                    _reader.Start(_res);
+                    reader.Start(list);
                 }
                 catch (Exception ex)
                 {
@@ -91,6 +105,10 @@ namespace GARDERA.DRALAVIA.EasyConfig.Src.UI.View.Dialog.DLT645
                     {
                         PromptService.ShowExceptionMessageBox(Properties.Resources.Prompt_Warn, ex.Message, MessageBoxButton.OK, MessageImage.Warn);
                     }));
+                }
+                finally
+                {
+                    Interlocked.Decrement(ref _running);
                 }
             });
         }
@@ -102,8 +120,12 @@ namespace GARDERA.DRALAVIA.EasyConfig.Src.UI.View.Dialog.DLT645
             {
                 string fileName = dialog.FileNames[0];
                 var service = BusinessInstanceCreator.Instance<IBlankIdTemplateService>();
-                // Exports whatever _res holds at that moment, which may be empty or partly filled
-                // while a read is still running.
+                // Exports whatever _res holds; export is refused while a read is still running.
+                if (Interlocked.CompareExchange(ref _running, 0, 0) > 0)
+                {
+                    PromptService.ShowMessageBox(Properties.Resources.Prompt_Warn, "正在读取，请稍后导出", MessageBoxButton.OK, MessageImage.Warn);
+                    return;
+                }
                 if (!service.Generate645BatchReadResult(fileName, _res))
                 {
                     PromptService.ShowMessageBox(Properties.Resources.Prompt_Warn, "结果导出失败", MessageBoxButton.OK, MessageImage.Information);
