@@ -54,7 +54,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
 
         private void OnClosing(object sender, CancelEventArgs args)
         {
-            // Closing is blocked while a refresh is running, so a completion callback never lands
+            // Closing is blocked while a refresh, add or delete is running, so a completion callback never lands
             // on a closed window.
             args.Cancel = _isCommunicating;
         }
@@ -91,6 +91,8 @@ namespace GARDERA.DRALAVIA.EasyConfig
             var dialogResult = addUser.ShowDialog();
             if (dialogResult!= null && (bool) dialogResult)
             {
+                AddUserButton.IsEnabled = false;
+                _isCommunicating = true;
                 _userManagementService.BeginAddUser(addUser.User);
             }
         }
@@ -226,7 +228,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         private void DeleteExecute(object obj)
         {
             var user = obj as UserInfoViewModel;
-            if (user != null)
+            if (user != null && !_isCommunicating)
             {
                 var confirmDeleteUser = PromptService.ShowMessageBox(this, Properties.Resources.Prompt_Warn, Properties.Resources.UserManagement_ConfirmDelete, MessageBoxButton.OKCancel, MessageImage.Warn);
                 if (confirmDeleteUser == null || !confirmDeleteUser.Value)
@@ -236,6 +238,8 @@ namespace GARDERA.DRALAVIA.EasyConfig
 
                 // The service takes a 0-based position, so the 1-based display index is turned
                 // back; for example row 3 deletes entry 2.
+                AddUserButton.IsEnabled = false;
+                _isCommunicating = true;
                 _userManagementService.BeginDeleteUser(user.Index-1);
             }
         }
