@@ -27,9 +27,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         }
         public bool Receiving
         {
-            // The getter returns the inverse of the stored value, so reading after setting true
-            // gives false.
-            get { return !(bool)GetValue(ReceivingProperty); }
+            get { return (bool)GetValue(ReceivingProperty); }
             set { SetValue(ReceivingProperty, value); }
         }
 
