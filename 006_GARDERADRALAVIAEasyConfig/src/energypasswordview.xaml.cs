@@ -114,7 +114,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 meter.Format = DataFormat.Int32;
                 // The energy is scaled by 100 before it is stored as an Int32, for example 12.34
                 // becomes 1234. The cast truncates, so 0.019 becomes 1.
-                meter.StoreRegData((int)(double.Parse(PositiveEnTextBox.Text) * 100));
+                meter.StoreRegData((int)(decimal.Parse(PositiveEnTextBox.Text) * 100));
                 regs.Add(meter);
             }
             if (NegativeEnTextBox.Visibility == Visibility.Visible)
@@ -122,7 +122,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 ModbusReg port = new ModbusReg((ushort)65528, 2);
                 port.RegType = ModbusRegType.Secret;
                 port.Format = DataFormat.Int32;
-                port.StoreRegData((int)(double.Parse(NegativeEnTextBox.Text) * 100));
+                port.StoreRegData((int)(decimal.Parse(NegativeEnTextBox.Text) * 100));
                 regs.Add(port);
             }
             byte moddbusId = Byte.Parse(ModbusIdTextBox.Text);
@@ -170,6 +170,8 @@ namespace GARDERA.DRALAVIA.EasyConfig
                         modbusSvr = CommService.BuildCommService(commSetting, "Modbus");
                         modbusSvr.RegCommService.ConfigTransport(transport as ZENRIREX.Modbus.RcMqttClient);
                     }
+                    try
+                    {
                     // 获取四字节密钥
                     ModbusReg keyReg = new ModbusReg(65001, 2);
                     keyReg.RegType = ModbusRegType.Secret;
@@ -196,8 +198,6 @@ namespace GARDERA.DRALAVIA.EasyConfig
                     // 合并寄存器
                     var totalRegs = ModbusRegBuilder.MergeRegs(regs);
 
-                    try
-                    {
                         for (int i = 0; i < totalRegs.Count; i++)
                         {
                             cancellationTokenSource.Token.ThrowIfCancellationRequested();
