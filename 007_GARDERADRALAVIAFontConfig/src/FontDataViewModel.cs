@@ -271,6 +271,7 @@ namespace GARDERA.DRALAVIA.FontConfig
                 // saved back.
                 _characterService.ClearCharacterContent(_characterConfig);
                 Notify("Character");
+                Notify("MatrixBytes");
                 Save("Character", _characterConfig.Character);
                 Save("MatrixBytes", _characterConfig.MatrixBytes);
                 Save("IsValid", _characterConfig.IsValid);
@@ -344,6 +345,7 @@ namespace GARDERA.DRALAVIA.FontConfig
                 _characterConfig.Character = name;
                 _characterService.UpdateCharacterMatrix(_characterConfig, bytesData);
                 Notify("Character");
+                Notify("MatrixBytes");
                 Save("Character", _characterConfig.Character);
                 Save("MatrixBytes", _characterConfig.MatrixBytes);
                 Save("IsValid", _characterConfig.IsValid);
@@ -398,6 +400,18 @@ namespace GARDERA.DRALAVIA.FontConfig
         #endregion
 
         /// <summary>
+        /// 比较两个字符配置的已保存属性是否一致
+        /// </summary>
+        private static bool IsSameContent(CustomizedCharacterConfig a, CustomizedCharacterConfig b)
+        {
+            return Equals(a.Character, b.Character)
+                   && Equals(a.IsValid, b.IsValid)
+                   && Equals(a.SkipToWrite, b.SkipToWrite)
+                   && (a.MatrixBytes == b.MatrixBytes
+                       || (a.MatrixBytes != null && b.MatrixBytes != null && a.MatrixBytes.SequenceEqual(b.MatrixBytes)));
+        }
+
+        /// <summary>
         /// 保存数据
         /// </summary>
         /// <param name="property">The property.</param>
@@ -431,8 +445,8 @@ namespace GARDERA.DRALAVIA.FontConfig
                         if (config != null)
                         {
                             // Compares with the last saved file copy so that IsEdited marks rows
-                            // that differ from disk, and it is re-evaluated per property.
-                            IsEdited = !Equals(config.GetType().GetProperty(property).GetValue(config, null), value);
+                            // that differ from disk, across all saved properties.
+                            IsEdited = !IsSameContent(_characterConfig, config);
                         }
                     }
                 }
