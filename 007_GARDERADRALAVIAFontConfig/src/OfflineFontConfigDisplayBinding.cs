@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using GARDERA.DRALAVIA.EasyConfig;
 using GARDERA.ZENRIREX.Framework.Presentation;
 using Uri = GARDERA.DRALAVIA.EasyConfig.Uri;
@@ -22,8 +23,8 @@ namespace GARDERA.DRALAVIA.FontConfig
             {
                 ParamConfigGroup configGroup = OfflineConfigService.GetConfigGroupData(uri);
 
-                // An empty group fails at index 0 instead of returning false.
-                if (configGroup != null && configGroup.GroupData[0].GetType() == typeof (CustomizedCharacterConfig))
+                // An empty group returns false.
+                if (configGroup != null && configGroup.GroupData.Any() && configGroup.GroupData[0].GetType() == typeof (CustomizedCharacterConfig))
                 {
                     return true;
                 }
