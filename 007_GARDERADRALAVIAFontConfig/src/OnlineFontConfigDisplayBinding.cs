@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using GARDERA.DRALAVIA.EasyConfig;
 using GARDERA.ZENRIREX.Framework.Presentation;
 using Uri = GARDERA.DRALAVIA.EasyConfig.Uri;
@@ -25,9 +26,8 @@ namespace GARDERA.DRALAVIA.FontConfig
             {
                 ParamConfigGroup configGroup = OnlineConfigService.GetFunctionGroupData(uri) as ParamConfigGroup;
 
-                // Only the first entry of the group decides the type. An empty group fails at this
-                // index rather than returning false.
-                if (configGroup != null && configGroup.GroupData[0].GetType() == typeof (CustomizedCharacterConfig))
+                // Only the first entry of the group decides the type. An empty group returns false.
+                if (configGroup != null && configGroup.GroupData.Any() && configGroup.GroupData[0].GetType() == typeof (CustomizedCharacterConfig))
                 {
                     // The match ignores case, so any function type containing "parameterconfig" in
                     // any casing qualifies.
