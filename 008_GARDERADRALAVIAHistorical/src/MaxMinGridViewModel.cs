@@ -28,6 +28,11 @@ namespace GARDERA.DRALAVIA.Historical
         public event EventHandler AnalysisComplete;
 
         /// <summary>
+        /// Group config that each row was built from.
+        /// </summary>
+        private readonly Dictionary<RowDataViewModel, GroupConfig> rowGroupConfigs = new Dictionary<RowDataViewModel, GroupConfig>();
+
+        /// <summary>
         /// 构造方法
         /// </summary>
         /// <param name="view">数据网格控件</param>
@@ -215,6 +220,7 @@ namespace GARDERA.DRALAVIA.Historical
                     DataCollection.Add(rowData);
                     SetAllRowState(rowData, groupConfig);
                     RowDictionary.Add(groupConfig.Uri, rowData);
+                    rowGroupConfigs[rowData] = groupConfig;
                 }
                 catch (Exception ex)
                 {
@@ -321,9 +327,13 @@ namespace GARDERA.DRALAVIA.Historical
                                 }
                                 else if (property == "State")
                                 {
-                                    // config here is not the matching group, so the cast yields
-                                    // null or another group, and SetAllRowState may do nothing.
-                                    this.SetAllRowState(item, config as GroupConfig);
+                                    // config here is a sub config, so the row's own group config
+                                    // is used to recompute its state.
+                                    GroupConfig rowGroup;
+                                    if (rowGroupConfigs.TryGetValue(item, out rowGroup))
+                                    {
+                                        this.SetAllRowState(item, rowGroup);
+                                    }
                                     this.ResetIndex();
                                 }
                             }
