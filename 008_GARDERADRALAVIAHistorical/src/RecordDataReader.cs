@@ -169,7 +169,7 @@ namespace GARDERA.DRALAVIA.Historical
                             records,
                             token);
 
-                        if (finishIndex == 0)//第一次读取索引位置到索引+9位置
+                        if (finishIndex == 0 && records.Count > 0)//第一次读取索引位置到索引+9位置
                         {
                             DataSet.AddRange(records.GetRange(1, records.Count - 1));
                         }
