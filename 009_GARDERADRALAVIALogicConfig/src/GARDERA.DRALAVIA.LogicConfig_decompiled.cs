@@ -550,10 +550,11 @@ namespace GARDERA.DRALAVIA.LogicConfig
 						logicChartConfig.NotifyPropertyChanged("Value");
 					}
 					OfflineDevice offlineDevice = OfflineConfigService.GetConfigFileByUri(RecordUri).OfflineDevice;
-					if (offlineDevice != null && offlineDevice.FindSavedConfigByUri(RecordUri) is LogicChartConfig logicChartConfig2)
+					if (offlineDevice != null && offlineDevice.FindSavedConfigByUri(RecordUri) is LogicChartConfig logicChartConfig2
+						&& offlineDevice.FindConfigByUri(RecordUri) is LogicChartConfig editingConfig)
 					{
-						object value2 = logicChartConfig2.GetType().GetProperty(property).GetValue(logicChartConfig2, null);
-						IsEdited = !object.Equals(value2, value);
+						// The whole stored config against the last saved copy, chart bytes by content.
+						IsEdited = !editingConfig.EqualsTo(logicChartConfig2) || editingConfig.SkipToWrite != logicChartConfig2.SkipToWrite;
 					}
 				}
 				else if (RecordUri.HostKind == Uri.UriHostKind.OnlineDevice && OnlineConfigService.GetConfigData(RecordUri) is LogicChartConfig logicChartConfig3)
