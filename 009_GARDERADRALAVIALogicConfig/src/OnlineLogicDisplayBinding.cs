@@ -18,8 +18,8 @@ namespace GARDERA.DRALAVIA.LogicConfig
             {
                 // 逻辑配置只有一个
                 var paramGroupConfig = OnlineConfigService.GetFunctionGroupData(uri) as ParamConfigGroup;
-                // Only the first entry's type is checked, so an empty GroupData throws here.
-                if (paramGroupConfig != null && paramGroupConfig.GroupData[0].GetType() == typeof(LogicChartConfig)  )
+                // Only the first entry's type is checked; an empty GroupData is not claimed.
+                if (paramGroupConfig != null && paramGroupConfig.GroupData.Count > 0 && paramGroupConfig.GroupData[0].GetType() == typeof(LogicChartConfig)  )
                 {
                     string functionType = paramGroupConfig.FunctionType.ToLowerInvariant();
                     // The function type is matched case-insensitively as a substring.
