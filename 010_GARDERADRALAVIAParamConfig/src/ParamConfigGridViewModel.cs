@@ -1919,7 +1919,7 @@ namespace GARDERA.DRALAVIA.ParamConfig
                 if (arg == null)
                     return;
                 // Groups without children are never attached, so empty groups are not shown.
-                if (arg.Data is GroupConfig && arg.CurrentRow.SubRowDataViewModels.Count == 0)
+                if (arg.CurrentRow == null || (arg.Data is GroupConfig && arg.CurrentRow.SubRowDataViewModels.Count == 0))
                     return;
                 //解析有子集的组，或者状态组就把详细的列显示
                 if (arg.Data is GroupConfig || arg.Data is StateConfig)
