@@ -70,8 +70,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
 
         /// <summary>
         /// Only the children's Values are compared, in order, and the group's own Value is ignored.
-        /// The loop uses the target's count, so extra children on this side go unchecked, and a
-        /// larger target throws.
+        /// Groups with different numbers of children are not equal.
         /// </summary>
         public override bool EqualsTo(object obj)
         {
@@ -80,6 +79,8 @@ namespace GARDERA.DRALAVIA.EasyConfig
                 return false;
             else
             {
+                if (target.SubConfigs.Count != this.SubConfigs.Count)
+                    return false;
                 for (int i = 0; i < target.SubConfigs.Count; i++)
                 {
                     if (target.SubConfigs[i].Value != this.SubConfigs[i].Value)
