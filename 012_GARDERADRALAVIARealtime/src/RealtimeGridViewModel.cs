@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.ComponentModel;
+using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows;
@@ -749,10 +750,10 @@ namespace GARDERA.DRALAVIA.Realtime
                         if (numeric != null)
                         {
                             
-                            // This rewrites only the fractional part and keeps the integer text as
-                            // is. For example, Value "12.3456" with Format "0.00" gives floatValue
-                            // 0.3456; the text after the dot in the formatted result becomes the
-                            // new fraction, e.g. "12.35". A format without a dot leaves just "12".
+                            // This rewrites the fractional part and keeps the integer text, adding
+                            // one (away from zero) when the fraction rounds up to 1. For example,
+                            // Value "12.3456" with Format "0.00" gives "12.35", and "12.996" gives
+                            // "13.00". A format without a dot leaves just "12".
                             var valueArray = numeric.Value.Split('.');
                             var intValue = valueArray[0];
                             var floatValue = 0.0;
@@ -769,9 +770,15 @@ namespace GARDERA.DRALAVIA.Realtime
                             if (numeric.Format.Contains("."))
                             {
                                 var formatValue = NumericalConfig.FormatNumber(floatValue, typeof (double), numeric.Format);
+                                var formatParts = formatValue.Split('.');
+                                decimal intNumber;
+                                if (formatParts[0] != "0" && decimal.TryParse(intValue, NumberStyles.Integer, CultureInfo.InvariantCulture, out intNumber))
+                                {
+                                    intValue = (intValue.StartsWith("-") ? intNumber - 1 : intNumber + 1).ToString(CultureInfo.InvariantCulture);
+                                }
                                 // Assigning Value here can raise a further "Value" change, which
                                 // then refreshes the value cell through this same method.
-                                numeric.Value = string.Format("{0}.{1}", intValue, formatValue.Split('.')[1]);
+                                numeric.Value = string.Format("{0}.{1}", intValue, formatParts[1]);
                             }
                             else
                             {
