@@ -146,19 +146,24 @@ namespace GARDERA.DRALAVIA.Realtime
                 // Each arrow starts in cell 6 of a 12-cell grid, so 5/12 of the side is the length
                 // at rated value. With a 240 side this is 100.
                 double baseLen = VectorContainer.Width/12*5;
-                for (int index = 0; index < _vectorInfo.ChannelList.Count; index++)
+                List<ChannelInfo> volChannels = new List<ChannelInfo>();
+                List<ChannelInfo> currChannels = new List<ChannelInfo>();
+                SpliteData(volChannels, currChannels);
+                List<ChannelInfo> channels = new List<ChannelInfo>(volChannels);
+                channels.AddRange(currChannels);
+                for (int index = 0; index < channels.Count; index++)
                 {
                     double coef;
-                    if (_vectorInfo.ChannelList[index].ValueUnit.Contains("A"))
+                    if (index >= volChannels.Count)
                     {
                         // Scaled by the rated value; a rated value of zero gives infinity or NaN
                         // here.
-                        coef = _vectorInfo.ChannelList[index].Value/_vectorInfo.ChannelList[index].RatedValue;
+                        coef = channels[index].Value/channels[index].RatedValue;
                         _arrows[index].StrokeThickness = 1;
                     }
                     else
                     {
-                        coef = _vectorInfo.ChannelList[index].Value/_vectorInfo.ChannelList[index].RatedValue;
+                        coef = channels[index].Value/channels[index].RatedValue;
                         _arrows[index].StrokeThickness = 2;
                     }
 
@@ -188,7 +193,7 @@ namespace GARDERA.DRALAVIA.Realtime
                     }
                     // Negated because a WPF rotation turns clockwise, while phasor angles turn
                     // counter-clockwise.
-                    RotateTransform rt = new RotateTransform(_vectorInfo.ChannelList[index].Angle*-1);
+                    RotateTransform rt = new RotateTransform(channels[index].Angle*-1);
                     _arrows[index].RenderTransform = rt;
                 } 
             }
