@@ -85,6 +85,7 @@ namespace GARDERA.DRALAVIA.RemoteUpgrading
                             }
                         });
                     Exception error = null;
+                    _service.MessageReceived += OnMessageReceived;
                     var executor = new TaskExecutor(this);
                     executor.BeginExecute(() => { _service.Start(_devicesSn); }, (sender, args) =>
                         {
