@@ -52,14 +52,17 @@ namespace GARDERA.DRALAVIA.SupportPackage.Src.Common
         public static bool GetExecString(string str, string[] arguments, ref string val)
         {
             // The script gets its arguments through sys.argv and must set a variable named ret in
-            // the sys scope; this call does not take the lock used by Get.
+            // the sys scope; this call takes the lock used by Get.
             try
             {
-                ScriptSource source = engine.CreateScriptSourceFromString(str);
-                Python.GetSysModule(engine).SetVariable("argv", arguments);
-                source.Execute(_sysScope);
-                val = _sysScope.GetVariable("ret");
-                return true;
+                lock (engine)
+                {
+                    ScriptSource source = engine.CreateScriptSourceFromString(str);
+                    Python.GetSysModule(engine).SetVariable("argv", arguments);
+                    source.Execute(_sysScope);
+                    val = _sysScope.GetVariable("ret");
+                    return true;
+                }
             }
             catch (Exception)
             {
