@@ -148,10 +148,9 @@ namespace GARDERA.DRALAVIA.SupportPackage.Interface
 
         public override RegisterBase Clone()
         {
-            // The clone passes no regNum, so an explicit register count is lost and RegCount falls
-            // back to the size implied by the data type. RegMergeType and RegDataTypeString also
-            // go back to their defaults.
-            return new Register(RegionName, RegName, RegDataType, RwType, CommFeature, Addr);
+            // The clone copies every field, including the explicit register count,
+            // RegMergeType and RegDataTypeString.
+            return (Register)MemberwiseClone();
         }
     }
 
@@ -171,8 +170,8 @@ namespace GARDERA.DRALAVIA.SupportPackage.Interface
         public override RegisterBase Clone()
         {
             // As with Register.Clone, an explicit register count, RegDataTypeString and
-            // RegMergeType are not carried over to the clone.
-            return new VirtualRegister(RegionName, RegName, RegDataType);
+            // RegMergeType are carried over to the clone.
+            return (VirtualRegister)MemberwiseClone();
         }
     }
 }
