@@ -118,6 +118,7 @@ namespace GARDERA.DRALAVIA.SupportPackage.Interface
         {
             Name = name;
             Name_En = name2;
+            Desc = desc;
             Level = level;
             Attribute = attri;
             ChildrenNodes = new List<TNode>();
@@ -142,11 +143,11 @@ namespace GARDERA.DRALAVIA.SupportPackage.Interface
             List<string> headlineTemp = new List<string>();
             List<string> filterTemp = new List<string>();
             List<string> sortTemp = new List<string>();
-            // Throws when any of these lists is null, which the constructor allows by default;
-            // MenuItemLst, Desc, MultiCircuitType and MultiCircuitAddress are not carried over.
-            headlineTemp.AddRange(HeadlineLst.ToArray());
-            filterTemp.AddRange(FilterLst.ToArray());
-            sortTemp.AddRange(SortLst.ToArray());
+            // A null list, which the constructor allows by default, is copied as an empty list;
+            // MenuItemLst, MultiCircuitType and MultiCircuitAddress are not carried over.
+            if (HeadlineLst != null) headlineTemp.AddRange(HeadlineLst.ToArray());
+            if (FilterLst != null) filterTemp.AddRange(FilterLst.ToArray());
+            if (SortLst != null) sortTemp.AddRange(SortLst.ToArray());
             List<ConfigContentBase> configTemp = new List<ConfigContentBase>();
             foreach (ConfigContentBase config in ConfigContentLst)
             {
