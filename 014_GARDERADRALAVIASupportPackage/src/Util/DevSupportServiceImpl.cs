@@ -394,11 +394,12 @@ namespace GARDERA.DRALAVIA.SupportPackage.Src.Util
                         if (devLstInfo.ProtocolVersionExist(package.DevType, package.ProtoVersion))
                         {
                             // Re-importing an existing protocol version overwrites its entry in
-                            // place. The cached model for that path is then dropped so the next
-                            // build reparses the new files.
+                            // place. The cached model for the replaced entry's path is then dropped
+                            // so the next build reparses the new files.
+                            var oldPackagePath = QueryDevSupportPackagePath(package.DevType, package.ProtoVersion.VerType, package.ProtoVersion.VerName);
                             if (ReplaceOldProtocolVersionSupportPackage(packagePath, package, ref msg))
                             {
-                                supportId = QueryDevSupportPackageIDByPackagePath(packagePath);
+                                supportId = QueryDevSupportPackageIDByPackagePath(oldPackagePath);
                                 ClearDevSupportPackageEntity(supportId, ref msg);
                                 return true;
                             }
