@@ -173,13 +173,21 @@ namespace GARDERA.DRALAVIA.SupportPackage.Src.Util
 
                 byte[] regs = null;
                 // A two-word value is rebuilt with the high word first on the wire. Words 0x1234
-                // and 0x5678 become 0x12345678 for the little-endian BitConverter. Any other width
-                // leaves regs null.
+                // and 0x5678 become 0x12345678 for the little-endian BitConverter. A four-word
+                // value is rebuilt the same way. Any other width leaves regs null.
                 if (rawData.Length == 2)
                 {
                     regs = new byte[4];
                     Array.Copy(BitConverter.GetBytes(rawData[1]), 0, regs, 0, 2);
                     Array.Copy(BitConverter.GetBytes(rawData[0]), 0, regs, 2, 2);
+                }
+                else if (rawData.Length == 4)
+                {
+                    regs = new byte[8];
+                    for (int w = 0; w < 4; w++)
+                    {
+                        Array.Copy(BitConverter.GetBytes(rawData[3 - w]), 0, regs, w * 2, 2);
+                    }
                 }
                 
                 switch (itemReg.RegDataType)
@@ -202,7 +210,7 @@ namespace GARDERA.DRALAVIA.SupportPackage.Src.Util
                     case VarType.FP32:
                         val = BitConverter.ToSingle(regs, 0);
                         break;
-                    // regs holds only four bytes, so a 64-bit read from it throws.
+                    // regs holds eight bytes for a four-word register.
                     case VarType.UINT64:
                         val = BitConverter.ToUInt64(regs, 0);
                         break;
