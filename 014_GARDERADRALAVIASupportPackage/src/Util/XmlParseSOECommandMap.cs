@@ -180,9 +180,9 @@ namespace GARDERA.DRALAVIA.SupportPackage.Src.Util
             }
             else
             {
-                soeObj.Desc = string.Format("未知类型: {0}", interVar.Class);
-                soeObj.Type = string.Format("未知描述: {0}", interVar.SubClass);
-                soeObj.ValLst = new List<RecordValue>();
+                soeObj.ProtectDesc = string.Format("未知类型: {0}", interVar.ProtectClass);
+                soeObj.ProtectType = string.Format("未知描述: {0}", interVar.ProtectSubClass);
+                soeObj.ProtectValLst = new List<RecordValue>();
             }
             return true;
         }
@@ -200,21 +200,23 @@ namespace GARDERA.DRALAVIA.SupportPackage.Src.Util
             // Two-state descriptions need at least two DPI values and two descriptions. DPI entry
             // i matches description i. OnOffState takes priority when it is non-negative.
             // Otherwise the record value's string form is matched against the DPI list. A value
-            // that matches no DPI entry gives index -1, and indexing the list with it throws.
+            // that matches no DPI entry gives index -1, and the description stays empty.
             if (soe.DPILst.Count >= 2 && descLst.Count >= 2)
             {
                 // 若DPLst中有正确的值，则根据相应的值取出描述
                 if (soeInterVar.OnOffState >= 0)
                 {
                     var index = soe.DPILst.FindIndex(x => x.Equals(soeInterVar.OnOffState.ToString()));
-                    desc = descLst[index];
+                    if (index >= 0)
+                        desc = descLst[index];
                 }
                 else
                 {
                     int skipNext = 0;
                     var recordVal = QueryRecordValByIndex(soeInterVar, recordValIndex, recordConfig, out skipNext).ToString();
                     int index = soe.DPILst.FindIndex(x => x.Equals(recordVal));
-                    desc = descLst[index];
+                    if (index >= 0)
+                        desc = descLst[index];
                 }
             }
             else if (descLst.Count == 1)
@@ -260,7 +262,7 @@ namespace GARDERA.DRALAVIA.SupportPackage.Src.Util
             if (soeInterVar.VarValues.ContainsKey(key))
             {
                 // With no RegType, the stored value is returned as it is and takes up one entry.
-                if(string.IsNullOrEmpty(recordConfig.RegType))
+                if(recordConfig == null || string.IsNullOrEmpty(recordConfig.RegType))
                 {
                     value = soeInterVar.VarValues[key];
                 }
