@@ -50,9 +50,8 @@ namespace GARDERA.DRALAVIA.SupportPackage.Src.XmlParser
             {
                 string fn = RegName;
                 rawData_ = regAccess.ReadFromDev(fn, regNum_);
-                // A null result still counts as success; only a non-null array of the wrong length
-                // fails.
-                if (RawData != null && RawData.Length != regNum_)
+                // A null result or an array of the wrong length fails.
+                if (RawData == null || RawData.Length != regNum_)
                 {
                     return res;
                 }
