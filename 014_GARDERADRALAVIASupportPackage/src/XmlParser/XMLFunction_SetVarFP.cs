@@ -270,8 +270,7 @@ namespace GARDERA.DRALAVIA.SupportPackage.Src.XmlParser
 
         protected override bool XMLNodeExcute(IRegisterAccessor regAccess, ref string desc)
         {
-            // This stays false even when the property is set, so callers always see false from
-            // this node.
+            // This stays false when the condition does not hold.
             bool res = false;
             if (GetNodeCondition(regAccess))
             {
@@ -279,6 +278,7 @@ namespace GARDERA.DRALAVIA.SupportPackage.Src.XmlParser
                 // INVALID before use.
                 VarType varType = ConvertVarType(strVal_);
                 regAccess.SetRegProperty(regName_, PlatFormData.ValTypeToString(ValType), varType);
+                res = true;
             }
             return res;
         }
