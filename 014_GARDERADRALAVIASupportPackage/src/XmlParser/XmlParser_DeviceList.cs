@@ -93,7 +93,7 @@ namespace GARDERA.DRALAVIA.SupportPackage.Src.XmlParser
 
         /// <summary>
         /// Rebuilds the whole root from DevLstInfo while keeping the root element of the existing
-        /// file. It returns false even after a successful write, and any exception is swallowed.
+        /// file. It returns true after a successful write; any exception is swallowed and false is returned.
         /// </summary>
         public override bool Save()
         {
@@ -115,6 +115,7 @@ namespace GARDERA.DRALAVIA.SupportPackage.Src.XmlParser
                 }
 
                 xDoc.Save(xmlPath);
+                return true;
             }
             catch (Exception)
             {
@@ -141,15 +142,15 @@ namespace GARDERA.DRALAVIA.SupportPackage.Src.XmlParser
 
         private XElement GenerateOptionInfoXle(DeviceSupport devSupport)
         {
-            XElement xleOption = new XElement("OptionInfo", new XAttribute("OnlineOptionMatchCommand", devSupport.OnlineOptionMatchCmd));
+            XElement xleOption = new XElement("OptionInfo", devSupport.OnlineOptionMatchCmd == null ? null : new XAttribute("OnlineOptionMatchCommand", devSupport.OnlineOptionMatchCmd));
             XElement xleOptSeg;
             XElement xleOpt;
             foreach (var optSeg in devSupport.OptionLst)
             {
                 xleOptSeg = new XElement("OptionSeg",
-                    new XAttribute("Name", optSeg.Name),
+                    optSeg.Name == null ? null : new XAttribute("Name", optSeg.Name),
                     new XAttribute("Optional", optSeg.IsOptional),
-                    new XAttribute("Desc", optSeg.Desc));
+                    optSeg.Desc == null ? null : new XAttribute("Desc", optSeg.Desc));
 
                 foreach (var opt in optSeg.OptCmdLst)
                 {
