@@ -189,7 +189,7 @@ namespace GARDERA.DRALAVIA.SupportPackage.Src.XmlParser
                         if (groupNum > 1)
                         {
                             name = string.Format(name, groupNum_S);
-                            name2 = string.Format(name2, groupNum_S);
+                            if (name2 != null) name2 = string.Format(name2, groupNum_S);
                         }
                         if (parentNode.ChildrenNodes.Count > 0 && CheckNodeDuplication(parentNode.ChildrenNodes, name))
                         {
@@ -210,7 +210,7 @@ namespace GARDERA.DRALAVIA.SupportPackage.Src.XmlParser
 
                         // Only ReadCommand is indexed per group. WriteCommand is shared by all
                         // copies.
-                        if (groupNum > 1) readCmd = string.Format(readCmd, groupNum_S);
+                        if (groupNum > 1 && readCmd != null) readCmd = string.Format(readCmd, groupNum_S);
                         // A missing or unknown SortOrder defaults to Descend.
                         if (string.IsNullOrEmpty(sortOrder))
                         {
