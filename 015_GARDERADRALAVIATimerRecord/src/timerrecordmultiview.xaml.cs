@@ -54,13 +54,16 @@ namespace GARDERA.DRALAVIA.TimerRecord
         }
 
         /// <summary>
-        /// While the Shadow overlay is visible, closing is cancelled. The unlock below still runs
-        /// even when the close is cancelled.
+        /// While the Shadow overlay is visible, closing is cancelled. The unlock below runs only
+        /// when the close goes ahead.
         /// </summary>
         void OnClosing(object sender, CancelEventArgs arg)
         {
             if (Shadow.Visibility == Visibility.Visible)
+            {
                 arg.Cancel = true;
+                return;
+            }
 
             LockFuncExtension(false);
         }
