@@ -227,7 +227,7 @@ namespace GARDERA.DRALAVIA.Toolkits.Src.Service
                     var sheet = new DocumentFormat.OpenXml.Spreadsheet.Sheet()
                     {
                         Id = this._workbookPart.GetIdOfPart(dummyPart),
-                        SheetId = (uint)_sheetRowIndexDict.Count,
+                        SheetId = (uint)_sheetRowIndexDict.Count + 1,
                         Name = "sheet1",
                     };
 
