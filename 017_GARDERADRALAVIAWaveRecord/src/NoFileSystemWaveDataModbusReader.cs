@@ -35,6 +35,7 @@ namespace GARDERA.DRALAVIA.WaveRecord
         protected override void ReadWaveBasicInfo(WaveFile waveFile)
         {
             WriteWaveId(waveFile);
+            WriteSampleChannelNum(_sampleChannelStartNum);
 
             Byte[] fileBytes = InitFileBytes();
             int headerLen = _extraInfoRegCount * 2;
