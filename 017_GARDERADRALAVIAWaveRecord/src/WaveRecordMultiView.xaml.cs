@@ -30,11 +30,12 @@ namespace GARDERA.DRALAVIA.WaveRecord
 
         private void OnClosing(object sender, System.ComponentModel.CancelEventArgs arg)
         {
-            // Closing is refused while the shade shows a running read or export. The lock is still
-            // released on that refused attempt.
+            // Closing is refused while the shade shows a running read or export. The lock is kept
+            // on that refused attempt.
             if (Shadow.Visibility == Visibility.Visible)
             {
                 arg.Cancel = true;
+                return;
             }
             LockFuncExtension(false);
         }
