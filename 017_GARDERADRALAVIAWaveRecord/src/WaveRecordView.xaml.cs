@@ -51,6 +51,7 @@ namespace GARDERA.DRALAVIA.WaveRecord
             if (Shadow.Visibility == Visibility.Visible)
             {
                 arg.Cancel = true;
+                return;
             }
             LockFuncExtension(false);
         }
