@@ -146,6 +146,10 @@ namespace GARDERA.DRALAVIA.WaveRecord
         {
             // _cancel holds the handle of the latest operation started, so the shade's cancel
             // button reaches it through CancelOperate. Each read or export replaces it.
+            if (_recordService == null)
+            {
+                return;
+            }
             _cancel = _recordService.BeginObtainWaveInfo();
             ShowShade(true, string.Format(Properties.Resources.Prompt_Reading, _dataName));
         }
@@ -378,7 +382,7 @@ namespace GARDERA.DRALAVIA.WaveRecord
         private void WriteOperateLog(AsyncCompletedEventArgs arg, string operateType)
         {
             var device = OnlineConfigService.GetConnectedDeviceByUri(_tabUri);
-            var onlineDevice = device.OnlineDevice;
+            var onlineDevice = device != null ? device.OnlineDevice : null;
             // The model name stays empty when there is no online device.
             var typeName = "";
             if (onlineDevice != null)
