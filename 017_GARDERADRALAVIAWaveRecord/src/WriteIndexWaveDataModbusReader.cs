@@ -65,9 +65,10 @@ namespace GARDERA.DRALAVIA.WaveRecord
 
             // Only the first frame is read for the basic info, and only those bytes are marked
             // valid when the data is built.
-            ReadToFileBytes(fileBytes, 0, FrameMaxBytes);
+            uint frameLen = Math.Min(FrameMaxBytes, (uint)fileBytes.Length);
+            ReadToFileBytes(fileBytes, 0, frameLen);
 
-            var waveData = BuildWaveData(waveFile, fileBytes, (int)FrameMaxBytes);
+            var waveData = BuildWaveData(waveFile, fileBytes, (int)frameLen);
             SupportPackageWaveService.ParseWaveBasicInfo(_writeIndexTransferInfo.DeviceModel.SupportPackageId, _writeIndexTransferInfo.RecordType, waveData, waveFile);
         }
 
