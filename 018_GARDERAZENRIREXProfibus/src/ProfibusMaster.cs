@@ -207,9 +207,10 @@ namespace GARDERA.ZENRIREX.Profibus
         /// <exception cref="System.IO.IOException">Could not read registers.</exception>
         private ushort[] PerformReadRegisters(SD2ReadWriteRegistersRequest request, CancellationToken token)
         {
-            // Up to 10 attempts. An attempt costs one count only when a reply is rejected below.
-            // Exceptions are handled without decrementing.
+            // Up to 10 attempts. An attempt costs one count when a reply is rejected below
+            // or when the exchange throws.
             int retryCount = 10;
+            Exception lastError = null;
 
             while (retryCount > 0)
             {
@@ -236,9 +237,11 @@ namespace GARDERA.ZENRIREX.Profibus
                     // fewer if the reply is shorter.
                     return response.Data.Take(2).ToArray();
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
                     token.ThrowIfCancellationRequested();
+                    lastError = ex;
+                    retryCount--;
                     // The FC byte is toggled after a failed exchange so the probe below uses the
                     // next alternation value.
                     FCChanged();
@@ -257,8 +260,8 @@ namespace GARDERA.ZENRIREX.Profibus
                 }
             }
 
-            // Reached only after 10 rejected replies.
-            throw new System.IO.IOException(string.Format(CultureInfo.InvariantCulture, "{0} Register {1} Failed.", request.RegisterFc == 25345 ? "Read" : "Write", request.RegisterId));
+            // Reached only after 10 failed attempts.
+            throw new System.IO.IOException(string.Format(CultureInfo.InvariantCulture, "{0} Register {1} Failed.", request.RegisterFc == 25345 ? "Read" : "Write", request.RegisterId), lastError);
         }
 
         /// <summary>

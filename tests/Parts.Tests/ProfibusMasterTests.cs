@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Threading;
+using System.Threading.Tasks;
 using GARDERA.ZENRIREX.Profibus;
 using ProfibusSlave;
 using Xunit;
@@ -76,6 +77,78 @@ namespace Parts.Tests
 
             // A frame shorter than a diagnosis reply is refused before it is parsed.
             Assert.Throws<FormatException>(() => ProfibusMessageFactory.CreateProfibusMessage<SD2DiagResponse>(new byte[16]));
+        }
+
+        [Fact]
+        public void A_slave_that_stops_exchanging_data_while_its_diagnosis_is_clear_is_given_up_on()
+        {
+            var slave = new ProfibusSlaveDevice(SlaveAddress, IdentNumber);
+            var line = new DataExchangeLost(slave);
+
+            using (var master = ProfibusSerialMaster.CreateRtu(line))
+            {
+                master.InitialConnect(SlaveAddress, CancellationToken.None);
+                master.Transport.Retries = 0;
+                master.Transport.WaitToRetryMilliseconds = 0;
+                line.Lost = true;
+
+                var read = Task.Run(() => master.ReadHoldingRegisters(SlaveAddress, 0x0010, 1, CancellationToken.None));
+                bool ended = ((IAsyncResult)read).AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(30));
+                line.Lost = false;
+
+                Assert.True(ended);
+                var error = Assert.IsType<IOException>(Assert.Throws<AggregateException>(() => read.Wait()).InnerException);
+                Assert.Contains("Read Register 16 Failed", error.Message);
+            }
+        }
+
+        /// <summary>The line to a slave that answers its diagnosis but no data exchange while Lost is set.</summary>
+        private sealed class DataExchangeLost : IStreamResource
+        {
+            private readonly ProfibusSlaveDevice _slave;
+
+            public DataExchangeLost(ProfibusSlaveDevice slave)
+            {
+                _slave = slave;
+            }
+
+            public bool Lost { get; set; }
+
+            public int InfiniteTimeout { get { return _slave.InfiniteTimeout; } }
+
+            public int ReadTimeout { get { return _slave.ReadTimeout; } set { _slave.ReadTimeout = value; } }
+
+            public int WriteTimeout { get { return _slave.WriteTimeout; } set { _slave.WriteTimeout = value; } }
+
+            public int ReadHeaderTimeout { get { return _slave.ReadHeaderTimeout; } set { _slave.ReadHeaderTimeout = value; } }
+
+            public int WriteHeaderTimeout { get { return _slave.WriteHeaderTimeout; } set { _slave.WriteHeaderTimeout = value; } }
+
+            public bool EnableRtsDts { get { return _slave.EnableRtsDts; } set { _slave.EnableRtsDts = value; } }
+
+            public void DiscardInBuffer()
+            {
+                _slave.DiscardInBuffer();
+            }
+
+            public int Read(byte[] buffer, int offset, int count)
+            {
+                return _slave.Read(buffer, offset, count);
+            }
+
+            public void Write(byte[] buffer, int offset, int count)
+            {
+                // A data exchange is an SD2 frame (0x68) to the default SAP: no 0x80 bit in its destination.
+                if (!(Lost && buffer[offset] == 0x68 && (buffer[offset + 4] & 0x80) == 0))
+                {
+                    _slave.Write(buffer, offset, count);
+                }
+            }
+
+            public void Dispose()
+            {
+                _slave.Dispose();
+            }
         }
 
         [Fact]
