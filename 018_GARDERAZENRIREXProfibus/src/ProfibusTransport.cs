@@ -205,12 +205,13 @@ namespace GARDERA.ZENRIREX.Profibus
                     // OperationCanceledException from the token, propagates at once.
                     if (e is FormatException || e is NotImplementedException || e is TimeoutException || e is System.IO.IOException)
                     {
-                        // No delay is applied between attempts here. WaitToRetryMilliseconds is
-                        // not consulted in this loop.
+                        // WaitToRetryMilliseconds is waited before each further attempt.
                         if (numberOfAttempts++ > _retries)
                         {
                             throw; // preserve stack trace
                         }
+
+                        Sleep(_waitToRetryMilliseconds);
                     }
                     else
                     {
