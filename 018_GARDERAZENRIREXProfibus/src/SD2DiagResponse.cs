@@ -26,9 +26,10 @@ namespace GARDERA.ZENRIREX.Profibus
         /// <param name="slaveAddress">message slave address</param>
         /// <param name="data">The data collection</param>
         public SD2DiagResponse(byte functionCode, byte slaveAddress, ByteCollection data)
+            : this()
         {
-            // Unlike SD2InitialConfigRequest, this constructor does not chain to the default one,
-            // so SdCode and SourceAddress keep their defaults from the implementation object.
+            // This constructor chains to the default one,
+            // so SdCode and SourceAddress get their values from it.
             FunctionCode = functionCode;
             // The slave address is offset by 128 and wraps for inputs of 128 or more.
             DestAddress = (byte)(slaveAddress + 128);
