@@ -10,8 +10,7 @@ namespace GARDERA.ZENRIREX.Profibus
     {
         public SD5Response()
         {
-            // Only this constructor sets the SD5 start code; the data constructor leaves SdCode at
-            // its default.
+            // Sets the SD5 start code; the data constructor chains to this one.
             SdCode = ProfibusConstants.SD5Code;
         }
 
@@ -19,6 +18,7 @@ namespace GARDERA.ZENRIREX.Profibus
         /// Constructor
         /// </summary>
         public SD5Response(ByteCollection data)
+            : this()
         {
             if (data == null)
             {
