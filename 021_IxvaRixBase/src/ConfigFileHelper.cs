@@ -432,13 +432,12 @@ namespace IxvaRix.Base
         {
             //获取AppConfig文件
             var configFileName = GetAppConfigPath();
-            // This tests the unversioned user file but then always adds the version folder, so the
-            // returned path can differ from the one tested and may not exist.
-            if (File.Exists(UserImportMeasPointCodeFilePath()))
+            // The user's versioned copy, when present, is returned instead of the shipped file.
+            if (File.Exists(UserImportMeasPointCodeFilePathWithVersion()))
             {
                 configFileName = GetAppConfigPath(true);
+                configFileName = Path.Combine(configFileName, GetSystemVersion());
             }
-            configFileName = Path.Combine(configFileName, GetSystemVersion());
             configFileName = Path.Combine(configFileName, @"Resources\MeasurePointCode\gardera_measurepointcode.xls");
             return configFileName;
         }
