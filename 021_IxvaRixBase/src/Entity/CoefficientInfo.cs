@@ -34,7 +34,9 @@ namespace IxvaRix.Base.Entity
                 return value * MultiplyCoefficient / DivideCoefficient + System.Convert.ToUInt64(AddCoefficient);
             }
 
-            return value * MultiplyCoefficient / DivideCoefficient - System.Convert.ToUInt64(-AddCoefficient);
+            ulong scaled = value * MultiplyCoefficient / DivideCoefficient;
+            ulong subtract = System.Convert.ToUInt64(-AddCoefficient);
+            return scaled >= subtract ? scaled - subtract : 0;
         }
     }
 }
