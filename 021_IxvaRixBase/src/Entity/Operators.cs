@@ -293,10 +293,9 @@ namespace IxvaRix.Base.Entity
         /// <returns>一个右括号</returns>
         public static FormulaElement RightParentheses()
         {
-            // The symbol here is "(" although the inner symbol closes with ")".
             return new FormulaElement(
                 Properties.Resources.FormulaRightParenthesesName,
-                "(",
+                ")",
                 "{0})",
                 1,
                 Properties.Resources.FormulaRightParentheses,
