@@ -43,8 +43,8 @@ namespace IxvaRix.Base.Entity
         public static OptionInfo GetDefaultOption()
         {
             OptionInfo option = new OptionInfo();
-            option.ProjectRootPath = ConfigFileHelper.GetDefaultDriverPath();
-            option.DriverRootPath = ConfigFileHelper.GetDefaultProjectPath();
+            option.ProjectRootPath = ConfigFileHelper.GetDefaultProjectPath();
+            option.DriverRootPath = ConfigFileHelper.GetDefaultDriverPath();
             // Set after DriverRootPath so that both subfolders sit under the same root.
             option.ProjectPath = Path.Combine(option.DriverRootPath, "ConfigurationProject");
             option.DriverPath = Path.Combine(option.DriverRootPath, "DriverProject");
