@@ -54,7 +54,7 @@ namespace IxvaRix.Base.Entity
         {
             unchecked
             {
-                return ((Name != null ? Name.GetHashCode() : 0) * 397) ^ (Path != null ? Path.GetHashCode() : 0);
+                return Path != null ? Path.GetHashCode() : 0;
             }
         }
     }
