@@ -94,9 +94,8 @@ namespace IxvaRix.Base.Entity
                 return false;
             }
 
-            // base.Equals compares references, so this overload is true only when obj is this same
-            // instance.
-            return base.Equals(obj) && Equals(p);
+            // Same value equality as the typed overload: equal ErrorCode and Type.
+            return Equals(p);
         }
 
         /// <summary>
@@ -124,9 +123,6 @@ namespace IxvaRix.Base.Entity
         {
             int hashCode = (int)ErrorCode;
             hashCode = (hashCode * 397) ^ (int)Type;
-            // Message is part of the hash but not of equality, so equal codes with different
-            // messages can hash differently.
-            hashCode = (hashCode * 397) ^ ((Message != null) ? Message.GetHashCode() : 0);
             return hashCode;
         }
 
