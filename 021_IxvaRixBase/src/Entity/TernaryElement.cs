@@ -57,7 +57,7 @@ namespace IxvaRix.Base.Entity
             var other = obj as TernaryElement<TVauleX, TValueY, TValueZ>;
             if (other != null)
             {
-                return base.Equals(obj) && Equals(other) ;
+                return Equals(other) ;
             }
             return false;
         }
