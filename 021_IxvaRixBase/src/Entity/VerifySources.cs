@@ -666,7 +666,7 @@ namespace IxvaRix.Base.Entity
                     Validator validator = new Validator();
                     //x:\1.dll 最少7个字
                     validator.Rules.Add(new LengthValidator(5, 248, Properties.ValidatorDriverExportFilename));
-                    validator.Rules.Add(new NotContainsValidator(InvalidCharacter, Properties.ValidatorDriverExportFilename));
+                    validator.Rules.Add(new NotContainsValidator(InvalidCharacter.FindAll(c => c != ":" && c != "\\"), Properties.ValidatorDriverExportFilename));
                     // Restricts the export path to ASCII characters, in addition to the
                     // invalid-character list.
                     validator.Rules.Add(new AsciiCharValidator(Properties.ValidatorDriverExportFilename));
@@ -2535,9 +2535,9 @@ namespace IxvaRix.Base.Entity
                     const string tip = "不超过20个字节的16进制值，以空格作为字节的分隔符，可以为空";
                     Validator validator = new Validator();
 
-                    // Bytes are two hex digits separated by single spaces, from 1 to 20 bytes. "01
+                    // Bytes are two hex digits separated by single spaces, from 0 to 20 bytes. "01
                     // A2 FF" passes, and a trailing or doubled space fails.
-                    validator.Rules.Add(new RegularExpressionValidator(@"^(([0-9a-fA-F]{2}\x20){0,19}[0-9a-fA-F]{2})$", tip));
+                    validator.Rules.Add(new RegularExpressionValidator(@"^((([0-9a-fA-F]{2}\x20){0,19}[0-9a-fA-F]{2})?)$", tip));
                     // Twenty bytes take 20 × 2 digits plus 19 spaces, which is 59 characters, so
                     // this limit matches the pattern.
                     validator.Rules.Add(new LengthValidator(0, 59, tip));
