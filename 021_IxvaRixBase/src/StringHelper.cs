@@ -31,7 +31,7 @@ namespace IxvaRix.Base
         }
 
         /// <summary>
-        /// Returns the first "(n)" whose contents pass IsDiagits, so "a(x)b(12)" gives 12. Returns
+        /// Returns the first "(n)" whose contents pass IsDiagits and fit an int, so "a(x)b(12)" gives 12. Returns
         /// -1 when there is none.
         /// </summary>
         public static int ExtractBracketNum(string context)
@@ -62,11 +62,12 @@ namespace IxvaRix.Base
                 cnt++;
 
                 string numField = context.Substring(pos + 1, endPos - pos - 1);
-                if (IsDiagits(numField))
+                int num;
+                if (IsDiagits(numField) && int.TryParse(numField, out num))
                 {
-                    // Convert.ToInt32 throws for digit strings above int.MaxValue, because
-                    // IsDiagits accepts values up to the ulong range.
-                    result = System.Convert.ToInt32(numField);
+                    // IsDiagits accepts values up to the ulong range; int.TryParse skips those
+                    // above int.MaxValue.
+                    result = num;
                     break;
                 }
             }
@@ -103,9 +104,10 @@ namespace IxvaRix.Base
                 cnt++;
 
                 string numField = context.Substring(pos + 1, endPos - pos - 1);
-                if (IsDiagits(numField))
+                uint num;
+                if (IsDiagits(numField) && uint.TryParse(numField, out num))
                 {
-                    result = System.Convert.ToUInt32(numField);
+                    result = num;
                     break;
                 }
             }
