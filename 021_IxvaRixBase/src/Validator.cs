@@ -82,7 +82,13 @@ namespace IxvaRix.Base
     [System.Serializable]
     public class EqualValidator : PropertyValidator
     {
-        private readonly object _value;
+        private object _value;
+
+        public object ValueToCompare
+        {
+            get => _value;
+            set => _value = value;
+        }
 
         public EqualValidator()
         {
@@ -365,8 +371,8 @@ namespace IxvaRix.Base
     [System.Serializable]
     public class RegularExpressionValidator : PropertyValidator
     {
-        private readonly string expression;
-        private readonly System.Text.RegularExpressions.Regex regex;
+        private string expression;
+        private System.Text.RegularExpressions.Regex regex;
 
         public RegularExpressionValidator()
         {
@@ -398,7 +404,15 @@ namespace IxvaRix.Base
             return true;
         }
 
-        public string Expression => expression;
+        public string Expression
+        {
+            get => expression;
+            set
+            {
+                expression = value;
+                regex = new System.Text.RegularExpressions.Regex(value);
+            }
+        }
     }
 
     [System.Serializable]
