@@ -154,7 +154,7 @@ namespace IxvaRix.Base
 
         protected override bool IsValid(object context)
         {
-            var value = context.ToString();
+            var value = context == null ? null : context.ToString();
 
             // An empty value returns the IsEmpty flag, so an optional field can accept blank
             // input.
@@ -596,7 +596,7 @@ namespace IxvaRix.Base
             {
                 var obj = source.GetType().GetProperty(_property).GetValue(source, null);
 
-                if (obj.ToString().Equals(context.ToString(), System.StringComparison.OrdinalIgnoreCase))
+                if (obj != null && obj.ToString().Equals(context.ToString(), System.StringComparison.OrdinalIgnoreCase))
                 {
                     return false;
                 }
