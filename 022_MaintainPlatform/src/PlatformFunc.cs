@@ -428,7 +428,7 @@ namespace MaintainPlatform {
                     return;
 
                 }
-                if (respContent != null) {
+                if (respContent != null && respContent.Meta != null) {
                     if (respContent.Meta.Code != 0) {
                         if (respContent.Meta.Code == RestException.REST_ERR_RESP_TIMEOUT) {
                             retry--;
@@ -441,7 +441,16 @@ namespace MaintainPlatform {
                         } else {
                             throw new Exception(respContent.Meta.Message);
                         }
+                    } else {
+                        retry--;
                     }
+                } else {
+                    // 返回值不是平台应答（空内容、null或没有meta的JSON），也写成文件。
+                    response.SaveAs(localFilePath);
+                    if (md5 != null && md5 != EncriptionHelper.CalculateMd5(localFilePath)) {
+                        throw new Exception("文件已损坏，请重新下载！");
+                    }
+                    return;
                 }
             } while (retry > 0);
 
@@ -552,7 +561,7 @@ namespace MaintainPlatform {
                     return;
 
                 }
-                if (respContent != null) {
+                if (respContent != null && respContent.Meta != null) {
                     if (respContent.Meta.Code != 0) {
                         if (respContent.Meta.Code == RestException.REST_ERR_RESP_TIMEOUT) {
                             retry--;
@@ -565,7 +574,16 @@ namespace MaintainPlatform {
                         } else {
                             throw new Exception(respContent.Meta.Message);
                         }
+                    } else {
+                        retry--;
                     }
+                } else {
+                    // 返回值不是平台应答（空内容、null或没有meta的JSON），也写成文件。
+                    response.SaveAs(localFilePath);
+                    if (md5 != null && md5 != EncriptionHelper.CalculateMd5(localFilePath)) {
+                        throw new Exception("文件已损坏，请重新下载！");
+                    }
+                    return;
                 }
             } while (retry > 0);
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading.Tasks;
 using MaintainPlatform;
 using MaintainPlatformServer;
 using Xunit;
@@ -84,6 +85,15 @@ namespace IxvaRix.Tests
                 Assert.Equal(File.ReadAllBytes(source), File.ReadAllBytes(target));
                 var ex = Assert.Throws<Exception>(() => _platform.DownloadFile("999", target));
                 Assert.Equal("unknown file 999", ex.Message);
+
+                // An empty file is no platform answer either: it is saved, and the download ends.
+                var empty = Path.Combine(folder, "empty.bin");
+                File.WriteAllBytes(empty, new byte[0]);
+                var emptyId = _platform.UploadFile(empty);
+                var emptyCopy = Path.Combine(folder, "empty-copy.bin");
+                var download = Task.Run(() => _platform.DownloadFile(emptyId.ToString(), emptyCopy));
+                Assert.True(download.Wait(TimeSpan.FromSeconds(30)));
+                Assert.Empty(File.ReadAllBytes(emptyCopy));
             }
             finally
             {
