@@ -240,9 +240,8 @@ namespace GARDERA.DRALAVIA.DLT645Config
                 long val = 0;
                 foreach (var kv in source.SubParams)
                 {
-                    // Reverses the split in SetDeviceRawData; the (int) cast of 10^(key*2)
-                    // overflows once key reaches 5.
-                    val += kv.Value.GetSimpleValue() * (int)Math.Pow(10, kv.Key * 2);
+                    // Reverses the split in SetDeviceRawData.
+                    val += kv.Value.GetSimpleValue() * (long)Math.Pow(10, kv.Key * 2);
                 }
                 return ConvertHelper.GenerateIntArray(val, source.Length, source.NeedBcd);
             }
