@@ -34,9 +34,8 @@ namespace GARDERA.DRALAVIA.DLT645Config
 		private const int IllegalPowerUseageRecordCount = 8;
 
         /// <summary>
-        /// These four flags are set by CreateDeviceParams and read by CreateTreeNode. Nothing in
-        /// this class resets them to false. Once a record type has been seen, its tree node keeps
-        /// being added on later calls, even for a group that lacks that record type.
+        /// These four flags are set by CreateDeviceParams and read by CreateTreeNode; they are
+        /// reset at the start of each CreateDeviceParams call.
         /// </summary>
         private bool _hasBuyBill = false;
         private bool _hasRefundBill = false;
@@ -73,6 +72,10 @@ namespace GARDERA.DRALAVIA.DLT645Config
         /// <returns></returns>
         public List<DataParam> CreateDeviceParams(XElement groupElement, int phaseCount, int circuitCount)
         {
+            _hasBuyBill = false;
+            _hasRefundBill = false;
+            _hasBillRecord = false;
+            _hasIligalBill = false;
             List<DataParam> result = new List<DataParam>();
 			// Every item path is built under the parameter-setting path. Settings go under the
 			// purchase-parameter path, and each record type gets its own sibling path.
