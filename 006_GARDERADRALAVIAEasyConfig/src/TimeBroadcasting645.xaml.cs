@@ -285,7 +285,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         private void UpdateTime(DateTime time)
         {
             DatePicker.SelectedDate = time;
-            TimeTextBox.Text = time.ToString("HH:mm:ss");
+            TimeTextBox.Text = time.ToString("HH:mm:ss", CultureInfo.InvariantCulture);
         }
 
         private void UpdateTimeToCurrentSecond()
