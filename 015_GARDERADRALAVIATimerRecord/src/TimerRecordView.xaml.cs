@@ -46,7 +46,7 @@ namespace GARDERA.DRALAVIA.TimerRecord
             CancelButton.Content = Properties.Resources.Cancel;
         }
         /// <summary>
-        /// 当遮罩层可见时取消关闭窗口，并解除功能扩展锁定
+        /// 当遮罩层可见时取消关闭窗口，否则解除功能扩展锁定
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="arg"></param>
@@ -56,9 +56,8 @@ namespace GARDERA.DRALAVIA.TimerRecord
             if (Shadow.Visibility == Visibility.Visible)
             {
                 arg.Cancel = true;
+                return;
             }
-            // The unlock runs even when closing is cancelled above, so the extension can become
-            // unlocked while the window is still open.
             LockFuncExtension(false);
         }
 
