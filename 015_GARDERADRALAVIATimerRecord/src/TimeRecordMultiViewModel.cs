@@ -466,7 +466,8 @@ namespace GARDERA.DRALAVIA.TimerRecord
         {
             ThreadTransform.Invoke(WorkbenchSingleton.MainWindow, new Action(() =>
             {
-                OnlineDevice info = OnlineConfigService.GetConnectedDeviceByUri(_tabUri).OnlineDevice;
+                var connected = OnlineConfigService.GetConnectedDeviceByUri(_tabUri);
+                OnlineDevice info = connected != null ? connected.OnlineDevice : null;
                 String deviceType = "";
                 if (null != info)
                 {
@@ -566,7 +567,8 @@ namespace GARDERA.DRALAVIA.TimerRecord
         }
         private void WriteOperateLog(AsyncCompletedEventArgs arg, string operateType)
         {
-            OnlineDevice info = OnlineConfigService.GetConnectedDeviceByUri(_tabUri).OnlineDevice;
+            var connected = OnlineConfigService.GetConnectedDeviceByUri(_tabUri);
+            OnlineDevice info = connected != null ? connected.OnlineDevice : null;
             String deviceType = "";
             if(null != info)
             {

@@ -286,7 +286,8 @@ namespace GARDERA.DRALAVIA.TimerRecord
             ThreadTransform.Invoke(WorkbenchSingleton.MainWindow, new Action(() =>
             {
                 _recordValideList.Add(string.IsNullOrEmpty(arg.Description));
-                string deviceType = OnlineConfigService.GetConnectedDeviceByUri(_tabUri).OnlineDevice.ModelInfo.Model;
+                var connected = OnlineConfigService.GetConnectedDeviceByUri(_tabUri);
+                string deviceType = connected != null ? connected.OnlineDevice.ModelInfo.Model : "";
                 LogMangerService.WriteOperateLog(string.Format(string.IsNullOrEmpty(arg.Description) ? Resources.Log_Success : Resources.Log_Failed,
                     Resources.Read, deviceType, _dataName + " " + (arg.GroupNum + 1) + " " + Resources.BasicInfo, arg.Description));
             }));
@@ -326,7 +327,8 @@ namespace GARDERA.DRALAVIA.TimerRecord
             ThreadTransform.BeginInvoke(_view, new Action(() =>
             {
                 ShowShade(false);
-                string deviceType = OnlineConfigService.GetConnectedDeviceByUri(_tabUri).OnlineDevice.ModelInfo.Model;
+                var connected = OnlineConfigService.GetConnectedDeviceByUri(_tabUri);
+                string deviceType = connected != null ? connected.OnlineDevice.ModelInfo.Model : "";
                 if (!arg.Cancelled && arg.Error != null)
                 {
                     PromptService.ShowExceptionMessageBox(Resources.Prompt_Warn, arg.Error.Message, MessageBoxButton.OK, MessageImage.Warn);

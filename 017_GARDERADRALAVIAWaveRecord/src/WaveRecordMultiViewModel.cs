@@ -364,7 +364,8 @@ namespace GARDERA.DRALAVIA.WaveRecord
 
         private void WriteOperateLog(AsyncCompletedEventArgs arg, string operateType)
         {
-            var device = OnlineConfigService.GetConnectedDeviceByUri(_tabUri).OnlineDevice;
+            var connected = OnlineConfigService.GetConnectedDeviceByUri(_tabUri);
+            var device = connected != null ? connected.OnlineDevice : null;
             string showName = "";
             if (device != null)
             {
