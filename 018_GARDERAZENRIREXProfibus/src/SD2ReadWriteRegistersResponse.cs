@@ -25,6 +25,7 @@ namespace GARDERA.ZENRIREX.Profibus
         /// <param name="slaveAddress">message slave address</param>
         /// <param name="data">The data collection</param>
         public SD2ReadWriteRegistersResponse(byte functionCode, byte slaveAddress, RegisterCollection data)
+            : this()
         {
             FunctionCode = functionCode;
             // Unlike the request types, no 128 offset is applied here.
