@@ -430,7 +430,13 @@ namespace IxvaRix.Base
     [System.Serializable]
     public class NotEqualStringValidator : PropertyValidator
     {
-        private readonly object _compareValue;
+        private object _compareValue;
+
+        public object ValueToCompare
+        {
+            get => _compareValue;
+            set => _compareValue = value;
+        }
 
         public NotEqualStringValidator()
         {
@@ -471,7 +477,13 @@ namespace IxvaRix.Base
     [System.Serializable]
     public class NotEqualValidator : PropertyValidator
     {
-        private readonly object _compareValue;
+        private object _compareValue;
+
+        public object ValueToCompare
+        {
+            get => _compareValue;
+            set => _compareValue = value;
+        }
 
         public NotEqualValidator()
         {
