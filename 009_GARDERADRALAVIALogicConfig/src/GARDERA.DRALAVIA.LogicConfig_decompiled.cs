@@ -31,7 +31,7 @@ namespace GARDERA.DRALAVIA.LogicConfig
 		{
 			if (uri.HostKind == Uri.UriHostKind.ConfigFile)
 			{
-				if (OfflineConfigService.GetConfigGroupData(uri) is ParamConfigGroup paramConfigGroup && paramConfigGroup.GroupData[0].GetType() == typeof(LogicChartConfig))
+				if (OfflineConfigService.GetConfigGroupData(uri) is ParamConfigGroup paramConfigGroup && paramConfigGroup.GroupData.Count > 0 && paramConfigGroup.GroupData[0].GetType() == typeof(LogicChartConfig))
 				{
 					return true;
 				}
