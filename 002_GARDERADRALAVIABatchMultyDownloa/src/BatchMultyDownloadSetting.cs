@@ -131,9 +131,8 @@ namespace GARDERA.DRALAVIA.BatchMultyDownload
             // rejected SN skips the device silently instead of failing the batch.
             if (snStr != null && ulong.TryParse(snStr.CellValue.Trim(), out ulong sn) && snStr.CellValue.Trim().Length <= 10)
             {
-                // Removing the SN cell mutates the caller's list so it is not later passed on as a
-                // register parameter; FromData relies on this because it builds ParamSettings from
-                // the same list object.
+                // Removes the SN cell from FromData's working copy only; ParamSettings keeps it,
+                // because CreateRegisterParam checks and strips SN and ID itself.
                 batchMultyParams.Remove(snStr);
                 return sn;
             }

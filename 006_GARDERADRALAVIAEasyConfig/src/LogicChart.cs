@@ -56,7 +56,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
 
         /// <summary>
         /// 获取或设置数据字节序，
-        /// 0表示小端模式；1表示大端模式。
+        /// 0：设备字序（每字高字节在前）；1：逻辑图文件字序（每字低字节在前）。
         /// </summary>
         public int ByteOrder { get; set; }
 

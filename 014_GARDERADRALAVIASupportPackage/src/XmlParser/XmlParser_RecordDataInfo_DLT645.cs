@@ -965,7 +965,7 @@ namespace GARDERA.DRALAVIA.SupportPackage.Src.XmlParser
         /// <summary>
         /// Checks only the shape of the rule. Taking the first "$" as position p, the characters at
         /// p+2 and p+5 must exist, and the one at p+5 must be a decimal digit. Example: in
-        /// "F$(D,3)" the character at p+5 is '3'. A null or short rule, or a rule with no "$",
+        /// "WAVE$(0,{4})" the character at p+5 is '4'. A null or short rule, or a rule with no "$",
         /// fails.
         /// </summary>
         private bool VerifyFileNameRule(string rule)
