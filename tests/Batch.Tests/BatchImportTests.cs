@@ -15,7 +15,7 @@ using Texts = GARDERA.DRALAVIA.EasyConfig.Properties.Resources;
 namespace Batch.Tests
 {
     /// <summary>
-    /// The batch download dialog's imports (J39): an Excel list read by the address list service,
+    /// The batch download dialog's imports: an Excel list read by the address list service,
     /// one target per row built from the dialog's link settings, downloaded by the downloader the
     /// dialog's Confirm picks. BatchDownloadViewModel itself holds its WPF window and can't load
     /// under Mono, so its steps are taken here as it takes them, on ExtendCommDataViewModel.

@@ -11,7 +11,7 @@ using Xunit;
 namespace BatchUpgrade.Tests
 {
     /// <summary>
-    /// J40: a parameter sheet (one row per meter) read by BatchMultyDownloadSetting.FromData and
+    /// A parameter sheet (one row per meter) read by BatchMultyDownloadSetting.FromData and
     /// written by BatchMultyDownloadMaster to PMC-350 stand-ins behind the broker on 127.0.0.1:1883.
     /// </summary>
     public class BatchMultyDownloadTests

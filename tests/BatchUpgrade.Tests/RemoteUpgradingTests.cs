@@ -12,7 +12,7 @@ using Xunit;
 namespace BatchUpgrade.Tests
 {
     /// <summary>
-    /// J41: UpgradingMaster sends a firmware package to upgrade-device stand-ins behind the broker
+    /// UpgradingMaster sends a firmware package to upgrade-device stand-ins behind the broker
     /// on 127.0.0.1:1883, as the batch upgrade window runs it.
     /// </summary>
     public class RemoteUpgradingTests

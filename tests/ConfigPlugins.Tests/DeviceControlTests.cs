@@ -6,7 +6,7 @@ using Xunit;
 namespace ConfigPlugins.Tests
 {
     /// <summary>
-    /// J25: the buttons of the device-control pane send their command through
+    /// The buttons of the device-control pane send their command through
     /// OnlineConfigService.SendControlCommand to the device.
     /// </summary>
     [Collection("Device")]

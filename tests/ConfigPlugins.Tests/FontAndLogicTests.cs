@@ -9,7 +9,7 @@ using Xunit;
 namespace ConfigPlugins.Tests
 {
     /// <summary>
-    /// J37, J38: what the font and logic panes' commands do with the device. Write goes through
+    /// What the font and logic panes' commands do with the device. Write goes through
     /// the connected device as OnlineConfigService.WriteGroupDataToDevice does (that method shows a
     /// WPF shade), read through OnlineConfigService.ReadGroupDataFromDevice, clear through the
     /// services OnlineConfigService.ClearCustomizedCharacters and ClearLogicCharts run.

@@ -10,7 +10,7 @@ using Xunit;
 namespace ConfigPlugins.Tests
 {
     /// <summary>
-    /// J15, J21, J22: a date and time parameter edited in the cells ParamConfigGridViewModel builds
+    /// A date and time parameter edited in the cells ParamConfigGridViewModel builds
     /// for it (AnalysisTimeStructConfig; the grid itself is a WPF view), written to and read from
     /// the device.
     /// </summary>

@@ -21,7 +21,7 @@ namespace Extension.Tests
     using Extension = ExtensionService.Entity.Extension;
 
     /// <summary>
-    /// J49: the extension manager's jobs through ExtensionServiceImpl (as the host starts it) and the
+    /// The extension manager's jobs through ExtensionServiceImpl (as the host starts it) and the
     /// UI's ExtensionManagerService, whose commands run on worker threads and answer through static
     /// events. The manager is a process-wide singleton, so the tests stay in one class.
     /// </summary>

@@ -9,7 +9,7 @@ using Xunit;
 namespace IxvaRix.Tests
 {
     /// <summary>
-    /// J57: the checksum, hash, zip and CSV helpers of IxvaRix.Base.
+    /// The checksum, hash, zip and CSV helpers of IxvaRix.Base.
     /// </summary>
     public class BaseHelperTests : IDisposable
     {

@@ -7,7 +7,7 @@ using Xunit;
 namespace IxvaRix.Tests
 {
     /// <summary>
-    /// J57: the option file written and read by GlobalConfigFileDao (through the SharpConfig stand-in).
+    /// The option file written and read by GlobalConfigFileDao (through the SharpConfig stand-in).
     /// </summary>
     public class GlobalConfigFileDaoTests : IDisposable
     {

@@ -9,7 +9,7 @@ using Xunit;
 namespace IxvaRix.Tests
 {
     /// <summary>
-    /// J56: the maintenance-platform client (PlatformFunc) against the platform stand-in on
+    /// The maintenance-platform client (PlatformFunc) against the platform stand-in on
     /// 127.0.0.1. PlatformFunc is a process-wide singleton, so these tests stay in one class.
     /// </summary>
     public class PlatformFuncTests : IDisposable

@@ -5,7 +5,7 @@ using Xunit;
 namespace IxvaRix.Tests
 {
     /// <summary>
-    /// J57: the verify rules and their And/Or chaining.
+    /// The verify rules and their And/Or chaining.
     /// </summary>
     public class ValidatorTests
     {

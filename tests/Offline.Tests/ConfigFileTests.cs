@@ -12,7 +12,7 @@ using Uri = GARDERA.DRALAVIA.EasyConfig.Uri;
 namespace Offline.Tests
 {
     /// <summary>
-    /// J13-J18: a config file made from the installed package, edited, saved and read back
+    /// A config file made from the installed package, edited, saved and read back
     /// (OpenedConfigFile and OfflineDevice, which XmlConfigFileReader/Writer serve), a group copied
     /// onto its siblings and the configuration report.
     /// </summary>

@@ -10,7 +10,7 @@ using Uri = GARDERA.DRALAVIA.EasyConfig.Uri;
 namespace Offline.Tests
 {
     /// <summary>
-    /// J8-J12: a project and the folders and config files in it, through Project (what
+    /// A project and the folders and config files in it, through Project (what
     /// OfflineConfig/OpenedProject hand the commands' work to; both build WPF tree nodes, which
     /// Mono cannot load). The project's file events are answered as OfflineConfig answers them:
     /// a created file is made from the installed package and saved, an opened file is read back.

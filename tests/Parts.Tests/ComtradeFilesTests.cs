@@ -9,7 +9,7 @@ using Xunit;
 namespace Parts.Tests
 {
     /// <summary>
-    /// The COMTRADE files of a wave record export (J36, J34): 016's ComtradeServiceImpl driven the way
+    /// The COMTRADE files of a wave record export: 016's ComtradeServiceImpl driven the way
     /// 006's WaveFileWriter drives it (cfg first, then the dat file in blocks, closed by an empty last block).
     /// </summary>
     public class ComtradeFilesTests : IDisposable

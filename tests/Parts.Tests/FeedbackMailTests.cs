@@ -14,7 +14,7 @@ using Xunit;
 namespace Parts.Tests
 {
     /// <summary>
-    /// J52: a feedback mail posted through FeedbackMailSender, or handed to Feedback.exe, reaches the
+    /// A feedback mail posted through FeedbackMailSender, or handed to Feedback.exe, reaches the
     /// SMTP stand-in (stubs/SmtpReceiver) through MailCarrier and the SMTP settings.
     /// </summary>
     public class FeedbackMailTests

@@ -14,7 +14,7 @@ using Xunit;
 namespace Parts.Tests
 {
     /// <summary>
-    /// The Excel ID templates and address lists of a batch download (J39): 016's
+    /// The Excel ID templates and address lists of a batch download: 016's
     /// BlankIdTemplateServiceImpl writes a template, the user fills it, AddrListServiceImpl reads it
     /// back, with the sheet names 006 passes ("模板" for the batch download, "Template" for 645 reads).
     /// </summary>

@@ -9,7 +9,7 @@ using Xunit;
 namespace Parts.Tests
 {
     /// <summary>
-    /// J54: the OEM and branding rules of 001, read the way the program starts them
+    /// The OEM and branding rules of 001, read the way the program starts them
     /// (WorkbenchStartUp.LoadAppConfig): each config loads ".\AdvancedOptions.dll" from the working
     /// directory, a .resources file whose entries are UTF-8 XML streams.
     /// One class, so the static config state and the working directory are used by one test at a time.

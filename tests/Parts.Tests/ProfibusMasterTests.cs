@@ -9,7 +9,7 @@ using Xunit;
 namespace Parts.Tests
 {
     /// <summary>
-    /// J55: 018's Profibus master over an IStreamResource, against the slave stand-in in stubs/ProfibusSlave.
+    /// 018's Profibus master over an IStreamResource, against the slave stand-in in stubs/ProfibusSlave.
     /// One class, so the master's shared FC byte is never used by two tests at once.
     /// </summary>
     public class ProfibusMasterTests

@@ -13,7 +13,7 @@ using Xunit;
 namespace Startup.Tests
 {
     /// <summary>
-    /// J1: the .addin files of the program's folder, and those of the installed extensions, load through the
+    /// The .addin files of the program's folder, and those of the installed extensions, load through the
     /// add-in tree as Main loads them, and
     /// the menus, evaluators and display bindings they name are in the program's assemblies. The WPF menu
     /// doozer cannot run under Mono: a checking doozer stands in its place as "MenuItem".

@@ -12,7 +12,7 @@ using Xunit;
 namespace Startup.Tests
 {
     /// <summary>
-    /// J3: the settings and the recent file and project lists written when the main window closes are read
+    /// The settings and the recent file and project lists written when the main window closes are read
     /// back at the next start (AppConfig's static constructor, run here in a new application domain).
     /// </summary>
     public class AppConfigTests : IDisposable

@@ -5,7 +5,7 @@ using Xunit;
 namespace Startup.Tests
 {
     /// <summary>
-    /// J1: the file given on the command line is read with the schema "o*" SingleInstanceApplicationWrapper
+    /// The file given on the command line is read with the schema "o*" SingleInstanceApplicationWrapper
     /// uses at the first start and for each later start handed on to the running program (the wrapper
     /// itself holds WPF fields and cannot be loaded under Mono).
     /// </summary>

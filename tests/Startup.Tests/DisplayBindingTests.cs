@@ -11,7 +11,7 @@ using Uri = GARDERA.DRALAVIA.EasyConfig.Uri;
 namespace Startup.Tests
 {
     /// <summary>
-    /// J1: the workbench asks the display bindings at /Workbench/DisplayBindings in add-in load order and the
+    /// The workbench asks the display bindings at /Workbench/DisplayBindings in add-in load order and the
     /// first that takes a URI opens it. ParamConfig's bindings take any parameter group, so Main loads the
     /// ParamConfig add-in after the others. The plug-ins here are written in a program folder of the test:
     /// the program's own .addin file beside one add-in per plug-in whose binding takes its group kind.
