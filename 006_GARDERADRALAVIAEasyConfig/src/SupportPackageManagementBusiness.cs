@@ -112,10 +112,10 @@ namespace GARDERA.DRALAVIA.EasyConfig
             var supportDevSupport = FindSupportDeviceModel(model);
             if (supportDevSupport != null)
             {
-                // VerType is cast to ProtocolType so callers get enum names; Distinct collapses
+                // VerType is a ProtocolType, so callers get enum names; Distinct collapses
                 // several versions of one protocol.
                 var protocolTypes = from version in supportDevSupport.VersionLst
-                                    select ((ProtocolType)version.VerType).ToString();
+                                    select version.VerType.ToString();
                 return new List<string>(protocolTypes.Distinct());
             }
 
