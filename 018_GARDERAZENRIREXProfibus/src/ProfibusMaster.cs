@@ -57,9 +57,9 @@ namespace GARDERA.ZENRIREX.Profibus
         public ushort[] ReadHoldingRegisters(byte slaveAddress, ushort startAddress, ushort numberOfPoints, CancellationToken token)
         {
             List<ushort> registers = new List<ushort>();
-            // Register function code 25345 is the read form. The write path uses 25346, and
+            // ReadControl is the read form. The write path uses WriteControl, and
             // PerformReadRegisters labels failures by this value.
-            SD2ReadWriteRegistersRequest request = new SD2ReadWriteRegistersRequest(_sFCByte, slaveAddress, 25345, startAddress, new RegisterCollection(new byte[] { 0x00, 0x00, 0x00, 0x00 }));
+            SD2ReadWriteRegistersRequest request = new SD2ReadWriteRegistersRequest(_sFCByte, slaveAddress, ProfibusConstants.ReadControl, startAddress, new RegisterCollection(new byte[] { 0x00, 0x00, 0x00, 0x00 }));
                 ushort[] data = PerformReadRegisters(request, token);
                 // The FC byte toggles after every completed exchange, so each request is sent with
                 // the alternate value of the previous one.
@@ -94,7 +94,7 @@ namespace GARDERA.ZENRIREX.Profibus
                 registerCollection = new RegisterCollection(data);
             }
 
-            request = new SD2ReadWriteRegistersRequest(_sFCByte, slaveAddress, 25346, startAddress, registerCollection);
+            request = new SD2ReadWriteRegistersRequest(_sFCByte, slaveAddress, ProfibusConstants.WriteControl, startAddress, registerCollection);
 
             // Writes run without cancellation and share the read path's retry and reset handling.
             PerformReadRegisters(request, CancellationToken.None);
@@ -261,7 +261,7 @@ namespace GARDERA.ZENRIREX.Profibus
             }
 
             // Reached only after 10 failed attempts.
-            throw new System.IO.IOException(string.Format(CultureInfo.InvariantCulture, "{0} Register {1} Failed.", request.RegisterFc == 25345 ? "Read" : "Write", request.RegisterId), lastError);
+            throw new System.IO.IOException(string.Format(CultureInfo.InvariantCulture, "{0} Register {1} Failed.", request.RegisterFc == ProfibusConstants.ReadControl ? "Read" : "Write", request.RegisterId), lastError);
         }
 
         /// <summary>
