@@ -65,10 +65,7 @@ namespace GARDERA.DRALAVIA.LogicConfig
 				DelegateCommand result;
 				if ((result = _resetAllCmd) == null)
 				{
-					DelegateCommand delegateCommand = new DelegateCommand(ResetAllData);
-					DelegateCommand delegateCommand2 = delegateCommand;
-					_resetAllCmd = delegateCommand;
-					result = delegateCommand2;
+					result = _resetAllCmd = new DelegateCommand(ResetAllData);
 				}
 				return result;
 			}
@@ -361,10 +358,7 @@ namespace GARDERA.DRALAVIA.LogicConfig
 				DelegateCommand result;
 				if ((result = _editDelegateCommand) == null)
 				{
-					DelegateCommand delegateCommand = new DelegateCommand(EditLogicFile_Execute, EditLogicFile_CanExecute);
-					DelegateCommand delegateCommand2 = delegateCommand;
-					_editDelegateCommand = delegateCommand;
-					result = delegateCommand2;
+					result = _editDelegateCommand = new DelegateCommand(EditLogicFile_Execute, EditLogicFile_CanExecute);
 				}
 				return result;
 			}
@@ -377,10 +371,7 @@ namespace GARDERA.DRALAVIA.LogicConfig
 				DelegateCommand result;
 				if ((result = _resetDelegateCommand) == null)
 				{
-					DelegateCommand delegateCommand = new DelegateCommand(ResetLogicFile_Execute, ResetLogicFile_CanExecute);
-					DelegateCommand delegateCommand2 = delegateCommand;
-					_resetDelegateCommand = delegateCommand;
-					result = delegateCommand2;
+					result = _resetDelegateCommand = new DelegateCommand(ResetLogicFile_Execute, ResetLogicFile_CanExecute);
 				}
 				return result;
 			}
@@ -430,14 +421,14 @@ namespace GARDERA.DRALAVIA.LogicConfig
 
 		private void EditLogicFile_Execute(object param)
 		{
-			string text = (string.IsNullOrEmpty(_logicConfig.ChartName) ? $"PMCLogic{_logicConfig.Index + 1}" : _logicConfig.ChartName);
-			if (_invalidCharactoRegex.Match(text).Value != string.Empty)
+			string chartName = (string.IsNullOrEmpty(_logicConfig.ChartName) ? $"PMCLogic{_logicConfig.Index + 1}" : _logicConfig.ChartName);
+			if (_invalidCharactoRegex.Match(chartName).Value != string.Empty)
 			{
 				PromptService.ShowMessageBox(Properties.Resources.Prompt_Warn, Properties.Resources.InvalidLogicName, MessageBoxButton.OK, MessageImage.Warn);
 				return;
 			}
 			string path = CreateTempFolder();
-			_logicFilePath = System.IO.Path.Combine(path, text + ".pmc");
+			_logicFilePath = System.IO.Path.Combine(path, chartName + ".pmc");
 			FileStream fileStream = null;
 			try
 			{
@@ -484,31 +475,31 @@ namespace GARDERA.DRALAVIA.LogicConfig
 
 		private void LogicCompleted(object sender, AsyncCompletedEventArgs e)
 		{
-			string[] array = e.UserState as string[];
-			string text = array[0];
-			string text2 = array[1];
-			if (_logicFilePath != text2)
+			string[] userState = e.UserState as string[];
+			string state = userState[0];
+			string filePath = userState[1];
+			if (_logicFilePath != filePath)
 			{
 				IsEditEnabled = true;
 				return;
 			}
-			if (text == "Saved")
+			if (state == "Saved")
 			{
-				byte[] array2;
-				using (FileStream fileStream = new FileStream(text2, FileMode.Open, FileAccess.Read))
+				byte[] fileBytes;
+				using (FileStream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
 				{
 					int length = (int)fileStream.Length;
-					array2 = new byte[length];
-					int num = 0;
-					int num2;
-					while ((num2 = fileStream.Read(array2, num, length - num)) > 0)
+					fileBytes = new byte[length];
+					int offset = 0;
+					int read;
+					while ((read = fileStream.Read(fileBytes, offset, length - offset)) > 0)
 					{
-						num += num2;
+						offset += read;
 					}
 				}
 				if (_logicService != null)
 				{
-					_logicService.ObtainLogicChartConfigFromChartFileData(array2, _logicConfig);
+					_logicService.ObtainLogicChartConfigFromChartFileData(fileBytes, _logicConfig);
 					Notify("Name");
 					Save("ChartName", _logicConfig.ChartName);
 					Save("ChartFileBytes", _logicConfig.ChartFileBytes);
@@ -516,12 +507,12 @@ namespace GARDERA.DRALAVIA.LogicConfig
 				}
 				return;
 			}
-			if (text == "Opened")
+			if (state == "Opened")
 			{
 				IsEditEnabled = false;
 				return;
 			}
-			if (text == "Closed")
+			if (state == "Closed")
 			{
 				IsEditEnabled = true;
 				_externalService.ClearEventsHandler();
@@ -542,27 +533,27 @@ namespace GARDERA.DRALAVIA.LogicConfig
 				{
 					if (OfflineConfigService.GetConfigData(RecordUri) is LogicChartConfig logicChartConfig)
 					{
-						PropertyInfo property2 = logicChartConfig.GetType().GetProperty(property);
-						if (property2 != null)
+						PropertyInfo propertyInfo = logicChartConfig.GetType().GetProperty(property);
+						if (propertyInfo != null)
 						{
-							property2.SetValue(logicChartConfig, value, null);
+							propertyInfo.SetValue(logicChartConfig, value, null);
 						}
 						logicChartConfig.NotifyPropertyChanged("Value");
 					}
 					OfflineDevice offlineDevice = OfflineConfigService.GetConfigFileByUri(RecordUri).OfflineDevice;
-					if (offlineDevice != null && offlineDevice.FindSavedConfigByUri(RecordUri) is LogicChartConfig logicChartConfig2
+					if (offlineDevice != null && offlineDevice.FindSavedConfigByUri(RecordUri) is LogicChartConfig savedConfig
 						&& offlineDevice.FindConfigByUri(RecordUri) is LogicChartConfig editingConfig)
 					{
 						// The whole stored config against the last saved copy, chart bytes by content.
-						IsEdited = !editingConfig.EqualsTo(logicChartConfig2) || editingConfig.SkipToWrite != logicChartConfig2.SkipToWrite;
+						IsEdited = !editingConfig.EqualsTo(savedConfig) || editingConfig.SkipToWrite != savedConfig.SkipToWrite;
 					}
 				}
-				else if (RecordUri.HostKind == Uri.UriHostKind.OnlineDevice && OnlineConfigService.GetConfigData(RecordUri) is LogicChartConfig logicChartConfig3)
+				else if (RecordUri.HostKind == Uri.UriHostKind.OnlineDevice && OnlineConfigService.GetConfigData(RecordUri) is LogicChartConfig onlineConfig)
 				{
-					PropertyInfo property3 = logicChartConfig3.GetType().GetProperty(property);
-					if (property3 != null)
+					PropertyInfo propertyInfo = onlineConfig.GetType().GetProperty(property);
+					if (propertyInfo != null)
 					{
-						property3.SetValue(logicChartConfig3, value, null);
+						propertyInfo.SetValue(onlineConfig, value, null);
 					}
 				}
 			}
@@ -575,14 +566,14 @@ namespace GARDERA.DRALAVIA.LogicConfig
 
 		private string CreateTempFolder()
 		{
-			string text;
+			string folder;
 			do
 			{
-				text = System.IO.Path.Combine(System.IO.Path.GetTempPath() + "EasyConfig\\", System.IO.Path.GetFileNameWithoutExtension(System.IO.Path.GetRandomFileName()));
+				folder = System.IO.Path.Combine(System.IO.Path.GetTempPath() + "EasyConfig\\", System.IO.Path.GetFileNameWithoutExtension(System.IO.Path.GetRandomFileName()));
 			}
-			while (Directory.Exists(text));
-			Directory.CreateDirectory(text);
-			return text;
+			while (Directory.Exists(folder));
+			Directory.CreateDirectory(folder);
+			return folder;
 		}
 	}
 }
