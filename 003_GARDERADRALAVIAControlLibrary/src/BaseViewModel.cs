@@ -18,26 +18,26 @@ namespace GARDERA.DRALAVIA.ControlLibrary
             add
             {
                 PropertyChangedEventHandler handler = event_PropertyChanged;
-                PropertyChangedEventHandler handler2;
+                PropertyChangedEventHandler previous;
                 do
                 {
-                    handler2 = handler;
-                    PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)System.Delegate.Combine(handler2, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref event_PropertyChanged, value2, handler2);
+                    previous = handler;
+                    PropertyChangedEventHandler updated = (PropertyChangedEventHandler)System.Delegate.Combine(previous, value);
+                    handler = System.Threading.Interlocked.CompareExchange(ref event_PropertyChanged, updated, previous);
                 }
-                while ((object)handler != handler2);
+                while ((object)handler != previous);
             }
             remove
             {
                 PropertyChangedEventHandler handler = event_PropertyChanged;
-                PropertyChangedEventHandler handler2;
+                PropertyChangedEventHandler previous;
                 do
                 {
-                    handler2 = handler;
-                    PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)System.Delegate.Remove(handler2, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref event_PropertyChanged, value2, handler2);
+                    previous = handler;
+                    PropertyChangedEventHandler updated = (PropertyChangedEventHandler)System.Delegate.Remove(previous, value);
+                    handler = System.Threading.Interlocked.CompareExchange(ref event_PropertyChanged, updated, previous);
                 }
-                while ((object)handler != handler2);
+                while ((object)handler != previous);
             }
         }
 
