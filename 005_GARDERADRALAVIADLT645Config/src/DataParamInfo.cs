@@ -185,9 +185,9 @@ namespace GARDERA.DRALAVIA.DLT645Config
                 newValue = System.Convert.ToInt64(newValue, 16).ToString();
             }
             double dblVal = 0;
-            // Unparsable text becomes 0 instead of throwing. Dividing by the reciprocal
+            // Unparsable text throws rather than writing 0. Dividing by the reciprocal
             // multiplicator turns 12.34 back into 1234.
-            double.TryParse(newValue, out dblVal);
+            dblVal = double.Parse(newValue);
             long newval = System.Convert.ToInt64((dblVal) / (source as NumericalConfig).Multiplicator);
             Dest.SetSimpleValue(newval);
         }

@@ -119,7 +119,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             int fileCnt, lastFileCnt;
             ObtainSegmentCountAndCountOfLastSegment(recordDatas.Count, SampleCountPerSegment, out fileCnt, out lastFileCnt);
 
-            int zeroTime = 0;
+            long zeroTime = 0;
             for (int i = 0; i < fileCnt; i++)
             {
                 int startIndex = i * SampleCountPerSegment;
@@ -146,7 +146,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         /// <returns>暂态数据</returns>
         private static List<DataRecorderDatInfo> BuildSampleDat(IntervalRecordGroupInfo info, IList<RecordData> recordDatas, int sampleStartIndex, int sampleCount)
         {
-            int intervalTimeOfMicroSecond = ObtainSampleInterval(info.IntervalTimeUnit, (int)info.IntervalTime);
+            long intervalTimeOfMicroSecond = ObtainSampleInterval(info.IntervalTimeUnit, (int)info.IntervalTime);
             List<DataRecorderDatInfo> lstDatInfo = new List<DataRecorderDatInfo>();
             for (int i = 0; i < sampleCount; i++)
             {
@@ -314,7 +314,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             int fileCnt, lastFileCnt;
             ObtainSegmentCountAndCountOfLastSegment(totalCount, SampleCountPerSegment, out fileCnt, out lastFileCnt);
 
-            int zeroTime = 0;
+            long zeroTime = 0;
             for (int i = 0; i < fileCnt; i++)
             {
                 int startIndex = i * SampleCountPerSegment;
@@ -340,7 +340,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         /// <returns>暂态数据</returns>
         private static List<DataRecorderDatInfo> BuildSampleDat(WaveData waveData, ParsedRawFault parsedRawFault, IList<uint> overFlowMultiplicators, int sampleStartIndex, int sampleCount)
         {
-            int sampleInterval = ObtainSampleInterval(waveData.IntervalUnit, waveData.Interval);
+            long sampleInterval = ObtainSampleInterval(waveData.IntervalUnit, waveData.Interval);
             List<DataRecorderDatInfo> lstDatInfo = new List<DataRecorderDatInfo>();
             for (int i = 0; i < sampleCount; i++)
             {
@@ -418,18 +418,17 @@ namespace GARDERA.DRALAVIA.EasyConfig
         /// <param name="intervalUnit">一次(采集)数据设备中采样间隔的单位</param>
         /// <param name="interval">采样间隔</param>
         /// <returns>采样间隔时间(us)</returns>
-        private static int ObtainSampleInterval(string intervalUnit, int interval)
+        private static long ObtainSampleInterval(string intervalUnit, int interval)
         {
             switch (intervalUnit.ToLowerInvariant())
             {
                 case "hour":
-                    // The result is int microseconds, so large hour or minute intervals exceed int
-                    // range.
-                    return (interval * 3600 * 1000000);
+                    // The result is long microseconds, since an hour alone passes the int range.
+                    return (interval * 3600 * 1000000L);
                 case "min":
-                    return (interval * 60 * 1000000);
+                    return (interval * 60 * 1000000L);
                 case "s":
-                    return (interval * 1000000);
+                    return (interval * 1000000L);
                 case "ms":
                     // Milliseconds times 1000 gives microseconds, since this constant is 1000.
                     return (interval * SampleCountPerSegment);
@@ -569,7 +568,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         /// <param name="startIndex">起始索引</param>
         /// <param name="zeroTime">起始时间点</param>
         /// <returns>标准的dat文件结构</returns>
-        private static DatFileInfo ConvertDataRecoderToComtradeDatStruct(List<DataRecorderDatInfo> srcDataLst, int startIndex, int zeroTime)
+        private static DatFileInfo ConvertDataRecoderToComtradeDatStruct(List<DataRecorderDatInfo> srcDataLst, int startIndex, long zeroTime)
         {
             List<ISamData> lstSamData = new List<ISamData>();
             for (int i = 0; i < srcDataLst.Count; i++)
@@ -593,7 +592,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
             return dat;
         }
 
-        private static DatFileInfo ConvertDataRecoderToComtradeDatStructNew(List<DataRecorderDatInfo> srcDataLst, int startIndex, int zeroTime, ParsedRawFault parsedRawFault)
+        private static DatFileInfo ConvertDataRecoderToComtradeDatStructNew(List<DataRecorderDatInfo> srcDataLst, int startIndex, long zeroTime, ParsedRawFault parsedRawFault)
         {
             List<ISamData> lstSamData = new List<ISamData>();
             for (int i = 0; i < srcDataLst.Count; i++)
@@ -740,7 +739,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         public class DataRecorderDatInfo
         {
             public int Number;          //  采样序号
-            public int StampTime;             //  采样点时间戳，时间单位为微秒
+            public long StampTime;             //  采样点时间戳，时间单位为微秒
             public List<short> AChanSamData;  //  每个模拟变量的采样值
             public List<ushort> DChanSamData; // 开关量的采样值
         }

@@ -110,7 +110,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
         /// </param>
         private void ResetError(object component, EventArgs e)
         {
-            this.IsNumber(this.Text, this.MaxNumber, this.MinNumber);
+            this.IsError = !this.IsNumber(this.Text, this.MaxNumber, this.MinNumber);
         }
 
         /// <summary>

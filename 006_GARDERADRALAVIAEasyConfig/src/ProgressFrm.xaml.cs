@@ -117,13 +117,13 @@ namespace GARDERA.DRALAVIA.EasyConfig
         }
         /// <summary>
         /// MaxProgress is assigned before the division, so the new max is used. Example: progress
-        /// 30, max 60 gives "0.5%"; a max of 0 yields Infinity or NaN.
+        /// 30, max 60 gives "50%"; a max of 0 yields Infinity or NaN.
         /// </summary>
         public void SetProgress(double progress,double max)
         {
             Progress = progress;
             MaxProgress = max;
-            ProgressValue = Convert.ToString(progress / _maxProgress) + _unit;
+            ProgressValue = Convert.ToString(progress / _maxProgress * 100) + _unit;
         }
         public ICommand CancelCmd
         {

@@ -10,7 +10,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
     public class RemoteService
     {
         public static string MqttUserName = "app";
-        public static string MqttPassword = "<MQTT_PASSWORD>";
+        public static string MqttPassword { get { return Properties.Settings.Default.MqttPassword; } }
         public string UserName;
         public string PassWord;
         public string ServerAddress;

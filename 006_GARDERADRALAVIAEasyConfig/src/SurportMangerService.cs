@@ -350,11 +350,7 @@ namespace GARDERA.DRALAVIA.EasyConfig
                         _funcExtensionDictionary[fileInfo.DirectoryName] = Path.GetFileNameWithoutExtension(fileInfo.Name);
                     }
                 }
-                var dirs = item.GetDirectories();
-                foreach (var dir in dirs)
-                {
-                    FindAddin(dir);
-                }
+                FindAddin(item);
             }
         }
 

@@ -116,11 +116,15 @@ namespace GARDERA.DRALAVIA.EasyConfig
 
                 double value = 0;
 
-                // Dispatches on the exact runtime type. Any type not listed, double included, ends
-                // in ToUInt64, which throws for negative values.
+                // Dispatches on the exact runtime type. Any type not listed ends in ToUInt64, which
+                // throws for negative values.
                 if (numericalValue.GetType() == typeof(float))
                 {
                     value = (System.Convert.ToSingle(numericalValue) * Multiplicator);
+                }
+                else if (numericalValue.GetType() == typeof(double))
+                {
+                    value = (System.Convert.ToDouble(numericalValue) * Multiplicator);
                 }
                 else if (numericalValue.GetType() == typeof(int))
                 {

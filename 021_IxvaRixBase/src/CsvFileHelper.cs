@@ -177,8 +177,14 @@ namespace IxvaRix.Base
                     }
                     else
                     {
+                        // A quoted cell may hold a line break, so lines are joined while a quote is
+                        // still open.
+                        while (str.Count(c => c == '"') % 2 == 1 && sr.Peek() >= 0)
+                        {
+                            str += Environment.NewLine + sr.ReadLine();
+                        }
                         //一次读取一行，按逗号拆分
-                        str1 = str.Split(new[] { ',' });
+                        str1 = SplitCsvLine(str);
                         DataRow dr = dt.NewRow();
                         // Only as many fields as there are header columns are copied; a shorter
                         // line throws IndexOutOfRangeException, which is logged, and the table
@@ -211,6 +217,41 @@ namespace IxvaRix.Base
                 fs.Close();
             }
             return dt;
+        }
+
+        /// <summary>
+        /// Splits one record on the commas outside quotes, as SaveCsv writes it: a quoted cell loses
+        /// its quotes and a doubled quote inside it becomes one.
+        /// </summary>
+        private static string[] SplitCsvLine(string line)
+        {
+            var fields = new List<string>();
+            var field = new StringBuilder();
+            bool quoted = false;
+            for (int i = 0; i < line.Length; i++)
+            {
+                char c = line[i];
+                if (quoted && c == '"' && i + 1 < line.Length && line[i + 1] == '"')
+                {
+                    field.Append(c);
+                    i++;
+                }
+                else if (c == '"')
+                {
+                    quoted = !quoted;
+                }
+                else if (c == ',' && !quoted)
+                {
+                    fields.Add(field.ToString());
+                    field.Clear();
+                }
+                else
+                {
+                    field.Append(c);
+                }
+            }
+            fields.Add(field.ToString());
+            return fields.ToArray();
         }
     }
 

@@ -42,6 +42,18 @@ namespace Dlt645.Tests
         }
 
         [Fact]
+        public void AValueThatIsNoNumberIsRefusedRatherThanDownloadedAsZero()
+        {
+            var service = new Dlt645SupportServiceImpl();
+            TNode rootNode;
+            string packageId = Sample.Load(service, out rootNode);
+            var configs = service.BuildParameterConfigs(packageId, Sample.Text("PFBP"));
+            configs.Single(o => o.Name == Sample.Text("AF1")).Value = "abc";
+
+            Assert.Throws<System.NullReferenceException>(() => service.GetDeviceDataItems(packageId, configs));
+        }
+
+        [Fact]
         public void IllegalUseRecordsCarryTheCircuitNumberOnlyOnMultiCircuitMeters()
         {
             var group = XElement.Parse("<Group><Data Type='IllegalPowerUseageRecord' Count='2'/></Group>");

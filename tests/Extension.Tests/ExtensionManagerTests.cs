@@ -154,19 +154,27 @@ namespace Extension.Tests
                 "PMC-380/Version.xml");
             BuildExt(Path.Combine(_importPath, "signed.ext"), PackInfo("11111111-0000-0000-0000-000000000006", "PMC-390", "1.0.0", "Modbus"),
                 "PMC-390/Version.xml");
-            using (var zip = Ionic.Zip.ZipFile.Read(Path.Combine(_importPath, "signed.ext")))
+            // A package that says it is for a program before 2.0 is checked all the same.
+            BuildExt(Path.Combine(_importPath, "old.ext"), PackInfo("11111111-0000-0000-0000-000000000008", "PMC-395", "1.0.0", "Modbus")
+                .Replace("appVer=2.1.0", "appVer=1.9.0"), "PMC-395/Version.xml");
+            foreach (string signed in new[] { "signed.ext", "old.ext" })
             {
-                zip.Comment = Convert.ToBase64String(Encoding.UTF8.GetBytes("not the publisher's signature"));
-                zip.Save();
+                using (var zip = Ionic.Zip.ZipFile.Read(Path.Combine(_importPath, signed)))
+                {
+                    zip.Comment = Convert.ToBase64String(Encoding.UTF8.GetBytes("not the publisher's signature"));
+                    zip.Save();
+                }
             }
             List<Extension> found = List(() => ExtensionManagerService.ListNotInstallExtensionInPath(_importPath));
             _cancelUnsigned = true;
 
             ExtensionOperateArgs declined = Operate(() => ExtensionManagerService.InstallExtension(found.Single(e => e.Title == "PMC-380")));
             ExtensionOperateArgs badSignature = Operate(() => ExtensionManagerService.InstallExtension(found.Single(e => e.Title == "PMC-390")));
+            ExtensionOperateArgs oldBadSignature = Operate(() => ExtensionManagerService.InstallExtension(found.Single(e => e.Title == "PMC-395")));
 
             Assert.Equal(OperateResult.kCancel, declined.OpResult);
             Assert.Equal(OperateResult.kFailed, badSignature.OpResult);
+            Assert.Equal(OperateResult.kFailed, oldBadSignature.OpResult);
             // Only the unsigned package asks; a signature that does not verify is refused outright.
             Assert.Equal(new[] { "PMC-380" }, _unsignedAsked);
             Assert.Empty(Directory.GetDirectories(_installPath));

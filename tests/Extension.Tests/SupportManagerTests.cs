@@ -191,6 +191,24 @@ namespace Extension.Tests
             Assert.Equal(_service.InstalledExtension.Single().Path, Path.GetDirectoryName(loaded.FileName));
         }
 
+        [Fact]
+        public void AddInFilesAreIndexedForLockingAtEveryDepthOfTheSupportPackageFolder()
+        {
+            foreach (string folder in new[] { "A", Path.Combine("B", "C"), Path.Combine("D", "E", "F") })
+            {
+                Directory.CreateDirectory(Path.Combine(_installPath, folder));
+                File.WriteAllText(Path.Combine(_installPath, folder, Path.GetFileName(folder) + ".addin"), "<AddIn/>");
+            }
+            var index = new Dictionary<string, string>();
+            Host.GetField("_funcExtensionDictionary", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, index);
+
+            // As SurportMangerService.Initial builds the index at the start.
+            Host.GetMethod("FindAddin", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new DirectoryInfo(_installPath) });
+
+            Assert.Equal(new[] { "A", "C", "F" }, index.Values.OrderBy(v => v));
+            Assert.Equal("C", index[Path.Combine(_installPath, "B", "C")]);
+        }
+
         /// <summary>The .ext files of the import folder, which is then kept as the default, as the manager's window does.</summary>
         private List<Extension> ListImportFolder()
         {

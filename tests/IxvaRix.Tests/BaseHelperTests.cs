@@ -95,21 +95,26 @@ namespace IxvaRix.Tests
             table.Columns.Add("Value");
             table.Rows.Add("b", "2");
             table.Rows.Add("a", "1");
+            // A comma, a quote and a line break in a cell are kept over the round trip.
+            string quoted = "say \"hi\"," + Environment.NewLine + "bye";
+            table.Rows.Add("c, d", quoted);
             var file = Path.Combine(_folder, "csv", "points.csv");
 
             CsvFileHelper.SaveCsv(table, file);
             var read = CsvFileHelper.OpenCsv(file);
 
             Assert.Equal(new[] { "Name", "Value" }, new[] { read.Columns[0].ColumnName, read.Columns[1].ColumnName });
-            Assert.Equal(2, read.Rows.Count);
+            Assert.Equal(3, read.Rows.Count);
             Assert.Equal("b", read.Rows[0]["Name"]);
             Assert.Equal("2", read.Rows[0]["Value"]);
+            Assert.Equal("c, d", read.Rows[2]["Name"]);
+            Assert.Equal(quoted, read.Rows[2]["Value"]);
             // Sorted by the first column in the default view only.
             Assert.Equal("a", read.DefaultView[0]["Name"]);
 
             File.AppendAllText(file, "c\r\nd,4\r\n");
             var partial = CsvFileHelper.OpenCsv(file);
-            Assert.Equal(2, partial.Rows.Count);
+            Assert.Equal(3, partial.Rows.Count);
         }
     }
 }

@@ -162,6 +162,20 @@ namespace RecordPlugins.Tests
         }
 
         [Fact]
+        public void AnEventValueHeldAsADoubleIsShownWithItsFractionAndSign()
+        {
+            // A record value the package reads as a 64-bit float comes boxed as a double.
+            var parse = typeof(RemoteService).Assembly.GetType("GARDERA.DRALAVIA.EasyConfig.PackageDataConverter")
+                .GetMethod("ParseRecordValue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            var value = new GARDERA.DRALAVIA.SupportPackage.Interface.RecordValue
+            {
+                Format = "%.2f", Mag = 1, Unit = "V", Value = -12.25, EnumList = new List<KeyValuePair<long, string>>()
+            };
+
+            Assert.Equal((-12.25).ToString("f2") + "V", parse.Invoke(null, new object[] { value }));
+        }
+
+        [Fact]
         public void MaximumLogIsReadAndExportedWithItsTimes()
         {
             var reader = new StatisticalDataReader(_meter.GroupUri("Max Log"));

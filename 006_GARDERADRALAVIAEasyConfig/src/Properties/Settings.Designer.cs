@@ -132,5 +132,17 @@ namespace GARDERA.DRALAVIA.EasyConfig.Properties {
                 this["AppBuildDate"] = value;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("<MQTT_PASSWORD>")]
+        public string MqttPassword {
+            get {
+                return ((string)(this["MqttPassword"]));
+            }
+            set {
+                this["MqttPassword"] = value;
+            }
+        }
     }
 }

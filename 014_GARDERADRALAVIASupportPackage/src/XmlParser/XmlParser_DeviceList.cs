@@ -129,11 +129,10 @@ namespace GARDERA.DRALAVIA.SupportPackage.Src.XmlParser
             XElement vProNode;
             foreach (var ver in devSupport.VersionLst)
             {
-                // VerExtra is read on load but never written here, so a load and save cycle drops
-                // the Extra attribute.
                 vProNode = new XElement("Protocol",
                     new XAttribute("Type", this.ConvertToProtocolStr(ver.VerType)),
-                    new XAttribute("Version", ver.VerName)
+                    new XAttribute("Version", ver.VerName),
+                    ver.VerExtra == null ? null : new XAttribute("Extra", ver.VerExtra)
                     );
                 proNode.Add(vProNode);
             }

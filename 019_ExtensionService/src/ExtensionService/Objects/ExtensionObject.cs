@@ -54,10 +54,9 @@ namespace ExtensionService.Objects
         /// <summary>
         /// 验证压缩文件的数字签名是否正确
         /// </summary>
-        /// <returns>如果返回值为true则表示文件符合要求并且没有被破坏过，如果小于2.0,则默认为true,如果为null表示证书过期</returns>
+        /// <returns>如果返回值为true则表示文件符合要求并且没有被破坏过，如果为null表示证书过期</returns>
         public bool? VerifySignature()
         {
-			if (new Version(BaseInfo.AppVersion) < new Version("2.0.0")) return true;
 			try
 			{
 				return SignatureHelper.VerifyFile(OrignalPath);
